@@ -1,0 +1,16 @@
+using UnityEngine;
+using TMPro;
+
+public class TabPuzzleMyList : MonoBehaviour
+{
+
+	void Start()
+	{
+		
+	}
+
+	void Update()
+	{
+		
+	}
+}

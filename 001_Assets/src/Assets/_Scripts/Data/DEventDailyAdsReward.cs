@@ -1,0 +1,5 @@
+public class DEventDailyAdsReward
+{
+    public int ads;
+    public string item;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class DPuzzleDone
+{
+    public string id;
+    public string list_item;
+}

@@ -1,0 +1,11 @@
+using System;
+using Sfs2X.Entities;
+
+[System.Serializable]
+public class LobbyData
+{
+    public string strTitle;
+    public int size;
+    public SfsRoom sfsRoom;
+    public int index;
+}
