@@ -1,0 +1,231 @@
+// Stand-in for the rest of Unity's core: Debug, Application, PlayerPrefs (kept in a folder that the
+// environment variable UNITY_DATA_PATH chooses), Screen, SystemInfo, the inspector attributes, and the blank
+// asset types (TextAsset, Sprite, Texture2D, AudioClip, Font, Material).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json;
+
+namespace UnityEngine
+{
+    public enum LogType { Error, Assert, Warning, Log, Exception }
+
+    public static class Debug
+    {
+        public static bool isDebugBuild = true;
+        public static void Log(object message) { Application.Emit(message?.ToString() ?? "Null", "", LogType.Log); }
+        public static void Log(object message, Object context) { Log(message); }
+        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
+        public static void LogWarning(object message) { Application.Emit(message?.ToString() ?? "Null", "", LogType.Warning); }
+        public static void LogWarning(object message, Object context) { LogWarning(message); }
+        public static void LogError(object message) { Application.Emit(message?.ToString() ?? "Null", "", LogType.Error); }
+        public static void LogError(object message, Object context) { LogError(message); }
+        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
+        public static void LogException(Exception ex) { Application.Emit(ex.GetType().Name + ": " + ex.Message, ex.StackTrace ?? "", LogType.Exception); }
+        public static void Assert(bool condition) { if (!condition) Application.Emit("Assertion failed", "", LogType.Assert); }
+        public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
+    }
+
+    public enum RuntimePlatform { WindowsPlayer = 2, WindowsEditor = 7, OSXPlayer = 1, OSXEditor = 0, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, WebGLPlayer = 17 }
+    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum SystemLanguage { Vietnamese = 39, English = 10, Chinese = 6, ChineseSimplified = 40, ChineseTraditional = 41, Unknown = 43 }
+
+    public static class Application
+    {
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+        public static event LogCallback logMessageReceived;
+        /// <summary>Whether the log is printed to the console as well (the host prints it).</summary>
+        public static bool printLog = false;
+        public static RuntimePlatform platform = RuntimePlatform.WindowsPlayer;
+        public static bool isEditor { get { return false; } }
+        public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
+        public static bool isPlaying { get { return true; } }
+        public static bool isFocused { get { return true; } }
+        public static string version = "1.0.0";
+        public static string identifier = "com.tuongky";
+        public static string productName = "TuongKy";
+        public static string companyName = "VK";
+        public static int targetFrameRate = 60;
+        public static bool runInBackground = true;
+        public static SystemLanguage systemLanguage = SystemLanguage.Vietnamese;
+        public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        /// <summary>The links the game asked the system to open, in order.</summary>
+        public static readonly List<string> openedUrls = new List<string>();
+
+        static string Root()
+        {
+            string p = Environment.GetEnvironmentVariable("UNITY_DATA_PATH");
+            if (string.IsNullOrEmpty(p)) p = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "TuongKy");
+            Directory.CreateDirectory(p);
+            return p.Replace('\\', '/');
+        }
+        public static string persistentDataPath { get { string p = Root() + "/persistent"; Directory.CreateDirectory(p); return p; } }
+        public static string temporaryCachePath { get { string p = Root() + "/cache"; Directory.CreateDirectory(p); return p; } }
+        public static string dataPath { get { string p = Root() + "/game/TuongKy_Data"; Directory.CreateDirectory(p); return p; } }
+        public static string streamingAssetsPath { get { return dataPath + "/StreamingAssets"; } }
+
+        public static void OpenURL(string url) { openedUrls.Add(url); Debug.Log("OpenURL " + url); }
+        public static void Quit() { PlayerLoop.Quit(); }
+
+        internal static void Emit(string condition, string stack, LogType type)
+        {
+            if (printLog) Console.WriteLine((type == LogType.Log ? "" : "[" + type + "] ") + condition + (type == LogType.Exception ? "\n" + stack : ""));
+            logMessageReceived?.Invoke(condition, stack, type);
+        }
+    }
+
+    public static class PlayerPrefs
+    {
+        static Dictionary<string, object> data;
+        static string File_() { return Path.Combine(Application.persistentDataPath, "playerprefs.json"); }
+        static Dictionary<string, object> Data()
+        {
+            if (data != null) return data;
+            string f = File_();
+            data = File.Exists(f) ? JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(f)) : new Dictionary<string, object>();
+            return data;
+        }
+        internal static void Reload() { data = null; }
+        public static void Save() { File.WriteAllText(File_(), JsonConvert.SerializeObject(Data())); }
+        static void Set(string key, object v) { Data()[key] = v; Save(); }
+        public static void SetInt(string key, int value) { Set(key, value); }
+        public static void SetFloat(string key, float value) { Set(key, value); }
+        public static void SetString(string key, string value) { Set(key, value); }
+        public static int GetInt(string key) { return GetInt(key, 0); }
+        public static int GetInt(string key, int defaultValue) { return Data().TryGetValue(key, out object v) && !(v is string) ? Convert.ToInt32(v) : defaultValue; }
+        public static float GetFloat(string key) { return GetFloat(key, 0f); }
+        public static float GetFloat(string key, float defaultValue) { return Data().TryGetValue(key, out object v) && !(v is string) ? Convert.ToSingle(v) : defaultValue; }
+        public static string GetString(string key) { return GetString(key, ""); }
+        public static string GetString(string key, string defaultValue) { return Data().TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
+        public static bool HasKey(string key) { return Data().ContainsKey(key); }
+        public static void DeleteKey(string key) { Data().Remove(key); Save(); }
+        public static void DeleteAll() { Data().Clear(); Save(); }
+    }
+
+    public static class Screen
+    {
+        public static int width = 1920;
+        public static int height = 1080;
+        public static float dpi = 96;
+        public static bool fullScreen;
+        public static int sleepTimeout;
+        public static ScreenOrientation orientation = ScreenOrientation.LandscapeLeft;
+        public static Rect safeArea { get { return new Rect(0, 0, width, height); } }
+        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+    }
+    public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
+    public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
+
+    public static class SystemInfo
+    {
+        public static string deviceUniqueIdentifier = "tuongky-device-0001";
+        public static string deviceModel = "PC";
+        public static string deviceName = "PC";
+        public static string operatingSystem = Environment.OSVersion.ToString();
+        public static int systemMemorySize = 8192;
+    }
+
+    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string t) { } }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int a, int b) { } }
+    [AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string item) { } }
+    [AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute { public string fileName, menuName; public int order; }
+    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
+    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class RequireComponent : Attribute
+    {
+        public Type m_Type0, m_Type1, m_Type2;
+        public RequireComponent(Type t) { m_Type0 = t; }
+        public RequireComponent(Type t, Type t1) { m_Type0 = t; m_Type1 = t1; }
+        public RequireComponent(Type t, Type t1, Type t2) { m_Type0 = t; m_Type1 = t1; m_Type2 = t2; }
+    }
+    [AttributeUsage(AttributeTargets.Method)] public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute { }
+
+    public class TextAsset : Object
+    {
+        readonly string content;
+        public TextAsset() : this("") { }
+        public TextAsset(string text) { content = text ?? ""; }
+        public string text { get { return content; } }
+        public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(content); } }
+        public override string ToString() { return content; }
+    }
+
+    public class Texture : Object
+    {
+        public virtual int width { get; set; } = 2;
+        public virtual int height { get; set; } = 2;
+        public FilterMode filterMode;
+        public TextureWrapMode wrapMode;
+    }
+    public enum FilterMode { Point, Bilinear, Trilinear }
+    public enum TextureWrapMode { Repeat, Clamp }
+    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+
+    /// <summary>A blank texture: it keeps its size and pixels (for the QR code), and the bytes it was loaded from.</summary>
+    public class Texture2D : Texture
+    {
+        Color32[] pixels;
+        internal byte[] encoded;
+        public TextureFormat format;
+        public Texture2D() : this(2, 2) { }
+        public Texture2D(int width, int height) { Resize(width, height); }
+        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { this.format = format; }
+        public bool Resize(int w, int h) { width = w; height = h; pixels = new Color32[w * h]; return true; }
+        public bool Reinitialize(int w, int h) { return Resize(w, h); }
+        public Color32[] GetPixels32() { return (Color32[])pixels.Clone(); }
+        public Color[] GetPixels() { return Array.ConvertAll(pixels, c => (Color)c); }
+        public void SetPixels32(Color32[] colors) { Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length)); }
+        public void SetPixels(Color[] colors) { for (int i = 0; i < Math.Min(colors.Length, pixels.Length); i++) pixels[i] = colors[i]; }
+        public void SetPixel(int x, int y, Color c) { pixels[y * width + x] = c; }
+        public Color GetPixel(int x, int y) { return pixels[y * width + x]; }
+        public void Apply() { }
+        public void Apply(bool updateMipmaps) { }
+        public bool LoadImage(byte[] data) { encoded = data; return data != null && data.Length > 0; }
+        public byte[] EncodeToPNG() { return encoded ?? new byte[0]; }
+        public byte[] EncodeToJPG() { return EncodeToPNG(); }
+        public byte[] EncodeToJPG(int quality) { return EncodeToPNG(); }
+    }
+    public static class ImageConversion
+    {
+        public static bool LoadImage(this Texture2D tex, byte[] data, bool markNonReadable) { return tex.LoadImage(data); }
+    }
+    public class RenderTexture : Texture { }
+
+    public class Sprite : Object
+    {
+        public Texture2D texture;
+        public Rect rect;
+        public Vector2 pivot;
+        public Bounds bounds;
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture?.name }; }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) { return Create(texture, rect, pivot); }
+    }
+    public struct Bounds { public Vector3 center, size, extents; }
+
+    public class AudioClip : Object { public float length; }
+    public class Font : Object { }
+    public class Material : Object
+    {
+        public Color color = Color.white;
+        public Shader shader;
+        public Material() { }
+        public Material(Material source) { color = source.color; shader = source.shader; }
+        public Material(Shader shader) { this.shader = shader; }
+        public void SetFloat(string name, float value) { }
+        public void SetColor(string name, Color value) { }
+        public float GetFloat(string name) { return 0f; }
+        public void EnableKeyword(string k) { }
+        public void DisableKeyword(string k) { }
+    }
+    public class Shader : Object
+    {
+        public static Shader Find(string name) { return new Shader { name = name }; }
+        public static int PropertyToID(string name) { return name.GetHashCode(); }
+    }
+}

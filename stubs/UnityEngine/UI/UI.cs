@@ -1,0 +1,395 @@
+// Stand-in for Unity's UI package (UnityEngine.UI): the controls hold their state (text, sprite, colour,
+// interactable, value) so that what a screen would show can be read; Button, Toggle, InputField and
+// Dropdown raise their events as a user's action would.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class Graphic : UIBehaviour
+    {
+        public Color color = Color.white;
+        public bool raycastTarget = true;
+        public Material material;
+        public RectTransform rectTransform { get { return (RectTransform)transform; } }
+        public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
+        public void SetAllDirty() { }
+        public void SetVerticesDirty() { }
+        public void SetLayoutDirty() { }
+        public virtual void SetNativeSize() { }
+        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { color.a = alpha; }
+        public void CrossFadeColor(Color target, float duration, bool ignoreTimeScale, bool useAlpha) { color = target; }
+        public CanvasRenderer canvasRenderer { get { return GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>(); } }
+    }
+    public class MaskableGraphic : Graphic { public bool maskable = true; }
+
+    public class Text : MaskableGraphic
+    {
+        [SerializeField] protected string m_Text = "";
+        public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
+        public Font font;
+        public int fontSize = 14;
+        public FontStyle fontStyle;
+        public TextAnchor alignment;
+        public bool supportRichText = true;
+        public bool resizeTextForBestFit;
+        public float lineSpacing = 1f;
+        public HorizontalWrapMode horizontalOverflow;
+        public VerticalWrapMode verticalOverflow;
+        public float preferredWidth { get { return m_Text.Length * fontSize * 0.5f; } }
+        public float preferredHeight { get { return fontSize * 1.2f * (1 + m_Text.Split('\n').Length - 1); } }
+    }
+    public enum HorizontalWrapMode { Wrap, Overflow }
+    public enum VerticalWrapMode { Truncate, Overflow }
+
+    public class Image : MaskableGraphic
+    {
+        public enum Type { Simple, Sliced, Tiled, Filled }
+        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
+        public Sprite sprite;
+        public Sprite overrideSprite;
+        public Type type;
+        public FillMethod fillMethod;
+        public float fillAmount = 1f;
+        public bool fillClockwise = true;
+        public int fillOrigin;
+        public bool preserveAspect;
+        public float alphaHitTestMinimumThreshold;
+    }
+
+    public class RawImage : MaskableGraphic
+    {
+        public Texture texture;
+        public Rect uvRect = new Rect(0, 0, 1, 1);
+    }
+
+    public class CanvasRenderer : Component
+    {
+        float alpha = 1f;
+        public void SetAlpha(float a) { alpha = a; }
+        public float GetAlpha() { return alpha; }
+        public bool cull;
+    }
+
+    [Serializable]
+    public struct ColorBlock
+    {
+        public Color normalColor, highlightedColor, pressedColor, selectedColor, disabledColor;
+        public float colorMultiplier, fadeDuration;
+        public static ColorBlock defaultColorBlock { get { return new ColorBlock { normalColor = Color.white, highlightedColor = Color.white, pressedColor = Color.gray, selectedColor = Color.white, disabledColor = Color.gray, colorMultiplier = 1, fadeDuration = 0.1f }; } }
+    }
+
+    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler
+    {
+        public enum Transition { None, ColorTint, SpriteSwap, Animation }
+        [SerializeField] bool m_Interactable = true;
+        public Graphic targetGraphic;
+        public Transition transition = Transition.ColorTint;
+        public ColorBlock colors = ColorBlock.defaultColorBlock;
+        public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
+        public Image image { get { return targetGraphic as Image; } set { targetGraphic = value; } }
+        public bool IsInteractable() { return m_Interactable && isActiveAndEnabled; }
+        public virtual void Select() { }
+        public virtual void OnPointerDown(PointerEventData eventData) { }
+        public virtual void OnPointerUp(PointerEventData eventData) { }
+        public virtual void OnPointerClick(PointerEventData eventData) { }
+    }
+
+    public class Button : Selectable
+    {
+        [Serializable] public class ButtonClickedEvent : UnityEvent { }
+        [SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+        public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
+        /// <summary>A click, as a user's: nothing happens when the button is not interactable or not active.</summary>
+        public override void OnPointerClick(PointerEventData eventData)
+        {
+            if (!IsInteractable()) return;
+            m_OnClick.Invoke();
+        }
+    }
+
+    public class Toggle : Selectable
+    {
+        [Serializable] public class ToggleEvent : UnityEvent<bool> { }
+        [SerializeField] bool m_IsOn;
+        public ToggleEvent onValueChanged = new ToggleEvent();
+        public Graphic graphic;
+        [SerializeField] ToggleGroup m_Group;
+        public ToggleGroup group
+        {
+            get { return m_Group; }
+            set { m_Group?.Unregister(this); m_Group = value; m_Group?.Register(this); }
+        }
+        public bool isOn { get { return m_IsOn; } set { Set(value, true); } }
+        public void SetIsOnWithoutNotify(bool value) { Set(value, false); }
+        void Set(bool value, bool notify)
+        {
+            if (m_IsOn == value) return;
+            m_IsOn = value;
+            if (value && m_Group != null) m_Group.NotifyOn(this);
+            if (notify) onValueChanged.Invoke(value);
+        }
+        public override void OnPointerClick(PointerEventData eventData)
+        {
+            if (!IsInteractable()) return;
+            if (m_IsOn && m_Group != null && !m_Group.allowSwitchOff) return;
+            isOn = !m_IsOn;
+        }
+    }
+
+    public class ToggleGroup : UIBehaviour
+    {
+        public bool allowSwitchOff;
+        readonly List<Toggle> toggles = new List<Toggle>();
+        internal void Register(Toggle t) { if (!toggles.Contains(t)) toggles.Add(t); }
+        internal void Unregister(Toggle t) { toggles.Remove(t); }
+        internal void NotifyOn(Toggle on) { foreach (Toggle t in toggles.ToArray()) if (t != on && t.isOn) t.isOn = false; }
+        public void SetAllTogglesOff() { foreach (Toggle t in toggles.ToArray()) t.isOn = false; }
+        public bool AnyTogglesOn() { return toggles.Exists(t => t.isOn); }
+        public IEnumerable<Toggle> ActiveToggles() { return toggles.FindAll(t => t.isOn); }
+    }
+
+    public class InputField : Selectable
+    {
+        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
+        public enum InputType { Standard, AutoCorrect, Password }
+        public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
+        [Serializable] public class SubmitEvent : UnityEvent<string> { }
+        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
+        [SerializeField] string m_Text = "";
+        public Text textComponent;
+        public Graphic placeholder;
+        public int characterLimit;
+        public ContentType contentType;
+        public InputType inputType;
+        public LineType lineType;
+        public bool readOnly;
+        public bool isFocused;
+        public int caretPosition;
+        public OnChangeEvent onValueChanged = new OnChangeEvent();
+        public SubmitEvent onEndEdit = new SubmitEvent();
+        public SubmitEvent onSubmit = new SubmitEvent();
+        public string text
+        {
+            get { return m_Text; }
+            set
+            {
+                string v = value ?? "";
+                if (characterLimit > 0 && v.Length > characterLimit) v = v.Substring(0, characterLimit);
+                if (m_Text == v) return;
+                m_Text = v;
+                if (textComponent != null) textComponent.text = v;
+                onValueChanged.Invoke(v);
+            }
+        }
+        public void SetTextWithoutNotify(string v) { m_Text = v ?? ""; }
+        public void ActivateInputField() { isFocused = true; }
+        public void DeactivateInputField() { isFocused = false; }
+        public void MoveTextEnd(bool shift) { caretPosition = m_Text.Length; }
+        public void ForceLabelUpdate() { }
+    }
+
+    public class Dropdown : Selectable
+    {
+        public class OptionData
+        {
+            public string text;
+            public Sprite image;
+            public OptionData() { }
+            public OptionData(string text) { this.text = text; }
+            public OptionData(Sprite image) { this.image = image; }
+            public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
+        }
+        [Serializable] public class DropdownEvent : UnityEvent<int> { }
+        public Text captionText;
+        public Image captionImage;
+        public Text itemText;
+        public List<OptionData> options = new List<OptionData>();
+        public DropdownEvent onValueChanged = new DropdownEvent();
+        [SerializeField] int m_Value;
+        public int value { get { return m_Value; } set { Set(value, true); } }
+        public void SetValueWithoutNotify(int v) { Set(v, false); }
+        void Set(int v, bool notify)
+        {
+            if (options.Count > 0) v = Mathf.Clamp(v, 0, options.Count - 1);
+            bool changed = m_Value != v;
+            m_Value = v;
+            RefreshShownValue();
+            if (changed && notify) onValueChanged.Invoke(v);
+        }
+        public void RefreshShownValue()
+        {
+            if (captionText != null) captionText.text = options.Count > m_Value && m_Value >= 0 ? options[m_Value].text : "";
+        }
+        public void AddOptions(List<string> list) { foreach (string s in list) options.Add(new OptionData(s)); RefreshShownValue(); }
+        public void AddOptions(List<OptionData> list) { options.AddRange(list); RefreshShownValue(); }
+        public void AddOptions(List<Sprite> list) { foreach (Sprite s in list) options.Add(new OptionData(s)); RefreshShownValue(); }
+        public void ClearOptions() { options.Clear(); m_Value = 0; RefreshShownValue(); }
+        public void Show() { }
+        public void Hide() { }
+    }
+
+    public class Slider : Selectable
+    {
+        [Serializable] public class SliderEvent : UnityEvent<float> { }
+        public float minValue = 0f, maxValue = 1f;
+        public bool wholeNumbers;
+        public SliderEvent onValueChanged = new SliderEvent();
+        public RectTransform fillRect, handleRect;
+        [SerializeField] float m_Value;
+        public float normalizedValue { get { return maxValue == minValue ? 0 : (m_Value - minValue) / (maxValue - minValue); } set { this.value = minValue + value * (maxValue - minValue); } }
+        public float value
+        {
+            get { return m_Value; }
+            set
+            {
+                float v = Mathf.Clamp(value, minValue, maxValue);
+                if (wholeNumbers) v = Mathf.Round(v);
+                if (v == m_Value) return;
+                m_Value = v;
+                onValueChanged.Invoke(v);
+            }
+        }
+        public void SetValueWithoutNotify(float v) { m_Value = Mathf.Clamp(v, minValue, maxValue); }
+    }
+
+    public class Scrollbar : Selectable
+    {
+        [Serializable] public class ScrollEvent : UnityEvent<float> { }
+        public float value;
+        public float size = 1f;
+        public ScrollEvent onValueChanged = new ScrollEvent();
+    }
+
+    public class ScrollRect : UIBehaviour, IBeginDragHandler, IEndDragHandler, IDragHandler
+    {
+        [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
+        public RectTransform content;
+        public RectTransform viewport;
+        public bool horizontal = true;
+        public bool vertical = true;
+        public bool inertia = true;
+        public float decelerationRate = 0.135f;
+        public float elasticity = 0.1f;
+        public Scrollbar horizontalScrollbar, verticalScrollbar;
+        public ScrollRectEvent onValueChanged = new ScrollRectEvent();
+        public Vector2 velocity;
+        [SerializeField] Vector2 m_Normalized = new Vector2(0, 1);
+        public Vector2 normalizedPosition { get { return m_Normalized; } set { m_Normalized = value; onValueChanged.Invoke(value); } }
+        public float horizontalNormalizedPosition { get { return m_Normalized.x; } set { normalizedPosition = new Vector2(value, m_Normalized.y); } }
+        public float verticalNormalizedPosition { get { return m_Normalized.y; } set { normalizedPosition = new Vector2(m_Normalized.x, value); } }
+        public void StopMovement() { velocity = Vector2.zero; }
+        public virtual void OnBeginDrag(PointerEventData eventData) { }
+        public virtual void OnDrag(PointerEventData eventData) { }
+        public virtual void OnEndDrag(PointerEventData eventData) { }
+    }
+
+    public class Mask : UIBehaviour { public bool showMaskGraphic = true; }
+    public class RectMask2D : UIBehaviour { }
+    public class Outline : Shadow { }
+    public class Shadow : UIBehaviour { public Color effectColor = Color.black; public Vector2 effectDistance = new Vector2(1, -1); }
+
+    public class CanvasScaler : UIBehaviour
+    {
+        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
+        public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
+        public ScaleMode uiScaleMode = ScaleMode.ScaleWithScreenSize;
+        public ScreenMatchMode screenMatchMode;
+        public Vector2 referenceResolution = new Vector2(1920, 1080);
+        public float matchWidthOrHeight;
+        public float scaleFactor = 1f;
+    }
+    public class GraphicRaycaster : UIBehaviour { }
+
+    public abstract class LayoutGroup : UIBehaviour
+    {
+        public RectOffset padding = new RectOffset();
+        public TextAnchor childAlignment;
+    }
+    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
+    {
+        public float spacing;
+        public bool childForceExpandWidth = true, childForceExpandHeight = true, childControlWidth, childControlHeight;
+    }
+    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+    public class GridLayoutGroup : LayoutGroup
+    {
+        public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
+        public Vector2 cellSize = new Vector2(100, 100);
+        public Vector2 spacing;
+        public Constraint constraint;
+        public int constraintCount = 2;
+    }
+    public class ContentSizeFitter : UIBehaviour
+    {
+        public enum FitMode { Unconstrained, MinSize, PreferredSize }
+        public FitMode horizontalFit, verticalFit;
+        public void SetLayoutHorizontal() { }
+        public void SetLayoutVertical() { }
+    }
+    public class LayoutElement : UIBehaviour
+    {
+        public bool ignoreLayout;
+        public float minWidth = -1, minHeight = -1, preferredWidth = -1, preferredHeight = -1, flexibleWidth = -1, flexibleHeight = -1;
+    }
+    public static class LayoutRebuilder
+    {
+        public static void ForceRebuildLayoutImmediate(RectTransform rt) { }
+        public static void MarkLayoutForRebuild(RectTransform rt) { }
+    }
+}
+
+namespace UnityEngine
+{
+    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    [Serializable]
+    public class RectOffset
+    {
+        public int left, right, top, bottom;
+        public RectOffset() { }
+        public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
+        public int horizontal { get { return left + right; } }
+        public int vertical { get { return top + bottom; } }
+    }
+    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+    public class Canvas : Behaviour
+    {
+        public RenderMode renderMode;
+        public int sortingOrder;
+        public string sortingLayerName = "Default";
+        public bool overrideSorting;
+        public float scaleFactor = 1f;
+        public Camera worldCamera;
+        public static void ForceUpdateCanvases() { }
+    }
+    public class CanvasGroup : Behaviour
+    {
+        public float alpha = 1f;
+        public bool interactable = true;
+        public bool blocksRaycasts = true;
+        public bool ignoreParentGroups;
+    }
+    public class Camera : Behaviour
+    {
+        public static Camera main;
+        public float orthographicSize = 5f;
+        public Color backgroundColor;
+        public Vector3 ScreenToWorldPoint(Vector3 p) { return p; }
+        public Vector3 WorldToScreenPoint(Vector3 p) { return p; }
+    }
+    public static class RectTransformUtility
+    {
+        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        {
+            localPoint = rect.InverseTransformPoint(screenPoint);
+            return true;
+        }
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) { return rect.rect.Contains(rect.InverseTransformPoint(screenPoint)); }
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam) { return RectangleContainsScreenPoint(rect, screenPoint); }
+        public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint) { return worldPoint; }
+    }
+}
