@@ -19,8 +19,9 @@ namespace UnityEngine
         const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
         static readonly Dictionary<string, GameObject> cache = new Dictionary<string, GameObject>();
-        /// <summary>Folders searched for a prefab's data file (Name.json) and for text assets.</summary>
-        public static readonly List<string> dataFolders = new List<string>();
+        /// <summary>Folders searched for a prefab's data file (Name.json) and for text assets: by default the
+        /// Resources folder beside the program, where the game's build copies its data.</summary>
+        public static readonly List<string> dataFolders = new List<string> { Path.Combine(AppContext.BaseDirectory, "Resources") };
 
         public static void ClearCache() { cache.Clear(); }
 
@@ -177,6 +178,8 @@ namespace UnityEngine
                     }
                     f.SetValue(target, list);
                 }
+                else if (typeof(Object).IsAssignableFrom(ft) && p.Value.Type == JTokenType.String)
+                    f.SetValue(target, Resources.Load(p.Value.ToObject<string>(), ft));
                 else if (p.Value is JObject jo && (typeof(Object).IsAssignableFrom(ft) || !ft.IsValueType))
                 {
                     object v = f.GetValue(target);
