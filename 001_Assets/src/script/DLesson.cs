@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using LitJson;
 using System.Linq;
-using VKSdk;
 
 public class DLesson
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Collections.Generic;
-using VKSdk;
 using UnityEngine;
 
 [Serializable]

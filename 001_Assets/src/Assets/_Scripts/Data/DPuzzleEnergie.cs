@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using VKSdk;
 using System.Globalization;
 
 public class DPuzzleEnergie

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using VKSdk;
 
 [Serializable]
 public class SLuckyNumberConfig

@@ -1,0 +1,7 @@
+// Where LChat is opened from.
+public enum ChatUIPosition
+{
+    INGAME,
+    INLOBBY,
+    INCLAN
+}

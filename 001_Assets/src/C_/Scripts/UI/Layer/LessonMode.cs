@@ -1,0 +1,8 @@
+// How LGameLesson opens a lesson.
+public enum LessonMode
+{
+    CREATE,
+    EDIT,
+    DETAIL,
+    VIEW_ONLY
+}

@@ -1,0 +1,8 @@
+// What LSigninPopupCallania's GameTV account form is opened for.
+public enum GTVIDSDKType
+{
+    SIGNIN,
+    LINK,
+    UNLINK,
+    LIVETV
+}
