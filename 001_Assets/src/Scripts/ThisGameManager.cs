@@ -1,0 +1,439 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using LitJson;
+using UnityEngine;
+using VKSdk;
+using VKSdk.UI;
+using VKSdk.WebService;
+
+// The game's own helpers: the way to the lobby and the sign-in, music, links, rewards, and the Xiangqi FEN
+// conversions (rows 0-9 from the top of the FEN; a move "h2e2" names cols a-i and rows counted from red's side).
+public class ThisGameManager : MonoBehaviour
+{
+    public const string FEN_START = "rnbakabnr/9/1c5c1/p1p1p1p1p/9/9/P1P1P1P1P/1C5C1/9/RNBAKABNR w";
+
+    private static ThisGameManager instance;
+    public static ThisGameManager Instance
+    {
+        get
+        {
+            if (instance == null)
+            {
+                instance = new GameObject("ThisGameManager").AddComponent<ThisGameManager>();
+                DontDestroyOnLoad(instance.gameObject);
+            }
+            return instance;
+        }
+    }
+
+    private bool openLobbyWhenReady;
+    private IEnumerator ieWaitLobby;
+
+    void Awake()
+    {
+        instance = this;
+        VKWebServiceController.Instance.AddListener(OnWebServiceResponse);
+    }
+
+    void OnDestroy()
+    {
+        if (VKWebServiceController.Instance != null)
+            VKWebServiceController.Instance.RemoveListener(OnWebServiceResponse);
+    }
+
+    #region Lobby and sign-in
+    // Joins the game server (game info from the web API, then SmartFox connect and login); opens the lobby when asked.
+    public void StartWaitGoLobby(bool openLobby = false)
+    {
+        openLobbyWhenReady = openLobby;
+        if (SfsChessManager.Instance == null)
+            DontDestroyOnLoad(new GameObject("SfsChessManager").AddComponent<SfsChessManager>().gameObject);
+
+        if (SfsChessManager.Instance.IsConnected())
+        {
+            if (openLobby) VKLayerController.Instance.ShowLayer("LLobby");
+            return;
+        }
+        if (openLobby) VKLayerController.Instance.ShowLoading();
+        if (SfsChessManager._gameInfo == null)
+            GameWebService.SendGetGameInfoRequest();
+        else
+            ConnectAndWait();
+    }
+
+    // After sign-in: the main menu opens and the game server is joined in the background.
+    public void StartWaitGoMainMenu()
+    {
+        VKLayerController.Instance.ShowLayer("LMainMenu");
+        StartWaitGoLobby(false);
+    }
+
+    private void ConnectAndWait()
+    {
+        if (ieWaitLobby != null) return;
+        SfsChessManager.Instance.ConnectServer();
+        ieWaitLobby = IEWaitLobby();
+        StartCoroutine(ieWaitLobby);
+    }
+
+    private IEnumerator IEWaitLobby()
+    {
+        float timeOut = Time.time + 30f;
+        yield return new WaitUntil(() => SfsChessManager.Instance.IsConnected() || Time.time > timeOut);
+        ieWaitLobby = null;
+        if (!openLobbyWhenReady) yield break;
+        VKLayerController.Instance.HideLoading();
+        if (SfsChessManager.Instance.IsConnected())
+            VKLayerController.Instance.ShowLayer("LLobby");
+    }
+
+    public void OnWebServiceResponse(string code, int wstatus, string data, string baseData)
+    {
+        VKWebServiceStatus status = (VKWebServiceStatus)wstatus;
+        switch (code)
+        {
+            case "gameInfo":
+                if (status == VKWebServiceStatus.OK)
+                {
+                    SfsChessManager._gameInfo = JsonMapper.ToObject<DGameInfo>(data);
+                    ConnectAndWait();
+                }
+                else
+                {
+                    VKLayerController.Instance.HideLoading();
+                }
+                break;
+            case "userBag":
+                if (status == VKWebServiceStatus.OK) SfsChessManager.Instance.SFSSendReloadUserInfo();
+                break;
+        }
+    }
+
+    public static void GotoLogin()
+    {
+        if (SfsChessManager.Instance != null) SfsChessManager.Instance.SFSDisconnect();
+        SfsChessManager._gameInfo = null;
+        DatabaseManager._signinType = SigninType.NONE;
+        VKLayerController.Instance.HideAllLayer();
+        MenuBarController.Instance.HideMenu();
+        VKLayerController.Instance.ShowLayer("LSignin");
+    }
+
+    // A display name still as the server made it (empty, or the user id) may be changed without a rename card.
+    public static bool AllowRename(string displayName)
+    {
+        return string.IsNullOrEmpty(displayName) || displayName.Equals(DatabaseManager._user.userid);
+    }
+    #endregion
+
+    #region Shop and bag
+    // A bought item: the bag is read again so the new item shows.
+    public void ShopBuyItem(DShopItem data, int day)
+    {
+        VKAnalytics.TrackStringParam("shop_buy", "item", data.img_id + (day > 0 ? "_" + day : ""));
+    }
+
+    // A package bought (puzzle, eval score, defense): the bag and gold are read again.
+    public void ReloadPackageDone()
+    {
+        GameWebService.SendUserBagGetRequest();
+    }
+
+    // The emoticons chosen in the bag are kept with the user's local cache.
+    public void RequestChangeEmo(List<DBagItem> items)
+    {
+        DatabaseManager._userCache.emos = items.Select(a => a.img_id).ToList();
+        DatabaseManager.Instance.SaveUserCache();
+    }
+
+    // A chat message that is an emoticon id ("#emo_xx") gives its sticker.
+    public Sprite GetEmoSpriteFromMessage(string msg)
+    {
+        if (string.IsNullOrEmpty(msg) || !msg.StartsWith("#")) return null;
+        return AssetManager.Instance.GetStickerById(msg.Substring(1));
+    }
+
+    public static void OpenLinkPurchase()
+    {
+        VKCommon.OpenLink(DatabaseManager._gameConfig.linkPurchase);
+    }
+
+    public static Dictionary<string, string> GetIAPATransactionBuShopData(DShopItem item)
+    {
+        return new Dictionary<string, string>
+        {
+            { "shopid", item.shopid }, { "product_id", item.img_id }, { "product_name", item.produc_name },
+            { "price", item.real_price }, { "currency", "VND" }
+        };
+    }
+    #endregion
+
+    #region Rewards
+    // A reward string: items split by ','; an item is "type:img_id:value" (type a ProductType number or name)
+    // or a plain number of gold.
+    public static List<DRewardItem> GetRewardsFromString(string str)
+    {
+        List<DRewardItem> result = new List<DRewardItem>();
+        if (string.IsNullOrEmpty(str)) return result;
+        foreach (string s in str.Split(new[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries))
+        {
+            DRewardItem item = GetRewardFromString(s.Trim());
+            if (item != null) result.Add(item);
+        }
+        return result;
+    }
+
+    public static DRewardItem GetRewardFromString(string str)
+    {
+        if (string.IsNullOrEmpty(str)) return null;
+        string[] parts = str.Split(':');
+        if (parts.Length == 1)
+        {
+            long gold;
+            return long.TryParse(parts[0], out gold) ? GetRewardGold(gold) : null;
+        }
+        ProductType type;
+        if (!Enum.TryParse(parts[0], true, out type)) return null;
+        DRewardItem reward = new DRewardItem() { productType = type, img_id = parts[1], value = "", time_expire = "" };
+        if (parts.Length > 2)
+        {
+            if (type == ProductType.GOLD) reward.value = parts[2];
+            else reward.time_expire = parts[2];
+        }
+        reward.produc_name = reward.img_id;
+        return reward;
+    }
+
+    public static DRewardItem GetRewardGold(long gold, string imgId = "")
+    {
+        return new DRewardItem()
+        {
+            productType = ProductType.GOLD,
+            value = gold.ToString(),
+            img_id = string.IsNullOrEmpty(imgId) ? "gold1" : imgId,
+            produc_name = VKCommon.ConvertStringMoney(gold)
+        };
+    }
+    #endregion
+
+    #region Links and actions
+    public static string GetStorageLink(string folder, string file)
+    {
+        string root = DatabaseManager._gameConfig.storageLink;
+        if (string.IsNullOrEmpty(root)) return file;
+        return root.TrimEnd('/') + "/" + folder + "/" + file;
+    }
+
+    // A link that opens the game on an action: <dynamicLink>?action=<type>&param=<id>
+    public static string GetLongActionLink(string param, AutoActionType actionType)
+    {
+        string root = DatabaseManager._gameConfig.dynamicLink;
+        return root + (root.Contains("?") ? "&" : "?") + "action=" + (int)actionType + "&param=" + Uri.EscapeDataString(param ?? "");
+    }
+
+    // The query of such a link ("action=..&param=..") starts its action.
+    public static AutoActionType OpenActionFromDynamicLink(string query)
+    {
+        if (string.IsNullOrEmpty(query)) return AutoActionType.NONE;
+        string action = null, param = "";
+        foreach (string pair in query.Substring(query.IndexOf('?') + 1).Split('&'))
+        {
+            string[] kv = pair.Split('=');
+            if (kv.Length != 2) continue;
+            if (kv[0] == "action") action = kv[1];
+            else if (kv[0] == "param") param = Uri.UnescapeDataString(kv[1]);
+        }
+        int iAction;
+        if (action == null || !int.TryParse(action, out iAction) || !Enum.IsDefined(typeof(AutoActionType), iAction))
+            return AutoActionType.NONE;
+        AutoActionType type = (AutoActionType)iAction;
+        AutoAction(type, param);
+        return type;
+    }
+
+    // A banner's or news' action.
+    public static void AutoAction(AutoActionType actionType, string param)
+    {
+        switch (actionType)
+        {
+            case AutoActionType.OTHER:
+            case AutoActionType.ADS:
+                if (!string.IsNullOrEmpty(param)) VKCommon.OpenLink(param);
+                break;
+            case AutoActionType.BATTLE:
+                Instance.StartWaitGoLobby(true);
+                break;
+            case AutoActionType.BATTLE_VIEW:
+                int roomId;
+                if (int.TryParse(param, out roomId) && SfsChessManager.Instance != null)
+                    SfsChessManager.Instance.JoinRoomGame(roomId, "", true);
+                break;
+            case AutoActionType.LESSON:
+                GameWebService.SendGetBaiHocRequest(param);
+                break;
+            case AutoActionType.HISTORY:
+                GameWebService.SendGetHistoryRecordRequest(param);
+                break;
+            case AutoActionType.PLAYERINFO:
+                GameWebService.SendGetPlayerInfoRequest(param);
+                break;
+            case AutoActionType.CLAN:
+                MenuBarController.Instance.OpenTabFriend(1);
+                break;
+            case AutoActionType.TOURNAMENT:
+                VKLayerController.Instance.ShowLayer("LTournament");
+                break;
+        }
+    }
+    #endregion
+
+    #region Sound and chat
+    public static void PlayMusicBackground()
+    {
+        VKAudioController.Instance.PlayMusic("music_background");
+    }
+
+    public static void PlayMusicBattle()
+    {
+        VKAudioController.Instance.PlayMusic("music_battle");
+    }
+
+    public static void CloseAllChat()
+    {
+        foreach (string name in new[] { "LChat", "LChatKeyboard" })
+        {
+            if (VKLayerController.Instance.IsLayerExisted(name))
+                VKLayerController.Instance.GetLayer(name).Close();
+        }
+    }
+    #endregion
+
+    #region Texts
+    public static string GetGameOverReason(string winType, bool isWin)
+    {
+        if (string.IsNullOrEmpty(winType) || winType == "NORMAL_WIN") return "";
+        return VKLanguage.GetI2LanguageTranslation("0_GameOver/" + winType + (isWin ? "_WIN" : "_LOSE"));
+    }
+
+    // A room's time rule: game time / turn time / added time (minutes and seconds).
+    public static string GetFormula(DClanRoomConfig config)
+    {
+        return GetFormula(config.gameTime, config.turnTime, config.addTime, config.addEndGameTime);
+    }
+
+    public static string GetFormula(SfsRoomDetail room)
+    {
+        return GetFormula(room.gameTime, room.turnTime, room.addTime, room.overTime);
+    }
+
+    public static string GetFormula(DGameLog log)
+    {
+        return GetFormula(log.gameTime, log.turnTime, log.addTime, log.addEndGameTime);
+    }
+
+    private static string GetFormula(int gameTime, int turnTime, int addTime, int endTime)
+    {
+        return (gameTime / 60) + "' | " + turnTime + "s | +" + addTime + "s" + (endTime > 0 ? " | " + endTime + "s" : "");
+    }
+    #endregion
+
+    #region FEN
+    public static int GetChessColByChar(char c)
+    {
+        return char.ToLower(c) - 'a';
+    }
+
+    public static string GetFENMove(int colFrom, int rowFrom, int colTo, int rowTo)
+    {
+        return "" + (char)('a' + colFrom) + rowFrom + (char)('a' + colTo) + rowTo;
+    }
+
+    public static ChessType GetChessType(string serverType)
+    {
+        ChessType type;
+        if (serverType == "PAWN") return ChessType.SOLDIER;
+        return Enum.TryParse(serverType, out type) ? type : ChessType.NONE;
+    }
+
+    public static char GetFENChessFromServerType(string serverType, bool isRed)
+    {
+        string s = ChessBase.GetFENStringType(GetChessType(serverType), isRed);
+        return s.Length == 0 ? ' ' : s[0];
+    }
+
+    // The board part of a FEN into [row 0-9 from the top, col 0-8], ' ' for an empty point.
+    public static char[,] GetCharBoardFromFen(string fen)
+    {
+        char[,] board = new char[10, 9];
+        for (int r = 0; r < 10; r++) for (int c = 0; c < 9; c++) board[r, c] = ' ';
+        string[] rows = fen.Split(' ')[0].Split('/');
+        for (int r = 0; r < rows.Length && r < 10; r++)
+        {
+            int c = 0;
+            foreach (char ch in rows[r])
+            {
+                if (char.IsDigit(ch)) c += ch - '0';
+                else if (c < 9) board[r, c++] = ch;
+            }
+        }
+        return board;
+    }
+
+    public static char[,] GetCharBoardFromLessonChess(List<DLessonChess> chesses)
+    {
+        char[,] board = GetCharBoardFromFen("9/9/9/9/9/9/9/9/9/9");
+        if (chesses == null) return board;
+        foreach (DLessonChess chess in chesses)
+        {
+            char ch = GetFENChessFromServerType(chess.rank, chess.isRed);
+            if (chess.rank == "NONE") ch = chess.isRed ? 'H' : 'h';
+            board[9 - chess.row, chess.col] = ch;
+        }
+        return board;
+    }
+
+    public static string GetFenFromCharBoard(char[,] board, bool redTurn = true)
+    {
+        System.Text.StringBuilder sb = new System.Text.StringBuilder();
+        for (int r = 0; r < 10; r++)
+        {
+            int empty = 0;
+            for (int c = 0; c < 9; c++)
+            {
+                if (board[r, c] == ' ' || board[r, c] == '\0') { empty++; continue; }
+                if (empty > 0) { sb.Append(empty); empty = 0; }
+                sb.Append(board[r, c]);
+            }
+            if (empty > 0) sb.Append(empty);
+            if (r < 9) sb.Append('/');
+        }
+        return sb.Append(redTurn ? " w" : " b").ToString();
+    }
+
+    // "<fen> moves m1 m2 …" into { the FEN after the moves, the pieces taken on the way }.
+    public static string[] ConvertFENMovesToFEN(string fenMoves)
+    {
+        string[] parts = fenMoves.Split(new[] { " moves " }, StringSplitOptions.None);
+        string[] fenParts = parts[0].Trim().Split(' ');
+        bool redTurn = fenParts.Length < 2 || fenParts[1] != "b";
+        char[,] board = GetCharBoardFromFen(parts[0]);
+        string booty = "";
+        if (parts.Length > 1)
+        {
+            foreach (string move in parts[1].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                if (move.Length != 4) continue;
+                int cFrom = GetChessColByChar(move[0]), rFrom = 9 - (move[1] - '0');
+                int cTo = GetChessColByChar(move[2]), rTo = 9 - (move[3] - '0');
+                if (board[rTo, cTo] != ' ') booty += board[rTo, cTo];
+                board[rTo, cTo] = board[rFrom, cFrom];
+                board[rFrom, cFrom] = ' ';
+                redTurn = !redTurn;
+            }
+        }
+        return new[] { GetFenFromCharBoard(board, redTurn), booty };
+    }
+    #endregion
+}
