@@ -145,7 +145,7 @@ public class ThisGameManager : MonoBehaviour
     public void RequestChangeEmo(List<DBagItem> items)
     {
         DatabaseManager._userCache.emos = items.Select(a => a.img_id).ToList();
-        DatabaseManager.Instance.SaveUserCache();
+        DatabaseManager.Instance.SaveLocalData();
     }
 
     // A chat message that is an emoticon id ("#emo_xx") gives its sticker.

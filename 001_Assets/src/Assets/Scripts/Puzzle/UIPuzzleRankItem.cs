@@ -1,0 +1,23 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+// A row of the puzzle ranking: place, player, puzzles solved and their total time.
+public class UIPuzzleRankItem : MonoBehaviour
+{
+    public Text txtIndex;
+    public UIPlayerInfo uiPlayer;
+    public Text txtThe;
+    public Text txtTime;
+
+    public void LoadRank(DPuzzleRankItem item)
+    {
+        txtIndex.text = item.index < 0 ? "-" : (item.index + 1).ToString();
+        int elo = -1;
+        int.TryParse(item.elo, out elo);
+        uiPlayer.LoadUserInfo(item.display_name, 0, elo, -1, item.avatar, item.border, item.IsVip());
+        txtThe.text = item.the;
+        int seconds = 0;
+        int.TryParse(item.totat_time, out seconds);
+        txtTime.text = (seconds / 60).ToString("00") + ":" + (seconds % 60).ToString("00");
+    }
+}
