@@ -43,6 +43,20 @@ public class ThisGameManager : MonoBehaviour
             VKWebServiceController.Instance.RemoveListener(OnWebServiceResponse);
     }
 
+    void Update()
+    {
+        CheckGameLayers();
+    }
+
+    // The lesson and replay screens' managers live while their screen is open.
+    public void CheckGameLayers()
+    {
+        if (GameLessonManager.Instance == null && VKLayerController.Instance.IsLayerExisted("LGameLesson"))
+            new GameObject("GameLessonManager").AddComponent<GameLessonManager>();
+        if (GameReplayManager.Instance == null && VKLayerController.Instance.IsLayerExisted("LGameReplay"))
+            new GameObject("GameReplayManager").AddComponent<GameReplayManager>();
+    }
+
     #region Lobby and sign-in
     // Joins the game server (game info from the web API, then SmartFox connect and login); opens the lobby when asked.
     public void StartWaitGoLobby(bool openLobby = false)
@@ -298,6 +312,7 @@ public class ThisGameManager : MonoBehaviour
     public static void PlayMusicBattle()
     {
         VKAudioController.Instance.PlayMusic("music_battle");
+        Instance.CheckGameLayers();
     }
 
     public static void CloseAllChat()
