@@ -119,9 +119,6 @@ public class ThisGameManager : MonoBehaviour
                     VKLayerController.Instance.HideLoading();
                 }
                 break;
-            case "userBag":
-                if (status == VKWebServiceStatus.OK) SfsChessManager.Instance.SFSSendReloadUserInfo();
-                break;
         }
     }
 
@@ -153,6 +150,8 @@ public class ThisGameManager : MonoBehaviour
     public void ReloadPackageDone()
     {
         GameWebService.SendUserBagGetRequest();
+        if (SfsChessManager.Instance != null && SfsChessManager.Instance.IsConnected())
+            SfsChessManager.Instance.SFSSendReloadUserInfo();
     }
 
     // The emoticons chosen in the bag are kept with the user's local cache.
