@@ -316,11 +316,10 @@ public class ThisGameManager : MonoBehaviour
 
     public static void CloseAllChat()
     {
-        foreach (string name in new[] { "LChat", "LChatKeyboard" })
-        {
-            if (VKLayerController.Instance.IsLayerExisted(name))
-                VKLayerController.Instance.GetLayer(name).Close();
-        }
+        LChat chat = VKLayerController.Instance.GetLayer<LChat>();
+        if (chat != null) chat.Close();
+        LChatKeyboard keyboard = VKLayerController.Instance.GetLayer<LChatKeyboard>();
+        if (keyboard != null) keyboard.Close();
     }
     #endregion
 
