@@ -46,6 +46,7 @@ namespace UnityEngine
         public static bool operator ==(Vector2Int a, Vector2Int b) { return a.x == b.x && a.y == b.y; }
         public static bool operator !=(Vector2Int a, Vector2Int b) { return !(a == b); }
         public static implicit operator Vector2(Vector2Int v) { return new Vector2(v.x, v.y); }
+        public static float Distance(Vector2Int a, Vector2Int b) { return Vector2.Distance(a, b); }
         public bool Equals(Vector2Int o) { return this == o; }
         public override bool Equals(object o) { return o is Vector2Int v && this == v; }
         public override int GetHashCode() { return HashCode.Combine(x, y); }

@@ -88,13 +88,12 @@ namespace UnityEngine
             GameObject owner = (target as Component)?.gameObject;
             foreach (FieldInfo f in Serialized(target.GetType(), false))
             {
-                if (f.GetCustomAttribute<HideInInspector>() != null) continue;
                 Type ft = f.FieldType;
                 object current = f.GetValue(target);
                 if (current != null && !(current is Object o && !o)) continue;
                 if (typeof(Object).IsAssignableFrom(ft))
                 {
-                    if (owner == null || depth > 4) continue;
+                    if (owner == null || depth > 4 || f.GetCustomAttribute<HideInInspector>() != null) continue;
                     f.SetValue(target, MakeObject(ft, f.Name, owner, depth, ancestors));
                 }
                 else if (ft.IsArray) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
@@ -332,6 +331,8 @@ namespace UnityEngine
             {
                 var o = (Object)Activator.CreateInstance(type, true);
                 o.name = name;
+                string data = Prefabs.FindFile(name + ".json");
+                if (data != null) Prefabs.Apply(o, JObject.Parse(File.ReadAllText(data)));
                 return o;
             }
             return null;

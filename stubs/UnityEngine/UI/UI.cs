@@ -65,14 +65,6 @@ namespace UnityEngine.UI
         public Rect uvRect = new Rect(0, 0, 1, 1);
     }
 
-    public class CanvasRenderer : Component
-    {
-        float alpha = 1f;
-        public void SetAlpha(float a) { alpha = a; }
-        public float GetAlpha() { return alpha; }
-        public bool cull;
-    }
-
     [Serializable]
     public struct ColorBlock
     {

@@ -1,0 +1,10 @@
+public enum StateAnimKey
+{
+    READY,
+    START,
+    ATTACK,
+    ATTACKKING,
+    WIN,
+    LOSE,
+    DRAW
+}

@@ -1,0 +1,6 @@
+public enum ChessArrowAction
+{
+    LESSON,
+    PUZZLE,
+    EVALSCORE
+}

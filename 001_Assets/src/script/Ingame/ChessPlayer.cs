@@ -1,0 +1,5 @@
+public enum ChessPlayer
+{
+    RED,
+    BLACK
+}

@@ -1,0 +1,11 @@
+public enum ChessType
+{
+    NONE,
+    BISHOP,
+    CANNON,
+    GUARD,
+    KING,
+    KNIGHT,
+    ROOK,
+    SOLDIER
+}

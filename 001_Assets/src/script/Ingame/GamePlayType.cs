@@ -1,0 +1,5 @@
+public enum GamePlayType
+{
+    CO_NGUA,
+    CO_UP
+}
