@@ -127,4 +127,41 @@ public class BoardTests : GameTest
         Assert.False(booty.gameObject.activeSelf);
         Assert.True(GamePlayManager.isMyTurn);
     }
+
+    [Fact]
+    public void AHiddenPieceShowsWhatTheServerSaysOnceItMoves()
+    {
+        board.InitBattle(GamePlayType.CO_UP, ChessPlayer.RED);
+        board.StartBattle();
+        Assert.True(Item(0, 0).chess.isUp);
+
+        board.MoveChess(0, 0, 0, 1, Piece(0, 0, true, "CANNON"), null, false, false);
+        PlayerLoop.RunFrames(20);
+
+        ChessBase opened = Item(0, 1).chess;
+        Assert.False(opened.isUp);
+        Assert.Equal(ChessType.CANNON, opened.type);
+        Assert.IsType<ChessCannon>(opened);
+        Assert.Same(opened, board.chessLastMove);
+    }
+
+    [Fact]
+    public void TheBoardSurvivesTurningItToTheOtherSide()
+    {
+        StartWith(Piece(4, 0, true, "KING"), Piece(3, 9, false, "KING"),
+            Piece(0, 0, true, "ROOK"), Piece(0, 6, false, "KNIGHT"));
+        ExecuteEvents.Click(Item(0, 0).gameObject);
+        ExecuteEvents.Click(Item(0, 6).gameObject);
+
+        SfsGameDetail detail = board.GetSfsGameDetail("me");
+        board.ClearBattle();
+        board.InitBattle(GamePlayType.CO_NGUA, ChessPlayer.BLACK);
+        board.ConfigBoardLoad(detail, "me");
+
+        Assert.Equal(ChessType.ROOK, Item(8, 3).chess.type);
+        Assert.Equal(ChessPlayer.RED, Item(8, 3).chess.player);
+        Assert.Same(Item(8, 9), board.chessLastMove.itemLast);
+        Assert.Equal(ChessType.KNIGHT, board.booties.Single(a => a.gameObject.activeSelf).type);
+        Assert.Equal(3, board.chesses.Count(a => a.isLive));
+    }
 }
