@@ -54,7 +54,7 @@ public class BoardTests : GameTest
 
         Assert.Equal(ChessType.CANNON, Item(4, 2).chess.type);
         Assert.False(Item(1, 2).HasChess());
-        Assert.False(GamePlayManager.isMyTurn);
+        Assert.Equal(ChessPlayer.BLACK, board.turnPlayer);
         Assert.Equal(2, GamePlayManager.currentTurn);
     }
 

@@ -369,6 +369,15 @@ public class GamePlayManager : MonoBehaviour
 
     public void ClearBattle()
     {
+        ClearBoard();
+        currentTurn = 0;
+        turnPlayer = ChessPlayer.RED;
+        isGameRuning = false;
+        isMyTurn = false;
+    }
+
+    private void ClearBoard()
+    {
         chesses.ForEach(a => a.Clear());
         tableItems.ForEach(a => { a.Clear(); a.chessLast = null; });
         ClearBooties();
@@ -378,10 +387,6 @@ public class GamePlayManager : MonoBehaviour
         sfsPieceMove = null;
         sfsBooty = null;
         isMoveWaitServer = false;
-        currentTurn = 0;
-        turnPlayer = ChessPlayer.RED;
-        isGameRuning = false;
-        isMyTurn = false;
     }
 
     public void GameOver(bool isWin, bool isDraw)
@@ -394,12 +399,6 @@ public class GamePlayManager : MonoBehaviour
     public void SetMyTurn(bool isMe)
     {
         isMyTurn = isMe;
-        ChessPlayer player = isMe ? myPlayer : GetEnemy(myPlayer);
-        if (player != turnPlayer)
-        {
-            turnPlayer = player;
-            PrepareTurn();
-        }
         if (!isMe)
         {
             UnselectChess();
@@ -428,7 +427,7 @@ public class GamePlayManager : MonoBehaviour
                 return;
             }
         }
-        if (item.HasChess() && item.chess.isLive && item.chess.player == myPlayer && !item.chess.isMoving)
+        if (item.HasChess() && item.chess.isLive && item.chess.player == turnPlayer && !item.chess.isMoving)
         {
             chessSelected = item.chess;
             chessSelected.PlaySelected();
@@ -453,9 +452,9 @@ public class GamePlayManager : MonoBehaviour
     private void PlayMove(ChessBase chess, TableItem item)
     {
         UnselectChess();
-        isMyTurn = false;
         if (SfsChessManager.Instance != null && SfsChessManager.Instance.IsGameRunning())
         {
+            isMyTurn = false;
             Vector2Int from = MappingPositionWithServer(chess.itemNow);
             Vector2Int to = MappingPositionWithServer(item);
             SfsChessManager.Instance.SendMove(from.x, from.y, to.x, to.y);
@@ -665,8 +664,7 @@ public class GamePlayManager : MonoBehaviour
 
     public void ConfigBoardLoad(List<SfsPiece> pieces)
     {
-        chesses.ForEach(a => a.Clear());
-        tableItems.ForEach(a => { a.Clear(); a.chessLast = null; });
+        ClearBoard();
         foreach (SfsPiece piece in pieces)
         {
             TableItem item = GetTableItem(MappingPositionWithClient(piece.col, piece.row));
@@ -687,11 +685,8 @@ public class GamePlayManager : MonoBehaviour
         }
         SfsBoardDetail board = detail.boardDetails;
         ConfigBoardLoad(board.pieces);
-        ClearBooties();
         board.redCapture?.ForEach(a => AddBooty(a, false));
         board.blackCapture?.ForEach(a => AddBooty(a, false));
-        lastMoves.Clear();
-        chessLastMove = null;
         if (detail.lastMove != null)
         {
             TableItem[] items = GetMoveTableFromSfsMove(detail.lastMove);
@@ -716,8 +711,7 @@ public class GamePlayManager : MonoBehaviour
     public void EvalScoreLoadBoard(string fen, string booty, string lastMove, bool isCheck)
     {
         FinishLastMove();
-        UnselectChess();
-        ClearBattle();
+        ClearBoard();
         char[,] charBoard = ThisGameManager.GetCharBoardFromFen(fen);
         for (int row = 0; row < 10; row++)
         {
@@ -750,7 +744,9 @@ public class GamePlayManager : MonoBehaviour
                 lastMoves.Add(chessLastMove);
             }
         }
+        ResetChessTurn();
         LoadKings();
+        PrepareTurn();
         if (isCheck)
         {
             stateAnimator.PlayAnim(StateAnimKey.ATTACKKING);
