@@ -778,7 +778,8 @@ public class GamePlayManager : MonoBehaviour
         item.chessLast = chessDie;
         chessOpen.itemLast = itemLast;
         chessOpen.ShowLastMove();
-        lastMoves[lastMoves.Count - 1] = chessOpen;
+        lastMoves.Remove(chess);
+        lastMoves.Add(chessOpen);
         chessLastMove = chessOpen;
         ResetChessTurn();
         LoadKings();
