@@ -1,0 +1,7 @@
+public enum GameState
+{
+    INIT,
+    WAITING,
+    PLAYING,
+    GAMEOVER
+}

@@ -1,0 +1,81 @@
+// Stand-in for SmartFoxServer 2X's C# client (Sfs2X): the SmartFox client. It talks to the in-memory SmartFoxServer of this
+// program, reached on this machine only (127.0.0.1 / localhost); events are queued and handed out by ProcessEvents().
+using System.Collections.Generic;
+using Sfs2X.Core;
+using Sfs2X.Entities;
+using Sfs2X.Requests;
+
+namespace Sfs2X
+{
+    public class SmartFox
+    {
+        private readonly Dictionary<string, List<EventListenerDelegate>> listeners = new Dictionary<string, List<EventListenerDelegate>>();
+        private readonly Queue<BaseEvent> events = new Queue<BaseEvent>();
+        internal readonly List<Room> joinedRooms = new List<Room>();
+
+        public bool IsConnected { get; private set; }
+        public User MySelf { get; internal set; }
+        public Room LastJoinedRoom { get { return joinedRooms.Count > 0 ? joinedRooms[joinedRooms.Count - 1] : null; } }
+        public UserManager UserManager { get; private set; }
+        public BuddyManager BuddyManager { get; private set; }
+
+        public SmartFox()
+        {
+            UserManager = new UserManager(this);
+            BuddyManager = new BuddyManager(this);
+        }
+
+        public void AddEventListener(string eventType, EventListenerDelegate listener)
+        {
+            if (!listeners.ContainsKey(eventType)) listeners[eventType] = new List<EventListenerDelegate>();
+            listeners[eventType].Add(listener);
+        }
+
+        public void RemoveAllEventListeners() { listeners.Clear(); }
+
+        /// <summary>There is no network: only the server on this machine answers.</summary>
+        public void Connect(string host, int port)
+        {
+            IsConnected = host == "127.0.0.1" || host == "localhost";
+            if (IsConnected) SmartFoxServer.clients.Add(this);
+            var args = new Dictionary<string, object> { { "success", IsConnected } };
+            if (!IsConnected) args["errorMessage"] = "No route to " + host + ":" + port;
+            Dispatch(new SFSEvent(SFSEvent.CONNECTION, args));
+        }
+
+        public void Disconnect()
+        {
+            if (!IsConnected) return;
+            SmartFoxServer.Disconnect(this);
+            IsConnected = false;
+            Dispatch(new SFSEvent(SFSEvent.CONNECTION_LOST, new Dictionary<string, object> { { "reason", "manual" } }));
+        }
+
+        /// <summary>Sends a request to the server, which records it and answers with events.</summary>
+        public void Send(BaseRequest request)
+        {
+            if (!IsConnected) return;
+            SmartFoxServer.Requests.Add(request);
+            request.Execute(this);
+        }
+
+        /// <summary>Queues an event for the next ProcessEvents(): the way the server's answers, and those pushed in by a run or a test, arrive.</summary>
+        public void Dispatch(BaseEvent evt) { events.Enqueue(evt); }
+
+        /// <summary>Hands the events that have arrived to their listeners (those that arrive meanwhile wait for the next call).</summary>
+        public void ProcessEvents()
+        {
+            for (int n = events.Count; n > 0; n--)
+            {
+                BaseEvent evt = events.Dequeue();
+                if (listeners.TryGetValue(evt.Type, out List<EventListenerDelegate> list))
+                {
+                    new List<EventListenerDelegate>(list).ForEach(l => l(evt));
+                }
+            }
+        }
+
+        public Room GetRoomById(int id) { return SmartFoxServer.Rooms.Find(r => r.Id == id); }
+        public Room GetRoomByName(string name) { return SmartFoxServer.Rooms.Find(r => r.Name == name); }
+    }
+}
