@@ -36,6 +36,7 @@ namespace Sfs2X
         /// <summary>There is no network: only the server on this machine answers.</summary>
         public void Connect(string host, int port)
         {
+            if (IsConnected) return;
             IsConnected = host == "127.0.0.1" || host == "localhost";
             if (IsConnected) SmartFoxServer.clients.Add(this);
             var args = new Dictionary<string, object> { { "success", IsConnected } };
