@@ -3,7 +3,8 @@ using Xunit;
 
 /// <summary>The configs of the version file (compiled once SVersionConfig.cs comes in with VKSdk).</summary>
 public class DataConfigTests : GameTest
-{    [Fact]
+{
+    [Fact]
     public void ClanRoomsOfferShortTurnsTooAndLeaveTheNormalConfig()
     {
         var svc = JsonMapper.ToObject<SVersionConfig>(
