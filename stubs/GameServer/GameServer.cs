@@ -1,0 +1,95 @@
+// Stand-in for the game's web API server: plain HTTP on 127.0.0.1 answering each path with the file of that
+// path in the folder it is given (the path as is, or with ".json" added); no such file is a 404. In the text it
+// sends, "${server}" becomes its own address, so that the links a file gives point back at it. Each request
+// is logged (Debug.Log) and kept in `requests`.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using UnityEngine;
+
+public class GameServer : IDisposable
+{
+    public class Request
+    {
+        public string method, path, query, body;
+        public int status;
+    }
+
+    public readonly string folder;
+    public readonly int port;
+    public string url { get { return "http://127.0.0.1:" + port; } }
+    /// <summary>The requests received, in order.</summary>
+    public readonly List<Request> requests = new List<Request>();
+    readonly HttpListener listener = new HttpListener();
+
+    public GameServer(string folder, int port = 0)
+    {
+        this.folder = Path.GetFullPath(folder);
+        this.port = port > 0 ? port : FreePort();
+        listener.Prefixes.Add(url + "/");
+        listener.Start();
+        Task.Run(Loop);
+    }
+
+    public static int FreePort()
+    {
+        var l = new TcpListener(IPAddress.Loopback, 0);
+        l.Start();
+        int p = ((IPEndPoint)l.LocalEndpoint).Port;
+        l.Stop();
+        return p;
+    }
+
+    async Task Loop()
+    {
+        while (listener.IsListening)
+        {
+            HttpListenerContext ctx;
+            try { ctx = await listener.GetContextAsync(); }
+            catch (Exception) { return; }
+            try { Answer(ctx); }
+            catch (Exception ex) { Debug.LogException(ex); }
+        }
+    }
+
+    void Answer(HttpListenerContext ctx)
+    {
+        var req = new Request
+        {
+            method = ctx.Request.HttpMethod,
+            path = ctx.Request.Url.AbsolutePath,
+            query = ctx.Request.Url.Query,
+        };
+        using (var reader = new StreamReader(ctx.Request.InputStream, Encoding.UTF8)) req.body = reader.ReadToEnd();
+        string file = Path.GetFullPath(Path.Combine(folder, Uri.UnescapeDataString(req.path).TrimStart('/')));
+        if (!File.Exists(file)) file += ".json";
+        byte[] answer;
+        if (file.StartsWith(folder) && File.Exists(file))
+        {
+            req.status = 200;
+            answer = File.ReadAllBytes(file);
+            if (file.EndsWith(".json")) answer = Encoding.UTF8.GetBytes(Encoding.UTF8.GetString(answer).Replace("${server}", url));
+        }
+        else
+        {
+            req.status = 404;
+            answer = Encoding.UTF8.GetBytes("{\"status\":404,\"message\":\"Not found\"}");
+        }
+        lock (requests) requests.Add(req);
+        Debug.Log("GameServer " + req.method + " " + req.path + req.query + " " + req.status);
+        ctx.Response.StatusCode = req.status;
+        ctx.Response.ContentLength64 = answer.Length;
+        ctx.Response.OutputStream.Write(answer, 0, answer.Length);
+        ctx.Response.Close();
+    }
+
+    public void Dispose()
+    {
+        if (listener.IsListening) listener.Stop();
+        listener.Close();
+    }
+}
