@@ -9,6 +9,8 @@ namespace VKSdk
     {
         public string pathSound = "Sounds/";
         public string pathMusic = "Musics/";
+        public bool soundOn = true;
+        public bool musicOn = true;
 
         private VKAudioItem musicItem;
         private string musicCurrent;
@@ -21,7 +23,7 @@ namespace VKSdk
 
         public VKAudioItem PlaySound(string soundName, bool loop = false)
         {
-            AudioClip clip = Resources.Load<AudioClip>(pathSound + soundName);
+            AudioClip clip = soundOn ? Resources.Load<AudioClip>(pathSound + soundName) : null;
             return clip == null ? null : CreateItem(clip, loop);
         }
 
@@ -44,7 +46,7 @@ namespace VKSdk
         public void StartMusic()
         {
             StopMusic();
-            if (!string.IsNullOrEmpty(musicCurrent))
+            if (musicOn && !string.IsNullOrEmpty(musicCurrent))
             {
                 AudioClip clip = Resources.Load<AudioClip>(pathMusic + musicCurrent);
                 musicItem = clip == null ? null : CreateItem(clip, true);
