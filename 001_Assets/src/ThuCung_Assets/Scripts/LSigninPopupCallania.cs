@@ -1,6 +1,5 @@
 using System;
 using LitJson;
-using ToXKhmerExtension;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -2,10 +2,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using TMPro;
-using VKGame;
 using VKSdk;
 using VKSdk.UI;
-using VKSdk.VKLib;
 
 public class TabPuzzleMenu : MonoBehaviour
 {

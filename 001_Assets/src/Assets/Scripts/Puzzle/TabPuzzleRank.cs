@@ -1,7 +1,6 @@
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI; 
-using VKGame;
 using VKSdk;
 using VKSdk.UI;
 using Scrmizu;

@@ -1,9 +1,6 @@
-using DG.Tweening;
-using GoogleMobileAds.Api;
 using I2.Loc;
 using LitJson;
 using TMPro;
-using SolveVia_Chess.Facebook;
 using UnityEngine;
 using UnityEngine.UI;
 using VKSdk;

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using VKSdk;
 using VKSdk.Notify;
-using VKSdk.Support;
 using VKSdk.UI;
 public class TabLLobbyChoice : MonoBehaviour
 {

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using VKSdk;
-using VKSdk.Support;
 using VKSdk.UI;
 
 public class UILGamePlayPlayer : MonoBehaviour

@@ -1,4 +1,3 @@
-using SFSLitJson;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using VKSdk;
 using VKSdk.UI;
-using VKSdk.Utils;
 
 public class LInviteLobby : VKLayer {
 	[Space(20), Header("===========================================================")]

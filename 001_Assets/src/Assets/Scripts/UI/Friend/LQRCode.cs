@@ -1,7 +1,5 @@
-using UI;
 using System.IO;
 using VKSdk.QRCode;
-using SfsChessWebService;
 using UnityEngine;
 using UnityEngine.UI;
 using VKSdk;

@@ -1,5 +1,3 @@
-using UI;
-using SfsChessWebService;
 using System.Collections.Generic;
 using UnityEngine;
 using VKSdk;

@@ -1,10 +1,7 @@
-using DG.Tweening;
 using LitJson;
 using UnityEngine;
 using VKSdk;
-using VKSdk.Theme;
 using VKSdk.UI;
-using VKSdk.Utilities;
 using VKSdk.WebService;
 using UnityEngine.UI;
 using UnityEngine.Events;

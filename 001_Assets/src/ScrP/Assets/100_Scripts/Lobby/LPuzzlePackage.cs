@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using SimpleJSON;
 using VKSdk.UI;
 using VKSdk;
 using VKSdk.Notify;

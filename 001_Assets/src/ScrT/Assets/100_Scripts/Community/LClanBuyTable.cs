@@ -4,7 +4,6 @@ using TMPro;
 using VKSdk;
 using VKSdk.UI;
 using VKSdk.WebService;
-using SimpleJSON;
 
 public class LClanBuyTable : VKLayer
 {

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using VKSdk;
 using VKSdk.UI;
-using SimpleJSON;
 
 public class LClanCreateRoom : VKLayer
 {

@@ -4,7 +4,6 @@ using VKSdk;
 using VKSdk.UI;
 using VKSdk.Notify;
 using VKSdk.WebService;
-using SimpleJSON;
 
 public class LClanEditNotice : VKLayer
 {

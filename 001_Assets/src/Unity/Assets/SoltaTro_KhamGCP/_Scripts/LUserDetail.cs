@@ -5,7 +5,6 @@ using System;
 using VKSdk;
 using VKSdk.Notify;
 using VKSdk.UI;
-using VKSdk.Utilities;
 using VKSdk.WebService;
 using UnityEngine;
 using UnityEngine.Events;

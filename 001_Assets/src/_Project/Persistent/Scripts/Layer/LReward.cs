@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using VKSdk;
+using VKSdk.UI;
 using VKSdk.Notify;
 using VKSdk.WebService;
 

@@ -9,7 +9,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using VKSdk;
 using VKSdk.Notify;
-using VKSdk.Tutorial;
 using VKSdk.UI;
 
 public class TabLCommunityFriend : MonoBehaviour

@@ -2,13 +2,11 @@ using UnityEngine;
 using UnityEngine.UI;
 using VKSdk;
 using VKSdk.UI;
-using NativeShare;
 using TMPro;
 using I2.Loc;
 using VKSdk.WebService;
 using Sfs2X.Entities;
 using Sfs2X.Entities.Variables;
-using VKSdk.Player;
 
 public class UITabFriendItem : MonoBehaviour
 {

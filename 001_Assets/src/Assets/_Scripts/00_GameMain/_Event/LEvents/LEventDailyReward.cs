@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using VKSdk;
 using VKSdk.UI;
 using VKSdk.WebService;
-using ADK;
 using LitJson;
 
 

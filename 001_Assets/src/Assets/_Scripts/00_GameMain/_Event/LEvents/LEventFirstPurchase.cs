@@ -7,8 +7,6 @@ using LitJson;
 using VKSdk;
 using VKSdk.UI;
 using VKSdk.WebService;
-using ADK;
-using VKSdk.Iap;
 
 
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using VKSdk;
 using VKSdk.UI;
-using VKSdk.Networking;
 using UnityEngine.UI;
 
 public class TabLTournamentDetail : MonoBehaviour

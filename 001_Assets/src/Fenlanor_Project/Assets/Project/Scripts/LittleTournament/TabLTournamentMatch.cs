@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using VKSdk;
 using VKSdk.UI;
-using VKSdk.Networking;
 using Scrmizu;
 
 public class TabLTournamentMatch : MonoBehaviour

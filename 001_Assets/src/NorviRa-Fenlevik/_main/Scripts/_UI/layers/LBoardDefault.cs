@@ -12,9 +12,6 @@ using VKSdk.Notify;
 using VKSdk.WebService;
 
 using System.Linq;
-using DG.Tweening;
-using DG.Tweening.Core;
-using DG.Tweening.Plugins.Options;
 
 public class LBoardDefault : VKLayer
 {

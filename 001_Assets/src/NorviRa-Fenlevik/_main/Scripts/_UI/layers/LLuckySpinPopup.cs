@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine;
 using TMPro;
-using DG.Tweening;
 using UnityEngine.Networking;
 using System;
 using System.Linq;

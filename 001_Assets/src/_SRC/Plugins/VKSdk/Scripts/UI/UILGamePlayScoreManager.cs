@@ -6,7 +6,6 @@ using System.Collections;
 using TMPro;
 using System;
 using UnityEngine.UI;
-using UnityEngine.Rendering;
 
 public class UILGamePlayScoreManager : MonoBehaviour {
   public LGamePlay lGamePlay;

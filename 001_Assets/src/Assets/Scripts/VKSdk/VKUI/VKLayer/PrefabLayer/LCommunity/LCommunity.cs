@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using VKSdk;
 using VKSdk.Notify;
 using VKSdk.UI;
-using VKSdk.UI.CoreUI;
 using VKSdk.WebService;
 
 public class LCommunity : VKLayer

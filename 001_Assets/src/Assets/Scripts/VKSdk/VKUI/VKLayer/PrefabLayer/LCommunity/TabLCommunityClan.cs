@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using VKSdk;
 using VKSdk.UI;
-using VKSdk.UI.CoreUI;
 
 public class TabLCommunityClan : MonoBehaviour
 {
