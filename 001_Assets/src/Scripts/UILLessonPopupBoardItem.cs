@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using VKSdk;
+using VKSdk.UI;
 
 public class UILLessonPopupBoardItem : MonoBehaviour
 {

@@ -46,12 +46,12 @@ public class UILKnowledgeContent : MonoBehaviour
 
     #region ==========GROUP==========
 
-    public void LoadAllLesson(DLessonServerList lsData, bool allowEdit, bool allowDelete, string title,
+    public void LoadAllLesson(DLessonServerList lsData, bool isModify, bool isDelete, string title,
         System.Action actionBack)
     {
         this.actionBack = actionBack;
-        allowShowEdit = allowEdit;
-        allowShowDelete = allowDelete;
+        allowShowEdit = isModify;
+        allowShowDelete = isDelete;
         gameObject.SetActive(true);
 
         if (string.IsNullOrEmpty(title))

@@ -12,8 +12,9 @@ public class SceneMainMenu : MonoBehaviour
         Instance = this;
     }
 
-    public void HideSplash()
+    public void HideSplash(float delay = 0f)
     {
-        goSplash.SetActive(false);
+        if (delay <= 0f) goSplash.SetActive(false);
+        else LeanTween.delayedCall(gameObject, delay, () => goSplash.SetActive(false));
     }
 }

@@ -294,7 +294,7 @@ public class UITabClanMemberItem : MonoBehaviour, Scrmizu.IInfiniteScrollItem
 		}
 		else
 		{
-			((LUserDetail)VKSdk.UI.VKLayerController.Instance.ShowLayer("LUserDetail")).Init(new DUserInfoShort(dClanMember), LUserDetail.UserDetailType.Normal, isRefresh: false);
+			((LUserDetail)VKSdk.UI.VKLayerController.Instance.ShowLayer("LUserDetail")).Init(new DUserInfoShort(dClanMember), LUserDetail.UserDetailType.Normal);
 		}
 	}
 

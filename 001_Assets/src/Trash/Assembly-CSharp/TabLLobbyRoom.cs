@@ -95,7 +95,7 @@ public class TabLLobbyRoom : MonoBehaviour
     {
         VKAudioController.Instance.PlaySound("buttonclick_1");
         LLobbyPopup lLobbyPopup = (LLobbyPopup)VKLayerController.Instance.ShowLayer("LLobbyPopup");
-        lLobbyPopup.InitJoinRoom();
+        lLobbyPopup.InitJoinRoom(_fillter);
     }
 
     public void BtBackClickListener()
@@ -526,7 +526,7 @@ public class TabLLobbyRoom : MonoBehaviour
 
         if (_fillter.isOnlyViewer)
         {
-            joinRoomStatus = SfsChessManager.Instance.JoinRoomAction(uiRoom.sfsRoom.room.Id, isSpectator: true);
+            joinRoomStatus = SfsChessManager.Instance.JoinRoomAction(uiRoom.sfsRoom.room.Id, asSpectator: true);
         } else
         {
             joinRoomStatus = SfsChessManager.Instance.JoinRoomAction(uiRoom.sfsRoom.room.Id);

@@ -110,7 +110,7 @@ public class UILLobbyRoom : MonoBehaviour
             uiItem.uiLobby.tabRoom.SelectRoom(this);
         } else
         {
-            JoinRoomStatus joinRoomStatus = SfsChessManager.Instance.JoinRoomAction(sfsRoom.room.Id, gold: sfsRoom.sfsRoomDetail.isCoUp ? DatabaseManager._user.elo_up : DatabaseManager._user.elo);
+            JoinRoomStatus joinRoomStatus = SfsChessManager.Instance.JoinRoomAction(sfsRoom.room.Id, myElo: sfsRoom.sfsRoomDetail.isCoUp ? DatabaseManager._user.elo_up : DatabaseManager._user.elo);
 
             if (joinRoomStatus == JoinRoomStatus.ROOM_MISING)
             {

@@ -141,7 +141,7 @@ public class SfsRoomList
 		return rooms.FindAll((SfsRoom a) => a.room.GroupId.Equals("ranks") && !a.room.IsPasswordProtected && a.sfsRoomDetail.IsEloOk(eloMin, eloMax) && !a.sfsRoomDetail.IsTournamentOrShowMatch() && a.UserCount() < 2 && a.sfsRoomDetail.isCoUp == isCoUp).ToList();
 	}
 
-	public List<SfsRoom> FindHotRoomsFull(int eloMin, int eloMax)
+	public List<SfsRoom> FindHotRoomsFull(int eloMin, int eloMax = int.MaxValue)
 	{
 		List<SfsRoom> list = rooms.FindAll((SfsRoom a) => !a.room.IsPasswordProtected && a.sfsRoomDetail.IsHot(eloMin, eloMax)).ToList();
 		list.Sort((SfsRoom c1, SfsRoom c2) => c1.CompareToElo(c2));

@@ -262,7 +262,7 @@ public class GameWebService : MonoBehaviour
         VKWebServiceController.Instance.SendGetRequest("gameInfo", "", true);
     }
 
-    public static void SendGetHistoryListRequest(int playtype, int page, int row_number)
+    public static void SendGetHistoryListRequest(int playtype, int page = 0, int row_number = 10)
     {
         string para = "?page=" + page + "&row_number=" + row_number;
         if (playtype > 0)
@@ -738,9 +738,9 @@ public class GameWebService : MonoBehaviour
         VKWebServiceController.Instance.SendPostRequest("clanRegister", form, true);
     }
 
-    public static void SendClanListRequest(bool isJoined)
+    public static void SendClanListRequest(bool isMyClan)
     {
-        string para = "?page=0&row_number=50&clan_user=" + (isJoined ? 1 : 0);
+        string para = "?page=0&row_number=50&clan_user=" + (isMyClan ? 1 : 0);
         VKWebServiceController.Instance.SendGetRequest("clanList", para, true);
     }
 
@@ -810,7 +810,7 @@ public class GameWebService : MonoBehaviour
         VKWebServiceController.Instance.SendPostRequest("clanBuyTable", form, true);
     }
 
-    public static void SendClanChangeImg(string clanId, string logo, string avatar, string boder)
+    public static void SendClanChangeImg(string clanId, string logo, string avatar = null, string boder = null)
     {
         WWWForm form = new WWWForm();
         form.AddField("clan_id", clanId);

@@ -9,6 +9,7 @@ using VKSdk;
 using VKSdk.UI;
 using VKSdk.WebService;
 using TMPro;
+using LitJson;
 
 public class LMainMenu : VKLayer
 {

@@ -1,5 +1,6 @@
 using UnityEngine;
 using VKSdk;
+using VKSdk.UI;
 
 public class TabLessonAll : MonoBehaviour {
 	[Space(20), Header("===========================================================")]

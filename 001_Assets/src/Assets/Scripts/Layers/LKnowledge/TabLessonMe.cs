@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using VKSdk;
+using VKSdk.UI;
 
 public class TabLessonMe : MonoBehaviour {
 	[Space(20)] public LKnowledge _knowledge;

@@ -135,7 +135,7 @@ public class LNativeAds : VKLayer {
 		txtTimeClose.gameObject.SetActive(false);
 	}
 
-	public static void ShowNativeAds(float timeAdIn, float timeClose, System.Action actionShowAds = null) {
+	public static void ShowNativeAds(float timeAdIn = 3f, float timeClose = 5f, System.Action actionShowAds = null) {
 		if (VKLayerController.Instance.GetLayer<LNativeAds>() == null) {
 			LNativeAds lNativeAds = (LNativeAds)VKLayerController.Instance.ShowLayer ("LNativeAds");
 			lNativeAds.Init (timeAdIn, timeClose, actionShowAds);

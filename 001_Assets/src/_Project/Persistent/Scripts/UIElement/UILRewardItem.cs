@@ -165,7 +165,7 @@ public class UILRewardItem : MonoBehaviour
             }
         }
     }
-    public void LoadIconFromURL(string url, string strName)
+    public void LoadIconFromURL(string url, string strName = "")
     {
         this.dReward = null;
         this.money = 0;

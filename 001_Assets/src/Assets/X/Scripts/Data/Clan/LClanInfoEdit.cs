@@ -80,7 +80,7 @@ public class LClanInfoEdit : VKLayer
 				uiFlagCurrent = uiFlagSelect;
 				imgLogo.sprite = uiFlagCurrent.imgLogo.sprite;
 				dClanInfo.logo = imgLogo.sprite.name;
-				tabClanMain._tabClan.ReloadClanInfo(dClanInfo, reload: true);
+				tabClanMain._tabClan.ReloadClanInfo(dClanInfo, true);
 			}
 		}
 	}

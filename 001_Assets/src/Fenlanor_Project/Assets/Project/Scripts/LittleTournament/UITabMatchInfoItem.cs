@@ -1,6 +1,7 @@
 using UnityEngine.UI;
 using UnityEngine;
 using VKSdk;
+using VKSdk.UI;
 using TMPro;
 
 public class UITabMatchInfoItem : MonoBehaviour

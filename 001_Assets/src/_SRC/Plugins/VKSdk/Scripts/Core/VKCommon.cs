@@ -28,7 +28,7 @@ namespace VKSdk
         private static string[] badWords;
 
         #region Text
-        public static string FillColorString(string str, string hexColor)
+        public static string FillColorString(this string str, string hexColor)
         {
             return "<color=" + hexColor + ">" + str + "</color>";
         }
@@ -44,6 +44,13 @@ namespace VKSdk
                 sb.Append(digits[i]);
             }
             return (money < 0 ? "-" : "") + sb;
+        }
+
+        public static string ConvertStringMoney(string money)
+        {
+            double value;
+            double.TryParse(money, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out value);
+            return ConvertStringMoney(value);
         }
 
         /// <summary>A number written with separators ("1,234,567", "1.0.2") as the number of its digits.</summary>
@@ -173,7 +180,16 @@ namespace VKSdk
         }
 
         /// <summary>Fills a choice list with the texts and selects one (raising its change event or not).</summary>
-        public static void LoadDropDownMenu(List<string> options, Dropdown dropdown, int selected, bool isNotify = true)
+        public static void LoadDropDownMenu(List<string> options, Dropdown dropdown, int selected = 0, bool isNotify = true)
+        {
+            dropdown.ClearOptions();
+            dropdown.AddOptions(options);
+            if (isNotify) dropdown.value = selected;
+            else dropdown.SetValueWithoutNotify(selected);
+            dropdown.RefreshShownValue();
+        }
+
+        public static void LoadDropDownMenu(List<string> options, TMPro.TMP_Dropdown dropdown, int selected = 0, bool isNotify = true)
         {
             dropdown.ClearOptions();
             dropdown.AddOptions(options);

@@ -174,7 +174,7 @@ public class UILGamePlayScoreManager : MonoBehaviour {
           , (x == 1 && y == 2) || (x == 2 && y == 1)
           , -9
           , false
-          , arrowAction: ChessArrowAction.EVALSCORE);
+          , aAction: ChessArrowAction.EVALSCORE);
       }
 
       TableItem itemLastMove = GamePlayManager.Instance.chessLastMove.itemNow;

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.Networking;
 
 namespace VKSdk.WebService
@@ -24,7 +25,7 @@ namespace VKSdk.WebService
 
         private readonly Dictionary<string, string[]> apis = new Dictionary<string, string[]>();
         private readonly List<string> ignoreCodes = new List<string>();
-        private Action<string, int, string, string> listeners;
+        private UnityAction<string, int, string, string> listeners;
         private string token = "";
         private int countFail;
 
@@ -67,13 +68,13 @@ namespace VKSdk.WebService
             this.token = token ?? "";
         }
 
-        public void AddListener(Action<string, int, string, string> listener)
+        public void AddListener(UnityAction<string, int, string, string> listener)
         {
             listeners -= listener;
             listeners += listener;
         }
 
-        public void RemoveListener(Action<string, int, string, string> listener)
+        public void RemoveListener(UnityAction<string, int, string, string> listener)
         {
             listeners -= listener;
         }
