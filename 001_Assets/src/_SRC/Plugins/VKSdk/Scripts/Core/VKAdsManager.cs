@@ -90,6 +90,16 @@ namespace VKSdk
             return true;
         }
 
+        /// <summary>Shows a native ad in the screen's place for one; false when none is ready.</summary>
+        public bool ShowAdNative(VKAdsNativeUI adNativeUI)
+        {
+            if (!IsHaveNativeAds()) return false;
+            adNativeUI.gameObject.SetActive(true);
+            adNativeUI.goContent.SetActive(true);
+            VKAnalytics.TrackStringParam("ads_native", "place", adNativeUI.name);
+            return true;
+        }
+
         public void ShowAdBanner()
         {
             if (!ignoreInters) AdNetwork.ShowBanner();

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace VKSdk
@@ -36,6 +38,12 @@ namespace VKSdk
         public static void TrackStringParam(string eventName, string parameter, string value)
         {
             AnalyticsService.LogEvent(eventName, parameter, value);
+        }
+
+        /// <summary>A purchase, with its transaction's data (shop id, product, price, currency).</summary>
+        public static void TrackPayment(Dictionary<string, string> transaction)
+        {
+            AnalyticsService.LogEvent("purchase", "transaction", string.Join("&", transaction.Select(a => a.Key + "=" + a.Value)));
         }
 
         public static void TrackScreenView(string screen)
