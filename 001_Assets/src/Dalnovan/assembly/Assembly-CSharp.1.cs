@@ -442,7 +442,7 @@ public class TabClanMenu : MonoBehaviour
 			SetNotify("");
 			if (DatabaseManager._items != null)
 			{
-				long timeServer = DatabaseManager._items.timeServer;
+				var timeServer = DatabaseManager._items.timeServer;
 				DatabaseManager._items.UpdateServerTime();
 				dItems.ForEach(delegate(DClanItem a)
 				{

@@ -81,6 +81,12 @@ namespace VKSdk
             return AllowInters() && IsHaveNativeAds();
         }
 
+        /// <summary>Whether a native ad may be shown as a popup after that many games in a row.</summary>
+        public bool AllowShowNativePopup(int streak)
+        {
+            return streak > 0 && AllowInters() && IsHaveNativeAds();
+        }
+
         /// <summary>Shows a rewarded video for the code; false when none is ready. Its outcome reaches the listeners.</summary>
         public bool ShowAdReward(string code)
         {
