@@ -294,7 +294,7 @@ public class UITabClanMemberItem : MonoBehaviour, Scrmizu.IInfiniteScrollItem
 		}
 		else
 		{
-			((LUserDetail)VKSdk.UI.VKLayerController.Instance.ShowLayer("LUserDetail")).Init(new DUserInfoShort(dClanMember), LUserDetail.UserDetailType.Normal, isRefresh: false);
+			((LUserDetail)VKSdk.UI.VKLayerController.Instance.ShowLayer("LUserDetail")).Init(new DUserInfoShort(dClanMember), LUserDetail.UserDetailType.Normal);
 		}
 	}
 
@@ -442,7 +442,7 @@ public class TabClanMenu : MonoBehaviour
 			SetNotify("");
 			if (DatabaseManager._items != null)
 			{
-				long timeServer = DatabaseManager._items.timeServer;
+				var timeServer = DatabaseManager._items.timeServer;
 				DatabaseManager._items.UpdateServerTime();
 				dItems.ForEach(delegate(DClanItem a)
 				{

@@ -1,4 +1,3 @@
-using SFSLitJson;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,6 +9,7 @@ using VKSdk;
 using VKSdk.UI;
 using VKSdk.WebService;
 using TMPro;
+using LitJson;
 
 public class LMainMenu : VKLayer
 {

@@ -81,12 +81,28 @@ namespace VKSdk
             return AllowInters() && IsHaveNativeAds();
         }
 
+        /// <summary>Whether a native ad may be shown as a popup after that many games in a row.</summary>
+        public bool AllowShowNativePopup(int streak)
+        {
+            return streak > 0 && AllowInters() && IsHaveNativeAds();
+        }
+
         /// <summary>Shows a rewarded video for the code; false when none is ready. Its outcome reaches the listeners.</summary>
         public bool ShowAdReward(string code)
         {
             if (!IsHaveVideoAds()) return false;
             VKAnalytics.TrackStringParam("ads_reward", "code", code);
             if (listeners != null) listeners(code, true);
+            return true;
+        }
+
+        /// <summary>Shows a native ad in the screen's place for one; false when none is ready.</summary>
+        public bool ShowAdNative(VKAdsNativeUI adNativeUI)
+        {
+            if (!IsHaveNativeAds()) return false;
+            adNativeUI.gameObject.SetActive(true);
+            adNativeUI.goContent.SetActive(true);
+            VKAnalytics.TrackStringParam("ads_native", "place", adNativeUI.name);
             return true;
         }
 

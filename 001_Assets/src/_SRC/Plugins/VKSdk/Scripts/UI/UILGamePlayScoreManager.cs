@@ -6,7 +6,6 @@ using System.Collections;
 using TMPro;
 using System;
 using UnityEngine.UI;
-using UnityEngine.Rendering;
 
 public class UILGamePlayScoreManager : MonoBehaviour {
   public LGamePlay lGamePlay;
@@ -175,7 +174,7 @@ public class UILGamePlayScoreManager : MonoBehaviour {
           , (x == 1 && y == 2) || (x == 2 && y == 1)
           , -9
           , false
-          , arrowAction: ChessArrowAction.EVALSCORE);
+          , aAction: ChessArrowAction.EVALSCORE);
       }
 
       TableItem itemLastMove = GamePlayManager.Instance.chessLastMove.itemNow;
