@@ -94,7 +94,7 @@ namespace UnityEngine
                 if (typeof(Object).IsAssignableFrom(ft))
                 {
                     if (owner == null || depth > 4 || f.GetCustomAttribute<HideInInspector>() != null) continue;
-                    f.SetValue(target, MakeObject(ft, f.Name, owner, depth, ancestors));
+                    f.SetValue(target, Ancestor(owner, ft) ?? MakeObject(ft, f.Name, owner, depth, ancestors));
                 }
                 else if (ft.IsArray) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
                 else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(ft));
@@ -107,6 +107,18 @@ namespace UnityEngine
                     ancestors.Remove(ft);
                 }
             }
+        }
+
+        /// <summary>A game component of that type above the object: a child's reference to the screen that holds it.</summary>
+        static Component Ancestor(GameObject owner, Type ft)
+        {
+            if (!typeof(Component).IsAssignableFrom(ft) || IsStandIn(ft)) return null;
+            for (Transform t = owner.transform.parentValue; t != null; t = t.parentValue)
+            {
+                Component c = t.gameObjectValue.GetComponent(ft);
+                if (c != null) return c;
+            }
+            return null;
         }
 
         static Object MakeObject(Type ft, string name, GameObject owner, int depth, HashSet<Type> ancestors)

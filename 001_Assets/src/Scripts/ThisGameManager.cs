@@ -62,8 +62,6 @@ public class ThisGameManager : MonoBehaviour
     public void StartWaitGoLobby(bool openLobby = false)
     {
         openLobbyWhenReady = openLobby;
-        if (SfsChessManager.Instance == null)
-            DontDestroyOnLoad(new GameObject("SfsChessManager").AddComponent<SfsChessManager>().gameObject);
 
         if (SfsChessManager.Instance.IsConnected())
         {
@@ -108,6 +106,14 @@ public class ThisGameManager : MonoBehaviour
         VKWebServiceStatus status = (VKWebServiceStatus)wstatus;
         switch (code)
         {
+            case "historyInfo":
+                VKLayerController.Instance.HideLoading();
+                if (status == VKWebServiceStatus.OK)
+                {
+                    GameReplayManager.jsonData = data;
+                    VKLayerController.Instance.ShowLayer("LGameReplay");
+                }
+                break;
             case "gameInfo":
                 if (status == VKWebServiceStatus.OK)
                 {
