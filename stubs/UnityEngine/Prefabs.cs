@@ -161,7 +161,8 @@ namespace UnityEngine
         }
 
         /// <summary>Applies a prefab data file: field name to value; an array of engine objects given as a count
-        /// gets that many blank elements, a nested object sets the fields of the object the field holds.</summary>
+        /// gets that many blank elements, a nested object sets the fields of the object the field holds, a name
+        /// sets a prefab or asset of that name, and "activeSelf" whether the object starts active.</summary>
         public static void Apply(object target, JObject data)
         {
             if (target is GameObject go)
@@ -171,6 +172,11 @@ namespace UnityEngine
             }
             foreach (var p in data.Properties())
             {
+                if (p.Name == "activeSelf" && target is Component holder)
+                {
+                    holder.gameObject.activeSelfValue = p.Value.ToObject<bool>();
+                    continue;
+                }
                 FieldInfo f = null;
                 for (Type t = target.GetType(); t != null && f == null; t = t.BaseType)
                     f = t.GetField(p.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
