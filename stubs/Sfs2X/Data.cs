@@ -41,8 +41,6 @@ namespace Sfs2X.Entities.Data
         public void PutInt(string key, int value) { data[key] = value; }
         public void PutLong(string key, long value) { data[key] = value; }
         public void PutUtfString(string key, string value) { data[key] = value; }
-        public void PutUtfStringArray(string key, string[] value) { data[key] = value; }
-        public void PutByteArray(string key, ByteArray value) { data[key] = value; }
         public void PutSFSObject(string key, ISFSObject value) { data[key] = value; }
         public void PutSFSArray(string key, ISFSArray value) { data[key] = value; }
     }

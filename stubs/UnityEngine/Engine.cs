@@ -15,15 +15,12 @@ namespace UnityEngine
         public static bool isDebugBuild = true;
         public static void Log(object message) { Application.Emit(message?.ToString() ?? "Null", "", LogType.Log); }
         public static void Log(object message, Object context) { Log(message); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarning(object message) { Application.Emit(message?.ToString() ?? "Null", "", LogType.Warning); }
         public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Application.Emit(message?.ToString() ?? "Null", "", LogType.Error); }
         public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
         public static void LogException(Exception ex) { Application.Emit(ex.GetType().Name + ": " + ex.Message, ex.StackTrace ?? "", LogType.Exception); }
         public static void Assert(bool condition) { if (!condition) Application.Emit("Assertion failed", "", LogType.Assert); }
-        public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
     }
 
     public enum RuntimePlatform { WindowsPlayer = 2, WindowsEditor = 7, OSXPlayer = 1, OSXEditor = 0, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, WebGLPlayer = 17 }
@@ -97,9 +94,6 @@ namespace UnityEngine
         public static float GetFloat(string key, float defaultValue) { return Data().TryGetValue(key, out object v) && !(v is string) ? Convert.ToSingle(v) : defaultValue; }
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { return Data().TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
-        public static bool HasKey(string key) { return Data().ContainsKey(key); }
-        public static void DeleteKey(string key) { Data().Remove(key); Save(); }
-        public static void DeleteAll() { Data().Clear(); Save(); }
     }
 
     public static class Screen
@@ -111,7 +105,6 @@ namespace UnityEngine
         public static int sleepTimeout;
         public static ScreenOrientation orientation = ScreenOrientation.LandscapeLeft;
         public static Rect safeArea { get { return new Rect(0, 0, width, height); } }
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
     }
     public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
     public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
@@ -177,13 +170,8 @@ namespace UnityEngine
         public Texture2D(int width, int height) { Resize(width, height); }
         public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { this.format = format; }
         public bool Resize(int w, int h) { width = w; height = h; pixels = new Color32[w * h]; return true; }
-        public bool Reinitialize(int w, int h) { return Resize(w, h); }
         public Color32[] GetPixels32() { return (Color32[])pixels.Clone(); }
-        public Color[] GetPixels() { return Array.ConvertAll(pixels, c => (Color)c); }
         public void SetPixels32(Color32[] colors) { Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length)); }
-        public void SetPixels(Color[] colors) { for (int i = 0; i < Math.Min(colors.Length, pixels.Length); i++) pixels[i] = colors[i]; }
-        public void SetPixel(int x, int y, Color c) { pixels[y * width + x] = c; }
-        public Color GetPixel(int x, int y) { return pixels[y * width + x]; }
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
         public bool LoadImage(byte[] data) { encoded = data; return data != null && data.Length > 0; }
@@ -220,12 +208,9 @@ namespace UnityEngine
         public void SetFloat(string name, float value) { }
         public void SetColor(string name, Color value) { }
         public float GetFloat(string name) { return 0f; }
-        public void EnableKeyword(string k) { }
-        public void DisableKeyword(string k) { }
     }
     public class Shader : Object
     {
         public static Shader Find(string name) { return new Shader { name = name }; }
-        public static int PropertyToID(string name) { return name.GetHashCode(); }
     }
 }

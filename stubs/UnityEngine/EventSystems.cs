@@ -9,7 +9,6 @@ namespace UnityEngine.EventSystems
     public class UIBehaviour : MonoBehaviour
     {
         public bool IsActive() { return isActiveAndEnabled; }
-        public bool IsDestroyed() { return this == null; }
     }
 
     public interface IEventSystemHandler { }
@@ -82,7 +81,6 @@ namespace UnityEngine.EventSystems
     {
         public static EventSystem current;
         public GameObject currentSelectedGameObject;
-        public void SetSelectedGameObject(GameObject go) { currentSelectedGameObject = go; }
         public bool IsPointerOverGameObject() { return false; }
         public bool IsPointerOverGameObject(int pointerId) { return false; }
     }

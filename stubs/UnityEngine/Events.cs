@@ -13,7 +13,6 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEventBase
     {
-        public int GetPersistentEventCount() { return 0; }
         public abstract void RemoveAllListeners();
     }
 

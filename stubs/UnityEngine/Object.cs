@@ -18,7 +18,6 @@ namespace UnityEngine
 
         public virtual string name { get { return objName; } set { objName = value; } }
         public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() { return instanceId; }
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
         public override int GetHashCode() { return instanceId; }
         public override bool Equals(object other) { return other is Object o ? this == o : other == null && destroyed; }
@@ -40,7 +39,6 @@ namespace UnityEngine
             if (t > 0f) { PlayerLoop.Delay(t, () => Destroy(obj)); return; }
             PlayerLoop.DestroyNow(obj);
         }
-        public static void DestroyImmediate(Object obj) { Destroy(obj); }
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -207,7 +205,6 @@ namespace UnityEngine
             }
             return PlayerLoop.AllLive().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
-        public static GameObject FindWithTag(string tag) { return PlayerLoop.AllLive().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy); }
     }
 
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
@@ -298,12 +295,10 @@ namespace UnityEngine
         public void StopAllCoroutines() { foreach (Coroutine c in coroutines.ToArray()) c.Stop(); }
 
         public void Invoke(string methodName, float time) { invokes.Add(new Invocation(methodName, Time.time + time, -1f)); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { invokes.Add(new Invocation(methodName, Time.time + time, repeatRate)); }
         public void CancelInvoke() { invokes.Clear(); }
         public void CancelInvoke(string methodName) { invokes.RemoveAll(i => i.method == methodName); }
         public bool IsInvoking(string methodName) { return invokes.Any(i => i.method == methodName); }
         public bool IsInvoking() { return invokes.Count > 0; }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     internal class Invocation

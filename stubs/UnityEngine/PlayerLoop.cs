@@ -85,12 +85,6 @@ namespace UnityEngine
 
         public static void RunFrames(int count) { for (int i = 0; i < count; i++) RunFrame(); }
 
-        /// <summary>Runs frames for a span of game time.</summary>
-        public static void RunSeconds(float seconds)
-        {
-            float end = Time.time + seconds;
-            while (Time.time < end) RunFrame();
-        }
 
         public static void Quit()
         {
@@ -98,11 +92,6 @@ namespace UnityEngine
                 foreach (Component c in go.components.ToArray()) if (c is MonoBehaviour mb && mb.awoken) Messages.Call(mb, "OnApplicationQuit");
         }
 
-        public static void Pause(bool paused)
-        {
-            foreach (GameObject go in AllLive())
-                foreach (Component c in go.components.ToArray()) if (c is MonoBehaviour mb && mb.awoken) Messages.Call(mb, "OnApplicationPause", paused);
-        }
 
         static void RunInvokes(MonoBehaviour mb)
         {

@@ -23,7 +23,6 @@ namespace UnityEngine
         /// Resources folder beside the program, where the game's build copies its data.</summary>
         public static readonly List<string> dataFolders = new List<string> { Path.Combine(AppContext.BaseDirectory, "Resources") };
 
-        public static void ClearCache() { cache.Clear(); }
 
         /// <summary>The MonoBehaviour type of that name in the loaded assemblies, the game's before the stand-ins'.</summary>
         public static Type FindType(string name)
@@ -357,8 +356,6 @@ namespace UnityEngine
         }
         public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }
         public static ResourceRequest LoadAsync<T>(string path) where T : Object { return new ResourceRequest { asset = Load<T>(path) }; }
-        public static void UnloadUnusedAssets() { }
-        public static void UnloadAsset(Object o) { }
     }
 
     public class ResourceRequest : AsyncOperation

@@ -10,7 +10,6 @@ namespace UnityEngine.SceneManagement
     {
         public string name { get; internal set; }
         public int buildIndex { get; internal set; }
-        public bool IsValid() { return name != null; }
         public bool isLoaded { get { return name != null; } }
     }
 

@@ -149,7 +149,6 @@ namespace UnityEngine.Networking
             else result = Result.Success;
         }
 
-        public void Abort() { }
 
         public void Dispose()
         {

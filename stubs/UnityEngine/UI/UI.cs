@@ -15,12 +15,8 @@ namespace UnityEngine.UI
         public Material material;
         public RectTransform rectTransform { get { return (RectTransform)transform; } }
         public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
-        public void SetAllDirty() { }
         public void SetVerticesDirty() { }
-        public void SetLayoutDirty() { }
         public virtual void SetNativeSize() { }
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { color.a = alpha; }
-        public void CrossFadeColor(Color target, float duration, bool ignoreTimeScale, bool useAlpha) { color = target; }
         public CanvasRenderer canvasRenderer { get { return GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>(); } }
     }
     public class MaskableGraphic : Graphic { public bool maskable = true; }
@@ -115,7 +111,6 @@ namespace UnityEngine.UI
             set { m_Group?.Unregister(this); m_Group = value; m_Group?.Register(this); }
         }
         public bool isOn { get { return m_IsOn; } set { Set(value, true); } }
-        public void SetIsOnWithoutNotify(bool value) { Set(value, false); }
         void Set(bool value, bool notify)
         {
             if (m_IsOn == value) return;
@@ -138,9 +133,6 @@ namespace UnityEngine.UI
         internal void Register(Toggle t) { if (!toggles.Contains(t)) toggles.Add(t); }
         internal void Unregister(Toggle t) { toggles.Remove(t); }
         internal void NotifyOn(Toggle on) { foreach (Toggle t in toggles.ToArray()) if (t != on && t.isOn) t.isOn = false; }
-        public void SetAllTogglesOff() { foreach (Toggle t in toggles.ToArray()) t.isOn = false; }
-        public bool AnyTogglesOn() { return toggles.Exists(t => t.isOn); }
-        public IEnumerable<Toggle> ActiveToggles() { return toggles.FindAll(t => t.isOn); }
     }
 
     public class InputField : Selectable
@@ -180,7 +172,6 @@ namespace UnityEngine.UI
         public void ActivateInputField() { isFocused = true; }
         public void DeactivateInputField() { isFocused = false; }
         public void MoveTextEnd(bool shift) { caretPosition = m_Text.Length; }
-        public void ForceLabelUpdate() { }
     }
 
     public class Dropdown : Selectable
@@ -272,7 +263,6 @@ namespace UnityEngine.UI
         public Vector2 normalizedPosition { get { return m_Normalized; } set { m_Normalized = value; onValueChanged.Invoke(value); } }
         public float horizontalNormalizedPosition { get { return m_Normalized.x; } set { normalizedPosition = new Vector2(value, m_Normalized.y); } }
         public float verticalNormalizedPosition { get { return m_Normalized.y; } set { normalizedPosition = new Vector2(m_Normalized.x, value); } }
-        public void StopMovement() { velocity = Vector2.zero; }
         public virtual void OnBeginDrag(PointerEventData eventData) { }
         public virtual void OnDrag(PointerEventData eventData) { }
         public virtual void OnEndDrag(PointerEventData eventData) { }
@@ -319,8 +309,6 @@ namespace UnityEngine.UI
     {
         public enum FitMode { Unconstrained, MinSize, PreferredSize }
         public FitMode horizontalFit, verticalFit;
-        public void SetLayoutHorizontal() { }
-        public void SetLayoutVertical() { }
     }
     public class LayoutElement : UIBehaviour
     {
@@ -329,8 +317,6 @@ namespace UnityEngine.UI
     }
     public static class LayoutRebuilder
     {
-        public static void ForceRebuildLayoutImmediate(RectTransform rt) { }
-        public static void MarkLayoutForRebuild(RectTransform rt) { }
     }
 }
 
@@ -356,7 +342,6 @@ namespace UnityEngine
         public bool overrideSorting;
         public float scaleFactor = 1f;
         public Camera worldCamera;
-        public static void ForceUpdateCanvases() { }
     }
     public class CanvasGroup : Behaviour
     {
@@ -375,11 +360,6 @@ namespace UnityEngine
     }
     public static class RectTransformUtility
     {
-        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
-        {
-            localPoint = rect.InverseTransformPoint(screenPoint);
-            return true;
-        }
         public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) { return rect.rect.Contains(rect.InverseTransformPoint(screenPoint)); }
         public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam) { return RectangleContainsScreenPoint(rect, screenPoint); }
         public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint) { return worldPoint; }
