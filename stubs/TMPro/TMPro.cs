@@ -9,33 +9,18 @@ namespace TMPro
 {
     public enum TextAlignmentOptions { TopLeft = 257, Top = 258, TopRight = 260, Left = 513, Center = 514, Right = 516, BottomLeft = 1025, Bottom = 1026, BottomRight = 1028, Midline = 4610, Justified = 520 }
     public enum FontStyles { Normal = 0, Bold = 1, Italic = 2, Underline = 4, LowerCase = 8, UpperCase = 16, SmallCaps = 32, Strikethrough = 64 }
-    public enum TextOverflowModes { Overflow, Ellipsis, Masking, Truncate, ScrollRect, Page, Linked }
 
     public class TMP_FontAsset : ScriptableObject { public Material material; }
-    public class TMP_SpriteAsset : ScriptableObject { }
 
     public class TMP_Text : MaskableGraphic
     {
         [SerializeField] protected string m_text = "";
         public virtual string text { get { return m_text; } set { m_text = value ?? ""; } }
         public TMP_FontAsset font;
-        public Material fontSharedMaterial;
-        public Material fontMaterial;
         public float fontSize = 36;
-        public bool enableAutoSizing;
-        public float fontSizeMin = 18, fontSizeMax = 72;
         public FontStyles fontStyle;
         public TextAlignmentOptions alignment = TextAlignmentOptions.Left;
-        public bool richText = true;
-        public bool enableWordWrapping = true;
-        public TextOverflowModes overflowMode;
         public float characterSpacing, lineSpacing, wordSpacing;
-        public Color faceColor = Color.white;
-        public Color outlineColor = Color.black;
-        public float outlineWidth;
-        public int maxVisibleCharacters = 99999;
-        public Vector4 margin;
-        public TMP_SpriteAsset spriteAsset;
         public float preferredWidth { get { return m_text.Length * fontSize * 0.5f; } }
         public float preferredHeight { get { return fontSize * 1.2f * m_text.Split('\n').Length; } }
         public void SetText(string t) { text = t; }
@@ -47,44 +32,7 @@ namespace TMPro
     }
 
     public class TextMeshProUGUI : TMP_Text { }
-    public class TextMeshPro : TMP_Text { }
 
-    public class TMP_InputField : Selectable
-    {
-        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
-        public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
-        [Serializable] public class SubmitEvent : UnityEvent<string> { }
-        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
-        [SerializeField] string m_Text = "";
-        public TMP_Text textComponent;
-        public Graphic placeholder;
-        public int characterLimit;
-        public ContentType contentType;
-        public LineType lineType;
-        public bool readOnly;
-        public bool isFocused;
-        public int caretPosition;
-        public OnChangeEvent onValueChanged = new OnChangeEvent();
-        public SubmitEvent onEndEdit = new SubmitEvent();
-        public SubmitEvent onSubmit = new SubmitEvent();
-        public string text
-        {
-            get { return m_Text; }
-            set
-            {
-                string v = value ?? "";
-                if (characterLimit > 0 && v.Length > characterLimit) v = v.Substring(0, characterLimit);
-                if (m_Text == v) return;
-                m_Text = v;
-                if (textComponent != null) textComponent.text = v;
-                onValueChanged.Invoke(v);
-            }
-        }
-        public void SetTextWithoutNotify(string v) { m_Text = v ?? ""; }
-        public void ActivateInputField() { isFocused = true; }
-        public void DeactivateInputField() { isFocused = false; }
-        public void MoveTextEnd(bool shift) { caretPosition = m_Text.Length; }
-    }
 
     public class TMP_Dropdown : Selectable
     {

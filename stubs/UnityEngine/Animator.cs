@@ -34,6 +34,5 @@ namespace UnityEngine
     public class CanvasRenderer : Component
     {
         float alpha = 1f;
-        public bool cull;
     }
 }

@@ -24,7 +24,6 @@ namespace UnityEngine
     }
 
     public enum RuntimePlatform { WindowsPlayer = 2, WindowsEditor = 7, OSXPlayer = 1, OSXEditor = 0, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, WebGLPlayer = 17 }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
     public enum SystemLanguage { Vietnamese = 39, English = 10, Chinese = 6, ChineseSimplified = 40, ChineseTraditional = 41, Unknown = 43 }
 
     public static class Application
@@ -34,18 +33,11 @@ namespace UnityEngine
         /// <summary>Whether the log is printed to the console as well (the host prints it).</summary>
         public static bool printLog = false;
         public static RuntimePlatform platform = RuntimePlatform.WindowsPlayer;
-        public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
         public static bool isPlaying { get { return true; } }
         public static bool isFocused { get { return true; } }
         public static string version = "1.0.0";
-        public static string identifier = "com.tuongky";
-        public static string productName = "TuongKy";
-        public static string companyName = "VK";
         public static int targetFrameRate = 60;
-        public static bool runInBackground = true;
         public static SystemLanguage systemLanguage = SystemLanguage.Vietnamese;
-        public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         /// <summary>The links the game asked the system to open, in order.</summary>
         public static readonly List<string> openedUrls = new List<string>();
 
@@ -59,7 +51,6 @@ namespace UnityEngine
         public static string persistentDataPath { get { string p = Root() + "/persistent"; Directory.CreateDirectory(p); return p; } }
         public static string temporaryCachePath { get { string p = Root() + "/cache"; Directory.CreateDirectory(p); return p; } }
         public static string dataPath { get { string p = Root() + "/game/TuongKy_Data"; Directory.CreateDirectory(p); return p; } }
-        public static string streamingAssetsPath { get { return dataPath + "/StreamingAssets"; } }
 
         public static void OpenURL(string url) { openedUrls.Add(url); Debug.Log("OpenURL " + url); }
         public static void Quit() { PlayerLoop.Quit(); }
@@ -100,35 +91,21 @@ namespace UnityEngine
     {
         public static int width = 1920;
         public static int height = 1080;
-        public static float dpi = 96;
-        public static bool fullScreen;
-        public static int sleepTimeout;
-        public static ScreenOrientation orientation = ScreenOrientation.LandscapeLeft;
         public static Rect safeArea { get { return new Rect(0, 0, width, height); } }
     }
-    public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
-    public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
     public static class SystemInfo
     {
         public static string deviceUniqueIdentifier = "tuongky-device-0001";
-        public static string deviceModel = "PC";
         public static string deviceName = "PC";
-        public static string operatingSystem = Environment.OSVersion.ToString();
-        public static int systemMemorySize = 8192;
     }
 
     public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string t) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int a, int b) { } }
     [AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string item) { } }
     [AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute { public string fileName, menuName; public int order; }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
@@ -137,7 +114,6 @@ namespace UnityEngine
         public RequireComponent(Type t, Type t1) { m_Type0 = t; m_Type1 = t1; }
         public RequireComponent(Type t, Type t1, Type t2) { m_Type0 = t; m_Type1 = t1; m_Type2 = t2; }
     }
-    [AttributeUsage(AttributeTargets.Method)] public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute { }
 
     public class TextAsset : Object
     {
@@ -153,11 +129,7 @@ namespace UnityEngine
     {
         public virtual int width { get; set; } = 2;
         public virtual int height { get; set; } = 2;
-        public FilterMode filterMode;
-        public TextureWrapMode wrapMode;
     }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
     /// <summary>A blank texture: it keeps its size and pixels (for the QR code), and the bytes it was loaded from.</summary>
@@ -179,22 +151,15 @@ namespace UnityEngine
         public byte[] EncodeToJPG() { return EncodeToPNG(); }
         public byte[] EncodeToJPG(int quality) { return EncodeToPNG(); }
     }
-    public static class ImageConversion
-    {
-        public static bool LoadImage(this Texture2D tex, byte[] data, bool markNonReadable) { return tex.LoadImage(data); }
-    }
-    public class RenderTexture : Texture { }
 
     public class Sprite : Object
     {
         public Texture2D texture;
         public Rect rect;
         public Vector2 pivot;
-        public Bounds bounds;
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture?.name }; }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) { return Create(texture, rect, pivot); }
     }
-    public struct Bounds { public Vector3 center, size, extents; }
 
     public class AudioClip : Object { public float length; }
     public class Font : Object { }

@@ -20,17 +20,12 @@ namespace UnityEngine.EventSystems
     public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
-    public interface IDropHandler : IEventSystemHandler { void OnDrop(PointerEventData eventData); }
-    public interface IScrollHandler : IEventSystemHandler { void OnScroll(PointerEventData eventData); }
-    public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
-    public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
 
     public class BaseEventData
     {
         public BaseEventData() { }
         public BaseEventData(EventSystem eventSystem) { }
         public bool used;
-        public GameObject selectedObject;
         public void Use() { used = true; }
     }
 
@@ -41,17 +36,10 @@ namespace UnityEngine.EventSystems
         public PointerEventData(EventSystem eventSystem) { }
         public Vector2 position;
         public Vector2 delta;
-        public Vector2 pressPosition;
-        public Vector2 scrollDelta;
         public int pointerId;
-        public int clickCount = 1;
         public InputButton button;
         public bool dragging;
         public GameObject pointerPress;
-        public GameObject pointerDrag;
-        public GameObject pointerEnter;
-        public Camera pressEventCamera;
-        public Camera enterEventCamera;
     }
 
     public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, Drop, Scroll, UpdateSelected, Select, Deselect, Move, InitializePotentialDrag, BeginDrag, EndDrag, Submit, Cancel }
@@ -80,7 +68,6 @@ namespace UnityEngine.EventSystems
     public class EventSystem : UIBehaviour
     {
         public static EventSystem current;
-        public GameObject currentSelectedGameObject;
         public bool IsPointerOverGameObject() { return false; }
         public bool IsPointerOverGameObject(int pointerId) { return false; }
     }

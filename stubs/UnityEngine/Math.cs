@@ -122,7 +122,6 @@ namespace UnityEngine
         public static Color blue { get { return new Color(0, 0, 1, 1); } }
         public static Color yellow { get { return new Color(1, 0.92f, 0.016f, 1); } }
         public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1); } }
-        public static Color grey { get { return gray; } }
         public static Color clear { get { return new Color(0, 0, 0, 0); } }
         public static Color Lerp(Color a, Color b, float t)
         {
@@ -149,14 +148,6 @@ namespace UnityEngine
         }
     }
 
-    public static class ColorUtility
-    {
-        public static string ToHtmlStringRGB(Color c)
-        {
-            Color32 k = c;
-            return k.r.ToString("X2") + k.g.ToString("X2") + k.b.ToString("X2");
-        }
-    }
 
     public struct Rect
     {

@@ -7,7 +7,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, HideAndDontSave = 61, DontSave = 52 }
 
     public class Object
     {
@@ -17,7 +16,6 @@ namespace UnityEngine
         string objName;
 
         public virtual string name { get { return objName; } set { objName = value; } }
-        public HideFlags hideFlags { get; set; }
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
         public override int GetHashCode() { return instanceId; }
         public override bool Equals(object other) { return other is Object o ? this == o : other == null && destroyed; }
@@ -254,7 +252,6 @@ namespace UnityEngine
         internal bool awoken, started, onEnabledCalled;
         internal readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal readonly List<Invocation> invokes = new List<Invocation>();
-        public bool useGUILayout = true;
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {

@@ -163,13 +163,8 @@ namespace UnityEngine
     {
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get { return deltaTime; } }
-        public static float unscaledTime { get { return time; } }
-        public static float fixedDeltaTime = 0.02f;
         public static float timeScale = 1f;
         public static int frameCount { get; private set; }
-        public static float realtimeSinceStartup { get { return time; } }
-        public static float timeSinceLevelLoad { get { return time; } }
         internal static void Advance(float step) { deltaTime = step * timeScale; time += step; frameCount++; }
         internal static void Reset() { time = 0; deltaTime = 0; frameCount = 0; timeScale = 1f; }
     }
@@ -395,7 +390,6 @@ namespace UnityEngine
         }
         public float progress { get { return progressCheck != null ? progressCheck() : isDone ? 1f : 0f; } }
         public bool allowSceneActivation = true;
-        public int priority;
         public event Action<AsyncOperation> completed
         {
             add { if (completedRaised) value(this); else completedHandlers += value; }

@@ -31,7 +31,6 @@ namespace UnityEngine.SceneManagement
         internal static void Reset() { active = default(Scene); sceneLoaded = null; }
 
         public static Scene GetActiveScene() { return active; }
-        public static int sceneCountInBuildSettings { get { return order.Count; } }
 
         public static void LoadScene(string name) { LoadScene(name, LoadSceneMode.Single); }
         public static void LoadScene(int index) { LoadScene(order[index]); }

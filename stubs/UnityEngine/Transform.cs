@@ -14,7 +14,6 @@ namespace UnityEngine
         public Quaternion localRotation = Quaternion.identity;
 
         public Transform parent { get { return parentValue; } set { SetParent(value); } }
-        public int childCount { get { return children.Count; } }
         public Transform root { get { Transform t = this; while (t.parentValue != null) t = t.parentValue; return t; } }
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
@@ -85,7 +84,6 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public enum Axis { Horizontal, Vertical }
-        public enum Edge { Left, Right, Top, Bottom }
         public Vector2 sizeDelta = new Vector2(100, 100);
         public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
@@ -94,7 +92,6 @@ namespace UnityEngine
         public Vector2 offsetMax;
 
         public Vector2 anchoredPosition { get { return localPosition; } set { localPosition = new Vector3(value.x, value.y, localPosition.z); } }
-        public Vector3 anchoredPosition3D { get { return localPosition; } set { localPosition = value; } }
         public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }
         public void SetSizeWithCurrentAnchors(Axis axis, float size)
         {

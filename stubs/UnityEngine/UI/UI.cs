@@ -11,7 +11,6 @@ namespace UnityEngine.UI
     public class Graphic : UIBehaviour
     {
         public Color color = Color.white;
-        public bool raycastTarget = true;
         public Material material;
         public RectTransform rectTransform { get { return (RectTransform)transform; } }
         public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
@@ -29,30 +28,17 @@ namespace UnityEngine.UI
         public int fontSize = 14;
         public FontStyle fontStyle;
         public TextAnchor alignment;
-        public bool supportRichText = true;
-        public bool resizeTextForBestFit;
         public float lineSpacing = 1f;
-        public HorizontalWrapMode horizontalOverflow;
-        public VerticalWrapMode verticalOverflow;
         public float preferredWidth { get { return m_Text.Length * fontSize * 0.5f; } }
         public float preferredHeight { get { return fontSize * 1.2f * (1 + m_Text.Split('\n').Length - 1); } }
     }
-    public enum HorizontalWrapMode { Wrap, Overflow }
-    public enum VerticalWrapMode { Truncate, Overflow }
 
     public class Image : MaskableGraphic
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
         public Sprite sprite;
-        public Sprite overrideSprite;
         public Type type;
-        public FillMethod fillMethod;
         public float fillAmount = 1f;
-        public bool fillClockwise = true;
-        public int fillOrigin;
-        public bool preserveAspect;
-        public float alphaHitTestMinimumThreshold;
     }
 
     public class RawImage : MaskableGraphic
@@ -71,10 +57,8 @@ namespace UnityEngine.UI
 
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler
     {
-        public enum Transition { None, ColorTint, SpriteSwap, Animation }
         [SerializeField] bool m_Interactable = true;
         public Graphic targetGraphic;
-        public Transition transition = Transition.ColorTint;
         public ColorBlock colors = ColorBlock.defaultColorBlock;
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
         public Image image { get { return targetGraphic as Image; } set { targetGraphic = value; } }
@@ -103,7 +87,6 @@ namespace UnityEngine.UI
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
         [SerializeField] bool m_IsOn;
         public ToggleEvent onValueChanged = new ToggleEvent();
-        public Graphic graphic;
         [SerializeField] ToggleGroup m_Group;
         public ToggleGroup group
         {
@@ -138,7 +121,6 @@ namespace UnityEngine.UI
     public class InputField : Selectable
     {
         public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
-        public enum InputType { Standard, AutoCorrect, Password }
         public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
@@ -147,7 +129,6 @@ namespace UnityEngine.UI
         public Graphic placeholder;
         public int characterLimit;
         public ContentType contentType;
-        public InputType inputType;
         public LineType lineType;
         public bool readOnly;
         public bool isFocused;
@@ -214,108 +195,40 @@ namespace UnityEngine.UI
         public void Hide() { }
     }
 
-    public class Slider : Selectable
-    {
-        [Serializable] public class SliderEvent : UnityEvent<float> { }
-        public float minValue = 0f, maxValue = 1f;
-        public bool wholeNumbers;
-        public SliderEvent onValueChanged = new SliderEvent();
-        public RectTransform fillRect, handleRect;
-        [SerializeField] float m_Value;
-        public float normalizedValue { get { return maxValue == minValue ? 0 : (m_Value - minValue) / (maxValue - minValue); } set { this.value = minValue + value * (maxValue - minValue); } }
-        public float value
-        {
-            get { return m_Value; }
-            set
-            {
-                float v = Mathf.Clamp(value, minValue, maxValue);
-                if (wholeNumbers) v = Mathf.Round(v);
-                if (v == m_Value) return;
-                m_Value = v;
-                onValueChanged.Invoke(v);
-            }
-        }
-        public void SetValueWithoutNotify(float v) { m_Value = Mathf.Clamp(v, minValue, maxValue); }
-    }
 
-    public class Scrollbar : Selectable
-    {
-        [Serializable] public class ScrollEvent : UnityEvent<float> { }
-        public float value;
-        public float size = 1f;
-        public ScrollEvent onValueChanged = new ScrollEvent();
-    }
 
     public class ScrollRect : UIBehaviour, IBeginDragHandler, IEndDragHandler, IDragHandler
     {
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
         public RectTransform content;
-        public RectTransform viewport;
         public bool horizontal = true;
         public bool vertical = true;
-        public bool inertia = true;
-        public float decelerationRate = 0.135f;
-        public float elasticity = 0.1f;
-        public Scrollbar horizontalScrollbar, verticalScrollbar;
         public ScrollRectEvent onValueChanged = new ScrollRectEvent();
-        public Vector2 velocity;
         [SerializeField] Vector2 m_Normalized = new Vector2(0, 1);
         public Vector2 normalizedPosition { get { return m_Normalized; } set { m_Normalized = value; onValueChanged.Invoke(value); } }
-        public float horizontalNormalizedPosition { get { return m_Normalized.x; } set { normalizedPosition = new Vector2(value, m_Normalized.y); } }
         public float verticalNormalizedPosition { get { return m_Normalized.y; } set { normalizedPosition = new Vector2(m_Normalized.x, value); } }
         public virtual void OnBeginDrag(PointerEventData eventData) { }
         public virtual void OnDrag(PointerEventData eventData) { }
         public virtual void OnEndDrag(PointerEventData eventData) { }
     }
 
-    public class Mask : UIBehaviour { public bool showMaskGraphic = true; }
-    public class RectMask2D : UIBehaviour { }
-    public class Outline : Shadow { }
-    public class Shadow : UIBehaviour { public Color effectColor = Color.black; public Vector2 effectDistance = new Vector2(1, -1); }
 
     public class CanvasScaler : UIBehaviour
     {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-        public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
-        public ScaleMode uiScaleMode = ScaleMode.ScaleWithScreenSize;
-        public ScreenMatchMode screenMatchMode;
         public Vector2 referenceResolution = new Vector2(1920, 1080);
         public float matchWidthOrHeight;
         public float scaleFactor = 1f;
     }
-    public class GraphicRaycaster : UIBehaviour { }
 
     public abstract class LayoutGroup : UIBehaviour
     {
-        public RectOffset padding = new RectOffset();
-        public TextAnchor childAlignment;
     }
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
         public float spacing;
-        public bool childForceExpandWidth = true, childForceExpandHeight = true, childControlWidth, childControlHeight;
     }
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public class GridLayoutGroup : LayoutGroup
-    {
-        public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
-        public Vector2 cellSize = new Vector2(100, 100);
-        public Vector2 spacing;
-        public Constraint constraint;
-        public int constraintCount = 2;
-    }
     public class ContentSizeFitter : UIBehaviour
-    {
-        public enum FitMode { Unconstrained, MinSize, PreferredSize }
-        public FitMode horizontalFit, verticalFit;
-    }
-    public class LayoutElement : UIBehaviour
-    {
-        public bool ignoreLayout;
-        public float minWidth = -1, minHeight = -1, preferredWidth = -1, preferredHeight = -1, flexibleWidth = -1, flexibleHeight = -1;
-    }
-    public static class LayoutRebuilder
     {
     }
 }
@@ -333,35 +246,19 @@ namespace UnityEngine
         public int horizontal { get { return left + right; } }
         public int vertical { get { return top + bottom; } }
     }
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
     public class Canvas : Behaviour
     {
-        public RenderMode renderMode;
-        public int sortingOrder;
-        public string sortingLayerName = "Default";
-        public bool overrideSorting;
         public float scaleFactor = 1f;
-        public Camera worldCamera;
     }
     public class CanvasGroup : Behaviour
     {
         public float alpha = 1f;
         public bool interactable = true;
-        public bool blocksRaycasts = true;
-        public bool ignoreParentGroups;
     }
     public class Camera : Behaviour
     {
         public static Camera main;
-        public float orthographicSize = 5f;
-        public Color backgroundColor;
         public Vector3 ScreenToWorldPoint(Vector3 p) { return p; }
         public Vector3 WorldToScreenPoint(Vector3 p) { return p; }
-    }
-    public static class RectTransformUtility
-    {
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) { return rect.rect.Contains(rect.InverseTransformPoint(screenPoint)); }
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam) { return RectangleContainsScreenPoint(rect, screenPoint); }
-        public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint) { return worldPoint; }
     }
 }
