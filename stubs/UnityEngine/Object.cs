@@ -35,7 +35,7 @@ namespace UnityEngine
         {
             if (IsNull(obj)) return;
             if (t > 0f) { PlayerLoop.Delay(t, () => Destroy(obj)); return; }
-            PlayerLoop.DestroyNow(obj);
+            PlayerLoop.DestroyAtEndOfFrame(obj);
         }
         public static void DontDestroyOnLoad(Object target)
         {
@@ -66,14 +66,14 @@ namespace UnityEngine
         static Object Clone(Object original, Transform parent)
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-            if (original is GameObject go) return Cloner.CloneGameObject(go, parent);
+            if (original is GameObject go) return Prefabs.CloneGameObject(go, parent);
             if (original is Component c)
             {
-                GameObject copy = Cloner.CloneGameObject(c.gameObject, parent);
+                GameObject copy = Prefabs.CloneGameObject(c.gameObject, parent);
                 int index = c.gameObject.components.IndexOf(c);
                 return copy.components[index];
             }
-            Object o = (Object)Cloner.ShallowCopy(original);
+            Object o = (Object)Prefabs.ShallowCopy(original);
             o.name = original.name + "(Clone)";
             return o;
         }
@@ -135,9 +135,8 @@ namespace UnityEngine
         public void SetActive(bool value)
         {
             if (activeSelfValue == value || destroyed) return;
-            var before = Messages.Snapshot(this);
             activeSelfValue = value;
-            Messages.ActiveChanged(this, before);
+            Messages.ActiveChanged(this);
         }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }

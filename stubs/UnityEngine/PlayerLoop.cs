@@ -112,7 +112,7 @@ namespace UnityEngine
         internal static void StartRoutine(Coroutine co) { routines.Add(co); co.Step(); }
         internal static void EndRoutine(Coroutine co) { routines.Remove(co); }
 
-        internal static void DestroyNow(Object obj) { if (!destroyQueue.Contains(obj)) destroyQueue.Add(obj); }
+        internal static void DestroyAtEndOfFrame(Object obj) { if (!destroyQueue.Contains(obj)) destroyQueue.Add(obj); }
 
         internal static void DestroyNow(Object obj, bool now)
         {
@@ -204,8 +204,6 @@ namespace UnityEngine
             }
         }
 
-        public static object Snapshot(GameObject go) { return null; }
-
         public static void Wake(Component c)
         {
             if (!(c is MonoBehaviour mb) || mb.destroyed) return;
@@ -231,7 +229,7 @@ namespace UnityEngine
         }
 
         /// <summary>After an active flag or parent changed: wakes and enables what became active, disables what did not stay so.</summary>
-        public static void ActiveChanged(GameObject root, object before)
+        public static void ActiveChanged(GameObject root)
         {
             if (root.isAsset) return;
             var all = new List<GameObject>();

@@ -222,7 +222,7 @@ namespace UnityEngine
                 g.isAsset = asset;
                 if (asset) PlayerLoop.Unregister(g); else PlayerLoop.Register(g);
             }
-            if (!asset) Messages.ActiveChanged(root, null);
+            if (!asset) Messages.ActiveChanged(root);
         }
 
         // ---- Instantiate ----
@@ -320,11 +320,6 @@ namespace UnityEngine
         }
     }
 
-    internal static class Cloner
-    {
-        public static GameObject CloneGameObject(GameObject go, Transform parent) { return Prefabs.CloneGameObject(go, parent); }
-        public static object ShallowCopy(object o) { return Prefabs.ShallowCopy(o); }
-    }
 
     public static class Resources
     {

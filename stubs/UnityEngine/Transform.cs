@@ -49,7 +49,6 @@ namespace UnityEngine
         {
             if (p == parentValue) return;
             Vector3 world = position;
-            var before = Messages.Snapshot(gameObject);
             parentValue?.children.Remove(this);
             parentValue = p;
             if (p != null)
@@ -58,7 +57,7 @@ namespace UnityEngine
                 if (p.gameObjectValue.isAsset != gameObjectValue.isAsset) Prefabs.SetAsset(gameObjectValue, p.gameObjectValue.isAsset);
             }
             if (worldPositionStays) position = world;
-            Messages.ActiveChanged(gameObject, before);
+            Messages.ActiveChanged(gameObject);
         }
         public Transform Find(string n)
         {
