@@ -106,7 +106,7 @@ namespace VKSdk.WebService
         {
             for (int attempt = 0; ; attempt++)
             {
-                using (UnityWebRequest request = method == "POST" ? UnityWebRequest.Post(url, form ?? new WWWForm()) : UnityWebRequest.Get(url))
+                using (UnityWebRequest request = method == "POST" ? UnityWebRequest.Post(url, form) : UnityWebRequest.Get(url))
                 {
                     request.timeout = TIMEOUT;
                     if (!string.IsNullOrEmpty(token))
