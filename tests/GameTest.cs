@@ -13,6 +13,7 @@ public abstract class GameTest : IDisposable
         Directory.CreateDirectory(dataPath);
         Environment.SetEnvironmentVariable("UNITY_DATA_PATH", dataPath);
         PlayerLoop.Reset();
+        Sfs2X.SmartFoxServer.Reset();
     }
 
     public virtual void Dispose()

@@ -1,7 +1,8 @@
 // Stand-in for the game's web API server: plain HTTP on 127.0.0.1 answering each path with the file of that
 // path in the folder it is given (the path as is, or with ".json" added); no such file is a 404. In the text it
 // sends, "${server}" becomes its own address, so that the links a file gives point back at it. Each request
-// is logged (Debug.Log) and kept in `requests`.
+// is logged (Debug.Log) and kept in `requests`. A sign-in answer it sends (data with a userid and a token) puts that
+// account in the SmartFox stand-in's zone, as the game's two servers read one database.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,6 +10,9 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using Sfs2X;
+using Sfs2X.Entities.Data;
 using UnityEngine;
 
 public class GameServer : IDisposable
@@ -72,7 +76,12 @@ public class GameServer : IDisposable
         {
             req.status = 200;
             answer = File.ReadAllBytes(file);
-            if (file.EndsWith(".json")) answer = Encoding.UTF8.GetBytes(Encoding.UTF8.GetString(answer).Replace("${server}", url));
+            if (file.EndsWith(".json"))
+            {
+                string text = Encoding.UTF8.GetString(answer).Replace("${server}", url);
+                answer = Encoding.UTF8.GetBytes(text);
+                OpenAccount(text);
+            }
         }
         else
         {
@@ -85,6 +94,23 @@ public class GameServer : IDisposable
         ctx.Response.ContentLength64 = answer.Length;
         ctx.Response.OutputStream.Write(answer, 0, answer.Length);
         ctx.Response.Close();
+    }
+
+    static void OpenAccount(string text)
+    {
+        JObject data;
+        try { data = JObject.Parse(text)["data"] as JObject; } catch (Exception) { return; }
+        if (data == null || data["userid"] == null || data["token"] == null) return;
+        var info = new SFSObject();
+        info.PutUtfString("userName", (string)data["userid"]);
+        info.PutUtfString("displayName", (string)data["display_name"] ?? "");
+        info.PutUtfString("avatar", (string)data["avatar"] ?? "");
+        info.PutUtfString("border", (string)data["border"] ?? "");
+        info.PutLong("money", (long?)data["gold_money"] ?? 0);
+        info.PutInt("elo", (int?)data["elo"] ?? 0);
+        info.PutInt("eloUp", (int?)data["elo_up"] ?? 0);
+        info.PutInt("userVip", (int?)data["user_vip"] ?? 0);
+        lock (SmartFoxServer.Accounts) SmartFoxServer.Accounts[info.GetUtfString("userName")] = info;
     }
 
     public void Dispose()

@@ -43,6 +43,7 @@ namespace Sfs2X.Entities.Data
         public void PutUtfString(string key, string value) { data[key] = value; }
         public void PutSFSObject(string key, ISFSObject value) { data[key] = value; }
         public void PutSFSArray(string key, ISFSArray value) { data[key] = value; }
+        public void PutByteArray(string key, ByteArray value) { data[key] = value; }
     }
 
     public class SFSArray : ISFSArray

@@ -227,7 +227,7 @@ namespace Sfs2X.Requests
 
         public SetUserVariablesRequest(List<UserVariable> variables) { Variables = variables; }
 
-        internal override void Execute(SmartFox sfs) { SmartFoxServer.SetUserVariables(sfs.MySelf, Variables); }
+        internal override void Execute(SmartFox sfs) { if (sfs.MySelf != null) SmartFoxServer.SetUserVariables(sfs.MySelf, Variables); }
     }
 }
 

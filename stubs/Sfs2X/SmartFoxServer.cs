@@ -18,6 +18,9 @@ namespace Sfs2X
         /// <summary>Every request that a client sent, in order.</summary>
         public static readonly List<BaseRequest> Requests = new List<BaseRequest>();
         public static readonly List<Room> Rooms = new List<Room>();
+        /// <summary>The game server's accounts: the user info a user carries from login (its "userInfo" user variable), by user
+        /// name. The web API stand-in puts in each account its sign-in answers give, as both servers read one database.</summary>
+        public static readonly Dictionary<string, SFSObject> Accounts = new Dictionary<string, SFSObject>();
         internal static readonly List<SmartFox> clients = new List<SmartFox>();
         private static readonly Dictionary<string, User> users = new Dictionary<string, User>();
         private static readonly Dictionary<string, List<Buddy>> buddyLists = new Dictionary<string, List<Buddy>>();
@@ -33,6 +36,7 @@ namespace Sfs2X
             clients.Clear();
             users.Clear();
             buddyLists.Clear();
+            lock (Accounts) Accounts.Clear();
             lastRoomId = lastUserId = 0;
             CreateRoom(new RoomSettings("Lobby") { MaxUsers = 10000 });
         }
@@ -47,6 +51,15 @@ namespace Sfs2X
         public static User Login(string name)
         {
             var user = new User(++lastUserId, name);
+            SFSObject info;
+            lock (Accounts) Accounts.TryGetValue(name, out info);
+            if (info == null)
+            {
+                info = new SFSObject();
+                info.PutUtfString("userName", name);
+                info.PutUtfString("displayName", name);
+            }
+            user.variables["userInfo"] = new SFSUserVariable("userInfo", info);
             users[name] = user;
             return user;
         }

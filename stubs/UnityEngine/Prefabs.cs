@@ -160,7 +160,8 @@ namespace UnityEngine
         }
 
         /// <summary>Applies a prefab data file: field name to value; an array of engine objects given as a count
-        /// gets that many blank elements, a nested object sets the fields of the object the field holds, a name
+        /// gets that many new elements, filled as any child, and given as a list of objects one such element for
+        /// each, with the fields that object sets; a nested object sets the fields of the object the field holds, a name
         /// sets a prefab or asset of that name, and "activeSelf" whether the object starts active.</summary>
         public static void Apply(object target, JObject data)
         {
@@ -182,14 +183,17 @@ namespace UnityEngine
                 if (f == null) continue;
                 Type ft = f.FieldType;
                 Type elem = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
-                if (elem != null && typeof(Object).IsAssignableFrom(elem) && p.Value.Type == JTokenType.Integer)
+                JArray items = p.Value as JArray;
+                if (elem != null && typeof(Object).IsAssignableFrom(elem)
+                    && (p.Value.Type == JTokenType.Integer || items != null && items.Count > 0 && items.All(x => x is JObject) && (typeof(Component).IsAssignableFrom(elem) || elem == typeof(GameObject))))
                 {
-                    int n = p.Value.ToObject<int>();
+                    int n = items != null ? items.Count : p.Value.ToObject<int>();
                     GameObject owner = (target as Component)?.gameObject;
                     IList list = ft.IsArray ? Array.CreateInstance(elem, n) : (IList)Activator.CreateInstance(ft);
                     for (int i = 0; i < n; i++)
                     {
-                        Object o = owner != null ? MakeObject(elem, p.Name + i, owner, 3, new HashSet<Type>()) : null;
+                        Object o = owner != null ? MakeObject(elem, p.Name + i, owner, 0, new HashSet<Type>()) : null;
+                        if (o != null && items != null) Apply(o, (JObject)items[i]);
                         if (ft.IsArray) list[i] = o; else list.Add(o);
                     }
                     f.SetValue(target, list);
