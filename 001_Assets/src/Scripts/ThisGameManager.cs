@@ -204,25 +204,23 @@ public class ThisGameManager : MonoBehaviour
         return result;
     }
 
+    // A reward as the game writes it: gold as a number, or "shopid-value" for a shop item.
     public static DRewardItem GetRewardFromString(string str)
     {
         if (string.IsNullOrEmpty(str)) return null;
-        string[] parts = str.Split(':');
-        if (parts.Length == 1)
+        long gold;
+        if (long.TryParse(str, out gold)) return GetRewardGold(gold);
+        string[] parts = str.Split('-');
+        DShopItem shopItem = DatabaseManager.Instance.GetShopItemsById(parts[0]);
+        if (shopItem == null) return null;
+        string value = parts.Length > 1 ? parts[1] : "";
+        ProductType type = shopItem.GetProductType();
+        if (type == ProductType.GOLD) return GetRewardGold(long.TryParse(value, out gold) ? gold : 0, shopItem.img_id);
+        return new DRewardItem()
         {
-            long gold;
-            return long.TryParse(parts[0], out gold) ? GetRewardGold(gold) : null;
-        }
-        ProductType type;
-        if (!Enum.TryParse(parts[0], true, out type)) return null;
-        DRewardItem reward = new DRewardItem() { productType = type, img_id = parts[1], value = "", time_expire = "" };
-        if (parts.Length > 2)
-        {
-            if (type == ProductType.GOLD) reward.value = parts[2];
-            else reward.time_expire = parts[2];
-        }
-        reward.produc_name = reward.img_id;
-        return reward;
+            id = shopItem.shopid, shopid = shopItem.shopid, value = value, time_expire = value,
+            produc_name = shopItem.produc_name, img_id = shopItem.img_id, productType = type
+        };
     }
 
     public static DRewardItem GetRewardGold(long gold, string imgId = "")

@@ -5,7 +5,8 @@ using UnityEngine.UI;
 using VKSdk;
 using VKSdk.UI;
 
-// The home screens' menu bar: its tabs (main menu, shop, community) and their notify dots,
+// The home screens' menu bar: its tabs (main menu, shop, community, profile, events, rankings, lessons,
+// tournaments) and their notify dots,
 // the puzzle energy, and the locking of its clicks while a game screen is on top.
 public class MenuBarController : MonoBehaviour
 {
@@ -100,6 +101,39 @@ public class MenuBarController : MonoBehaviour
     {
         LCommunity community = VKLayerController.Instance.GetLayer<LCommunity>() ?? (LCommunity)VKLayerController.Instance.ShowLayer("LCommunity");
         community.OpenTabFriend(index);
+    }
+
+    // The profile; its mail notice opens the inbox (tab 2).
+    public void OpenTabUserInfo(int tabIndex = 0)
+    {
+        LUserInfo userInfo = VKLayerController.Instance.GetLayer<LUserInfo>() ?? (LUserInfo)VKLayerController.Instance.ShowLayer("LUserInfo");
+        if (tabIndex == 2) userInfo.FirstOpenTabInbox();
+        else if (tabIndex == 1) userInfo.FirstOpenTabBag(0);
+        else userInfo.FirstOpenTabStatistic();
+    }
+
+    public void OpenTabEvent()
+    {
+        if (VKLayerController.Instance.IsCurrentLayer("LEvent")) return;
+        VKLayerController.Instance.ShowLayer("LEvent");
+    }
+
+    public void OpenTabRank()
+    {
+        if (VKLayerController.Instance.IsCurrentLayer("LRank")) return;
+        VKLayerController.Instance.ShowLayer("LRank");
+    }
+
+    public void OpenTabKnowledge()
+    {
+        if (VKLayerController.Instance.IsCurrentLayer("LKnowledge")) return;
+        VKLayerController.Instance.ShowLayer("LKnowledge");
+    }
+
+    public void OpenTabTournament()
+    {
+        if (VKLayerController.Instance.IsCurrentLayer("LTournament")) return;
+        VKLayerController.Instance.ShowLayer("LTournament");
     }
     #endregion
 

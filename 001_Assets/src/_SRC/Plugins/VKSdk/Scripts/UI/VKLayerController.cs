@@ -109,12 +109,16 @@ namespace VKSdk.UI
             }
         }
 
-        /// <summary>Closes the layer (VKLayer.Close comes here): it hides and is destroyed, the one below comes back.</summary>
+        /// <summary>Closes the layer (VKLayer.Close comes here): a popup's close is done, it hides and is destroyed, the one below comes back.</summary>
         public void HideLayer(VKLayer layer)
         {
             if (layer == null || !layers.Contains(layer)) return;
             bool wasTop = layers.Last() == layer;
             layers.Remove(layer);
+            if (layer.position != VKLayer.Position.Bootom)
+            {
+                layer.OnLayerPopupCloseDone();
+            }
             layer.DisableLayer();
             layer.HideLayer();
             Destroy(layer.gameObject);
@@ -122,12 +126,7 @@ namespace VKSdk.UI
 
             if (wasTop && layers.Count > 0)
             {
-                VKLayer top = layers.Last();
-                top.EnableLayer();
-                if (layer.position != VKLayer.Position.Bootom)
-                {
-                    top.OnLayerPopupCloseDone();
-                }
+                layers.Last().EnableLayer();
             }
         }
 
