@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using UnityEngine;
+using VKSdk.UI;
+using Xunit;
 
 /// <summary>Each test starts the engine afresh, with its own data folder (PlayerPrefs, persistent data).</summary>
 public abstract class GameTest : IDisposable
@@ -14,6 +16,17 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("UNITY_DATA_PATH", dataPath);
         PlayerLoop.Reset();
         Sfs2X.SmartFoxServer.Reset();
+    }
+
+    /// <summary>The program's start as the Host runs it, signed in as a guest, run until the main menu shows and the
+    /// game server's client is logged in.</summary>
+    protected static void StartSignedIn(TestServer server)
+    {
+        Program.LoadFirstScene(server.url);
+        Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsCurrentLayer("LMainMenu")
+            && SfsChessManager.Instance != null && SfsChessManager.Instance.IsConnected()
+            && Sfs2X.SmartFoxServer.GetUser(DatabaseManager._user.userid.ToString()) != null, 3000));
+        PlayerLoop.RunFrames(5);
     }
 
     public virtual void Dispose()
