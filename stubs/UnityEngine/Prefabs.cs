@@ -162,11 +162,15 @@ namespace UnityEngine
         /// <summary>Applies a prefab data file: field name to value; an array of engine objects given as a count
         /// gets that many new elements, filled as any child, and given as a list of objects one such element for
         /// each, with the fields that object sets; a nested object sets the fields of the object the field holds, a name
-        /// sets a prefab or asset of that name, and "activeSelf" whether the object starts active.</summary>
+        /// sets a prefab or asset of that name, "activeSelf" whether the object starts active, and on an object "component"
+        /// adds that component, filled as any child (a reference to the screen above it points at that screen).</summary>
         public static void Apply(object target, JObject data)
         {
             if (target is GameObject go)
             {
+                // "component": a list's item made inside the screen that holds it, its references to that screen kept
+                Type added = data["component"] != null ? FindType((string)data["component"]) : null;
+                if (added != null && go.GetComponent(added) == null) Fill(go.AddComponent(added), 1, new HashSet<Type> { added });
                 foreach (Component c in go.components) if (c is MonoBehaviour) Apply(c, data);
                 return;
             }
