@@ -9,6 +9,12 @@ public class ProfileShopEventTests : GameTest
 {
     readonly TestServer server = new TestServer();
 
+    public ProfileShopEventTests()
+    {
+        // As in a new process: the last test's signed-in user is not in memory to be saved into this test's data folder.
+        DatabaseManager._userCache = null;
+    }
+
     public override void Dispose()
     {
         base.Dispose();
@@ -31,5 +37,21 @@ public class ProfileShopEventTests : GameTest
         LUserInfo userInfo = Layer<LUserInfo>();
         Assert.True(PlayerLoop.RunUntil(() => userInfo.tabStatistic.txtWinRate.text == "60.0%", 600));
         Assert.Equal("5", userInfo.tabStatistic.txtTotalLose.text);
+    }
+
+    [Fact]
+    public void BagUsesAnItemAndShowsAnExpiredOneAsExpired()
+    {
+        StartSignedIn(server);
+        MenuBarController.Instance.OpenTabUserInfo(1);
+        TabLUserInfoBag bag = Layer<LUserInfo>().tabBag;
+        Assert.True(PlayerLoop.RunUntil(() => bag.uiItems.Count(i => i.gameObject.activeSelf) == 3, 600));
+        bag.uiItems.First(i => i.dItem.img_id == "board_default_1").BtItemClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => DatabaseManager.Instance.GetBoardUsing() == "board_default_1", 600));
+        Assert.True(bag.uiItems.First(i => i.dItem.img_id == "board_default_1").goTick.activeSelf);
+
+        bag.uiItems.First(i => i.dItem.img_id == "board_2").BtItemClickListener();
+        Assert.Equal("EXPIRED", Layer<LPopup>().txtTitle.text);
+        Assert.Equal(1, server.server.requests.Count(r => r.path.EndsWith("/bagUseItem")));
     }
 }
