@@ -54,4 +54,25 @@ public class ProfileShopEventTests : GameTest
         Assert.Equal("EXPIRED", Layer<LPopup>().txtTitle.text);
         Assert.Equal(1, server.server.requests.Count(r => r.path.EndsWith("/bagUseItem")));
     }
+
+    [Fact]
+    public void InboxReadsAMailAndClaimsItsGoldAndItem()
+    {
+        StartSignedIn(server);
+        MenuBarController.Instance.OpenTabUserInfo(2);
+        TabLUserInfoInbox inbox = Layer<LUserInfo>().tabInbox;
+        Assert.True(PlayerLoop.RunUntil(() => MenuBarController.Instance.txtMailCount.text == "2", 600));
+        UITabInboxItem mail = inbox.infiniteMailScroll.GetComponentsInChildren<UITabInboxItem>().First(i => i.dItem.id == "701");
+        mail.BtItemClickListener();
+        LInboxInfo info = Layer<LInboxInfo>();
+        Assert.Equal("Quà tân thủ", info.txtTitle.text);
+        info.BtAcceptClickListener();
+
+        LReward reward = Layer<LReward>();
+        Assert.Equal("avatar_2", reward.uiItems.Single(i => i.gameObject.activeSelf).dReward.img_id);
+        Assert.Equal(70000, DatabaseManager._user.gold_money);
+        Assert.Equal("2025-06-16 08:30:00", DatabaseManager.Instance.GetBagItem(ProductType.AVATAR, "avatar_2").time_expire);
+        Assert.Equal("1", MenuBarController.Instance.txtMailCount.text);
+        Assert.True(mail.dItem.IsRead());
+    }
 }
