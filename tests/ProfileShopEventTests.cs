@@ -75,4 +75,23 @@ public class ProfileShopEventTests : GameTest
         Assert.Equal("1", MenuBarController.Instance.txtMailCount.text);
         Assert.True(mail.dItem.IsRead());
     }
+
+    [Fact]
+    public void AnotherPlayersDetailFromTheFriendListAndAReport()
+    {
+        StartSignedIn(server);
+        MenuBarController.Instance.OpenTabFriend(0);
+        LCommunity community = Layer<LCommunity>();
+        Assert.True(PlayerLoop.RunUntil(() => community.GetComponentsInChildren<UITabFriendItem>().Any(i => i.dFriendData?.friend_id == "1002"), 600));
+        community.GetComponentsInChildren<UITabFriendItem>().First(i => i.dFriendData?.friend_id == "1002").BtFriendItemClick();
+        LUserDetail detail = Layer<LUserDetail>();
+        Assert.True(PlayerLoop.RunUntil(() => detail.txtWinRate.text == "60.0%", 600));
+        Assert.Equal("1002", detail.txtUserId.text);
+
+        detail.BtReportClickListener();
+        LReportPopup report = Layer<LReportPopup>();
+        report.BtReportClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => !VKLayerController.Instance.IsLayerExisted("LReportPopup"), 600));
+        Assert.Contains("user_report=1002", server.server.requests.Single(r => r.path.EndsWith("/reportUser")).body);
+    }
 }
