@@ -94,4 +94,28 @@ public class ProfileShopEventTests : GameTest
         Assert.True(PlayerLoop.RunUntil(() => !VKLayerController.Instance.IsLayerExisted("LReportPopup"), 600));
         Assert.Contains("user_report=1002", server.server.requests.Single(r => r.path.EndsWith("/reportUser")).body);
     }
+
+    [Fact]
+    public void ShopBuysAnItemWithGoldAndAsksAGuestToSignInForGao()
+    {
+        StartSignedIn(server);
+        MenuBarController.Instance.OpenTabShop(2);
+        LShop shop = Layer<LShop>();
+        shop.tabOther.uiItems.Single(i => i.gameObject.activeSelf && i.dItem.img_id == "avatar_2").BtItemClickListener();
+        LShopPopup days = Layer<LShopPopup>();
+        Assert.Equal("30,000", days.txtDayPrices[1].text);
+        days.BtBuyClickListener();
+        Layer<LPopup>().BtOkClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => DatabaseManager._user.gold_money == 45000, 600));
+        Assert.Equal("SUCCESS", Layer<LPopup>().txtTitle.text);
+        Assert.Contains("shop_id=3&real_price=5000", server.server.requests.Single(r => r.path.EndsWith("/shopBuy")).body);
+
+        Layer<LPopup>().BtCancelClickListener();
+        shop.tabSlide.Init(0);
+        shop.OnTabChange();
+        Assert.True(PlayerLoop.RunUntil(() => shop.tabGold.gao == 100000, 600));
+        shop.tabGold.goGoldItemContent.GetComponentsInChildren<UITabGoldPackageItem>().First().BtItemClickListener();
+        Assert.Equal("50_PopupContents/BG_MUST_LOGIN_CALLANIA", Layer<LPopup>().txtContent.text);
+        Assert.False(Answered("buyGoldByGao"));
+    }
 }
