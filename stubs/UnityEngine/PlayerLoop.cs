@@ -29,7 +29,9 @@ namespace UnityEngine
         /// <summary>Ends every object and clears the engine's state (time, PlayerPrefs cache, scenes), as a fresh start.</summary>
         public static void Reset()
         {
-            foreach (GameObject go in live.ToArray()) if (go.transform.parentValue == null) DestroyNow(go, true);
+            // An OnDestroy may ask a manager that has just ended for its Instance, making it anew: that one ends too.
+            for (int round = 0; round < 3 && live.Count > 0; round++)
+                foreach (GameObject go in live.ToArray()) if (go.transform.parentValue == null) DestroyNow(go, true);
             live.Clear(); routines.Clear(); destroyQueue.Clear(); delayed.Clear();
             onFrame = null;
             realTimeWork = () => false;
