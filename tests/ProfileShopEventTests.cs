@@ -101,6 +101,7 @@ public class ProfileShopEventTests : GameTest
         StartSignedIn(server);
         MenuBarController.Instance.OpenTabShop(2);
         LShop shop = Layer<LShop>();
+        Assert.True(PlayerLoop.RunUntil(() => shop.tabOther.uiItems.Any(i => i.gameObject.activeSelf && i.dItem.img_id == "avatar_2"), 600));
         shop.tabOther.uiItems.Single(i => i.gameObject.activeSelf && i.dItem.img_id == "avatar_2").BtItemClickListener();
         LShopPopup days = Layer<LShopPopup>();
         Assert.Equal("30,000", days.txtDayPrices[1].text);
