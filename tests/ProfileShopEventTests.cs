@@ -27,6 +27,21 @@ public class ProfileShopEventTests : GameTest
         return VKLayerController.Instance.GetLayer<T>();
     }
 
+    /// <summary>The events screen opened from the menu bar, and a click on the event of that type in its list.</summary>
+    static void OpenEvent(string type)
+    {
+        if (!VKLayerController.Instance.IsLayerExisted("LEvent")) MenuBarController.Instance.OpenTabEvent();
+        LEvent events = Layer<LEvent>();
+        Assert.True(PlayerLoop.RunUntil(() => events.GetComponentsInChildren<UILEventItem>().Any(i => i.dItem?.type == type), 600), type);
+        events.GetComponentsInChildren<UILEventItem>().First(i => i.dItem.type == type).ButtonItemClickListener();
+    }
+
+    static void CloseReward(long gold)
+    {
+        Layer<LReward>().BtCloseClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => DatabaseManager._user.gold_money == gold, 600));
+    }
+
     bool Answered(string path) { return server.server.requests.Any(r => r.path.EndsWith("/" + path)); }
 
     [Fact]
@@ -118,5 +133,60 @@ public class ProfileShopEventTests : GameTest
         shop.tabGold.goGoldItemContent.GetComponentsInChildren<UITabGoldPackageItem>().First().BtItemClickListener();
         Assert.Equal("50_PopupContents/BG_MUST_LOGIN_CALLANIA", Layer<LPopup>().txtContent.text);
         Assert.False(Answered("buyGoldByGao"));
+    }
+
+    [Fact]
+    public void EventsDailyRewardFirstPurchaseAndPigBankClaimTheirRewards()
+    {
+        StartSignedIn(server);
+        OpenEvent("2");
+        Layer<LEventDailyReward>().BtReceivedClickListener();
+        Assert.Equal("1000", Layer<LReward>().uiItems.Single(i => i.gameObject.activeSelf).dReward.value);
+        CloseReward(51000);
+
+        OpenEvent("1");
+        Layer<LEventFirstPurchase>().BtReceivedClickListener();
+        Assert.Equal(2, Layer<LReward>().uiItems.Count(i => i.gameObject.activeSelf));
+        CloseReward(60000);
+        Assert.NotNull(DatabaseManager.Instance.GetBagItem(ProductType.BORDER, "border_2"));
+
+        OpenEvent("6");
+        LEventPig pig = Layer<LEventPig>();
+        Assert.True(pig.goReceives[0].activeSelf && !pig.goReceives[1].activeSelf);
+        pig.BtReceiveClickListener(0);
+        Assert.True(PlayerLoop.RunUntil(() => pig.goReceiveds[0].activeSelf, 600));
+        Assert.Contains("point=50", server.server.requests.Single(r => r.path.EndsWith("/eventPigReceive")).body);
+        CloseReward(60000);
+    }
+
+    [Fact]
+    public void EventsLuckySpinAndLuckyNumberRefuseThenPlay()
+    {
+        StartSignedIn(server);
+        OpenEvent("99");
+        LEventLuckySpin spin = Layer<LEventLuckySpin>();
+        spin.BtSpinClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsLayerExisted("LReward"), 3000));
+        Assert.True(spin.uiRewards[2].goReceived.activeSelf);
+        CloseReward(55000);
+        spin.BtSpinClickListener();
+        Assert.Equal("50_PopupContents/LK_NOTENOUGH_GOLD", Layer<LPopup>().txtContent.text);
+        Assert.Equal(1, server.server.requests.Count(r => r.path.EndsWith("/spinDo")));
+        Layer<LPopup>().BtCancelClickListener();
+        spin.BtCloseClickListener();
+
+        OpenEvent("9");
+        LEventLuckyNumber number = Layer<LEventLuckyNumber>();
+        Assert.True(PlayerLoop.RunUntil(() => number.goCreate.activeSelf, 600));
+        number.BtAcceptClickListener();
+        Assert.Equal("0_Event/LN_NUMBER_NONE", Layer<LPopup>().txtContent.text);
+        Layer<LPopup>().BtOkClickListener();
+        number.BtCreateClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => number.txtNumbers[5].text == "6", 600));
+        number.BtAcceptClickListener();
+        Layer<LPopup>().BtOkClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => number.goMyNumber.activeSelf, 600));
+        Assert.Equal(45000, DatabaseManager._user.gold_money);
+        Assert.Equal("56", number.txtLastNumber.text);
     }
 }
