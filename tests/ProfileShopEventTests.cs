@@ -189,4 +189,31 @@ public class ProfileShopEventTests : GameTest
         Assert.Equal(45000, DatabaseManager._user.gold_money);
         Assert.Equal("56", number.txtLastNumber.text);
     }
+
+    [Fact]
+    public void FreeGoldAndAGiftCodeAreClaimed()
+    {
+        StartSignedIn(server);
+        MenuBarController.Instance.OpenTabShop(0);
+        LShop shop = Layer<LShop>();
+        Assert.True(PlayerLoop.RunUntil(() => shop.tabGold.uiGoldFree.canGetReward, 600));
+        shop.tabGold.BtFreeGoldClickListener();
+        Assert.Equal("2000", Layer<LReward>().uiItems.Single(i => i.gameObject.activeSelf).dReward.value);
+        CloseReward(52000);
+
+        MenuBarController.Instance.OpenTabUserInfo(0);
+        LUserInfo userInfo = Layer<LUserInfo>();
+        userInfo.tabSlide.Init(4);
+        userInfo.OnTabChange();
+        userInfo.tabSetting.BtGiftcodeClickListener();
+        LGiftcode giftcode = Layer<LGiftcode>();
+        giftcode.BtGiftcodeClickListener();
+        Assert.Equal("50_PopupContents/GC_GIFTCODE_MISSING", VKSdk.Notify.VKNotifyController.Instance.txtNotify.text);
+        Assert.False(Answered("giftcode"));
+        giftcode.inpGiftcode.text = "TUONGKY2025";
+        giftcode.BtGiftcodeClickListener();
+        Assert.Equal(2, Layer<LReward>().uiItems.Count(i => i.gameObject.activeSelf));
+        Assert.Equal(60000, DatabaseManager._user.gold_money);
+        Assert.Contains("code=TUONGKY2025", server.server.requests.Single(r => r.path.EndsWith("/giftcode")).body);
+    }
 }
