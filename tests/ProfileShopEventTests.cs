@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using VKSdk.UI;
@@ -215,5 +216,37 @@ public class ProfileShopEventTests : GameTest
         Assert.Equal(2, Layer<LReward>().uiItems.Count(i => i.gameObject.activeSelf));
         Assert.Equal(60000, DatabaseManager._user.gold_money);
         Assert.Contains("code=TUONGKY2025", server.server.requests.Single(r => r.path.EndsWith("/giftcode")).body);
+    }
+
+    [Fact]
+    public void VipWithTooLittleGaoIsRefusedThenBought()
+    {
+        // A player who signed in with a Callania account on this device before, the password kept.
+        Directory.CreateDirectory(Path.Combine(dataPath, "persistent"));
+        File.WriteAllText(Path.Combine(dataPath, "persistent", "TUONGKY_SETTING"),
+            "{\"savePasswordOn\":true,\"username\":\"kythu1001\",\"password\":\"bWF0a2hhdTE=\",\"signinType\":3}");
+        string gao = server.Read("api/getGaoCallania.json");
+        server.Write("api/getGaoCallania.json", gao.Replace("100000", "1000"));
+        StartSignedIn(server);
+        Assert.Equal(SigninType.GAMETV, DatabaseManager._signinType);
+        MenuBarController.Instance.OpenTabShop(0);
+        TabLShopGoldPackage tabGold = Layer<LShop>().tabGold;
+        Assert.True(PlayerLoop.RunUntil(() => tabGold.gao == 1000, 600));
+        tabGold.BtVipClickListener(tabGold.uiVipPackages[0]);
+        Layer<LVipPopup>().BtBuyCALLANIAClickListener();
+        Assert.Equal("50_PopupContents/BG_NOT_ENOUGHT_GAO", Layer<LPopup>().txtContent.text);
+        Layer<LPopup>().BtCancelClickListener();
+        Layer<LVipPopup>().BtCloseClickListener();
+
+        server.Write("api/getGaoCallania.json", gao);
+        tabGold.BtRefreshGaoClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => tabGold.gao == 100000, 600));
+        tabGold.BtVipClickListener(tabGold.uiVipPackages[0]);
+        LVipPopup vip = Layer<LVipPopup>();
+        vip.BtBuyCALLANIAClickListener();
+        Layer<LPopup>().BtOkClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => vip.goReceived.activeSelf, 600));
+        Assert.NotNull(DatabaseManager.Instance.GetBagItem(ProductType.VIP, "callania.tuongky.vip7"));
+        Assert.Contains("shopid=8", server.server.requests.Single(r => r.path.EndsWith("/buyVipByGao")).body);
     }
 }
