@@ -161,7 +161,7 @@ public class ProfileShopEventTests : GameTest
     }
 
     [Fact]
-    public void EventsLuckySpinAndLuckyNumberRefuseThenPlay()
+    public void EventsLuckySpinAndLuckyNumberRefuseThenPlayAndTheSpinsHistoryShows()
     {
         StartSignedIn(server);
         OpenEvent("99");
@@ -174,6 +174,9 @@ public class ProfileShopEventTests : GameTest
         Assert.Equal("50_PopupContents/LK_NOTENOUGH_GOLD", Layer<LPopup>().txtContent.text);
         Assert.Equal(1, server.server.requests.Count(r => r.path.EndsWith("/spinDo")));
         Layer<LPopup>().BtCancelClickListener();
+        spin.BtHistoryClickListener();
+        Assert.Equal("#1", Layer<LLuckySpinPopup>().uiItems[0].txtID.text);
+        Layer<LLuckySpinPopup>().BtCloseClickListener();
         spin.BtCloseClickListener();
 
         OpenEvent("9");
