@@ -161,7 +161,7 @@ public class ProfileShopEventTests : GameTest
     }
 
     [Fact]
-    public void EventsLuckySpinAndLuckyNumberRefuseThenPlayAndTheSpinsHistoryShows()
+    public void EventsLuckySpinAndLuckyNumberRefuseThenPlay()
     {
         StartSignedIn(server);
         OpenEvent("99");
