@@ -18,6 +18,12 @@ public class RoomTests : GameTest
 {
     readonly TestServer server = new TestServer();
 
+    /// <summary>A fresh program: no user's cache left from a start before this one in the process.</summary>
+    public RoomTests()
+    {
+        DatabaseManager._userCache = null;
+    }
+
     public override void Dispose()
     {
         base.Dispose();
@@ -114,20 +120,35 @@ public class RoomTests : GameTest
         var rows = viewer.GetComponentsInChildren<UILViewerItem>().Where(r => r.gameObject.activeSelf).ToList();
         Assert.Equal(new[] { "1350", "1650" }, rows.Select(r => r.uiPlayerInfo.txtElo.text));
     }
-}
-public class ProbeTests : GameTest
-{
+
     [Fact]
-    public void Probe()
+    public void RoomDetailLogListsWhoEnteredAndLeft()
     {
-        var go = (GameObject)Object.Instantiate(Resources.Load<GameObject>("Layers/LGamePlay"));
-        var g = go.GetComponent<LGamePlay>();
-        Assert.False(g.uiEvalScore._score.goScore.activeSelf);
-        Assert.Equal(4, g.uiEvalScore._score.txtScores.Count);
-        Assert.Equal(300, g.uiEvalScore._score.tranPos[1].localPosition.x);
-        Assert.NotNull(g.uiEvalScore._score.goDotLoadingChildPrefab.GetComponent<UnityEngine.UI.Image>());
-        Assert.NotNull(g.uiEvalScore.chessArrowPool.prefab.GetComponent<ChessLessonArrow>());
-        Assert.Equal(5, g.uiEvalScore.cScoreStatus.Length);
-        Assert.Equal(2, g.uiBubble.strColorPlayers.Length);
+        Room room = GameRoom("2001");
+        StartSignedIn(server);
+        JoinRoom(room);
+
+        Game.ButtonRoomInfoClickListener();
+        LRoomDetail detail = VKLayerController.Instance.GetLayer<LRoomDetail>();
+        detail.BtLogClickListener();
+        Assert.Contains(SmartFoxServer.Requests, r => r is ExtensionRequest e && e.Command == "getLogUserEnterExit" && e.Room == room);
+        var logs = new SFSArray();
+        foreach (var (name, action) in new[] { ("Ky2001", "Enter"), ("Ky3001", "Enter"), ("Ky3001", "Exit") })
+        {
+            var log = new SFSObject();
+            log.PutUtfString("displayName", name);
+            log.PutUtfString("action", action);
+            log.PutLong("time", 1700000000000);
+            logs.AddSFSObject(log);
+        }
+        var answer = new SFSObject();
+        answer.PutSFSArray("logs", logs);
+        Answer("getLogUserEnterExit", answer, room);
+        PlayerLoop.RunFrames(3);
+
+        var rows = detail.vkScrollLog.GetComponentsInChildren<UILRoomDetailLogItem>().Where(r => r.gameObject.activeSelf).ToList();
+        Assert.Equal(3, rows.Count);
+        Assert.EndsWith("Ky3001 <color=" + VKCommon.HEX_RED_LIGHT + ">LOG_EXIT_ROOM</color>", rows[2].txtLog.text);
+        Assert.False(detail.goLogEmpty.activeSelf);
     }
 }
