@@ -53,13 +53,15 @@ public class RoomTests : GameTest
     }
 
     /// <summary>A game room of the lobby, its detail holding its players as the game server keeps them.</summary>
-    static Room GameRoom(params string[] players)
+    static Room GameRoom(params string[] players) { return LockedRoom("", players); }
+
+    static Room LockedRoom(string password, params string[] players)
     {
         SFSObject details = new SfsRoomConfig { roomName = "ban" + players.Length, roomBet = 1000, gameTime = 900, turnTime = 120 }.GetSfsObject();
-        var settings = new RoomSettings("ban" + players.Length) { GroupId = "games", IsGame = true, MaxUsers = 2, MaxSpectators = 10 };
+        var settings = new RoomSettings("ban" + players.Length) { GroupId = "games", IsGame = true, MaxUsers = 2, MaxSpectators = 10, Password = password };
         settings.Variables.Add(new SFSRoomVariable("roomDetails", details));
         Room room = SmartFoxServer.CreateRoom(settings);
-        foreach (string p in players) Other(p, 1200, room);
+        foreach (string p in players) SmartFoxServer.JoinRoom(Other(p, 1200), room, false, password);
         return room;
     }
 
@@ -71,27 +73,51 @@ public class RoomTests : GameTest
 
     static LGamePlay Game { get { return VKLayerController.Instance.GetLayer<LGamePlay>(); } }
 
-    /// <summary>From the main menu: the lobby's room list, "join room", the room's number typed in; then the game
-    /// server puts the player in the room's detail and answers the playing info (a game in progress when given).</summary>
-    void JoinRoom(Room room, SFSObject gameDetails = null)
+    /// <summary>From the main menu to the lobby's rooms of the player's level, its first-visit rule closed.</summary>
+    static TabLLobbyRoom OpenLobbyRooms()
     {
         VKLayerController.Instance.GetLayer<LMainMenu>().BtCoTuongClickListener();
         Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsCurrentLayer("LLobby"), 300));
         LLobby lobby = VKLayerController.Instance.GetLayer<LLobby>();
         lobby.tabChoice.BtRoom1ClickListener();
         PlayerLoop.RunFrames(3);
-        lobby.tabRoom.OnDropDownPlayNowChange(lobby.tabRoom.dropPlayNow.captionText);
+        VKLayerController.Instance.GetLayer<LTournamentRule>().BtBackClickListener();
+        PlayerLoop.RunFrames(3);
+        return lobby.tabRoom;
+    }
+
+    /// <summary>The lobby's "join room" with the room's number typed in; then the game server seats the players.</summary>
+    static void JoinRoom(Room room, SFSObject gameDetails = null)
+    {
+        TabLLobbyRoom rooms = OpenLobbyRooms();
+        rooms.OnDropDownPlayNowChange(rooms.dropPlayNow.captionText);
         LLobbyPopup popup = VKLayerController.Instance.GetLayer<LLobbyPopup>();
         popup.inpJoinRoomID.text = room.Id.ToString();
         popup.BtJoinRoomClickListener();
+        Seat(room, gameDetails);
+    }
+
+    /// <summary>The lobby's "create room" at its first bet; then the game server seats the player.</summary>
+    static Room CreateRoom()
+    {
+        TabLLobbyRoom rooms = OpenLobbyRooms();
+        rooms.dropCreate.value = 1;
+        rooms.OnDropDownCreateChange(rooms.dropCreate.captionText);
+        Room room = SmartFoxServer.Rooms.Last();
+        Seat(room, null);
+        return room;
+    }
+
+    /// <summary>Once the game shows, the game server puts the room's players in its detail and answers the playing
+    /// info, the first player the room's master and red, a game in progress when given.</summary>
+    static void Seat(Room room, SFSObject gameDetails)
+    {
         Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsCurrentLayer("LGamePlay"), 300));
         SFSObject details = (SFSObject)room.GetVariable("roomDetails").GetSFSObjectValue();
         List<User> players = room.PlayerList;
         for (int i = 0; i < players.Count; i++)
         {
-            SFSObject info;
-            lock (SmartFoxServer.Accounts) info = SmartFoxServer.Accounts[players[i].Name];
-            details.PutSFSObject("player" + (i + 1), info);
+            lock (SmartFoxServer.Accounts) details.PutSFSObject("player" + (i + 1), SmartFoxServer.Accounts[players[i].Name]);
         }
         var playing = new SFSObject();
         playing.PutUtfString("roomMaster", players[0].Name);
@@ -150,5 +176,62 @@ public class RoomTests : GameTest
         Assert.Equal(3, rows.Count);
         Assert.EndsWith("Ky3001 <color=" + VKCommon.HEX_RED_LIGHT + ">LOG_EXIT_ROOM</color>", rows[2].txtLog.text);
         Assert.False(detail.goLogEmpty.activeSelf);
+    }
+
+    /// <summary>Another player in the lobby, on a screen of the lobby.</summary>
+    static void InLobby(string name, string position, long money)
+    {
+        User user = Other(name, 1200, SmartFoxServer.Rooms[0]);
+        SFSObject info;
+        lock (SmartFoxServer.Accounts) info = SmartFoxServer.Accounts[name];
+        info.PutLong("money", money);
+        SmartFoxServer.SetUserVariables(user, new List<UserVariable> { new SFSUserVariable("position", position) });
+    }
+
+    [Fact]
+    public void InviteAllSendsToThePlayersOfTheLobbyScreenWhoCanPay()
+    {
+        StartSignedIn(server);
+        Room room = CreateRoom();
+        InLobby("4001", "LLobbyRoom1", 20000);
+        InLobby("4002", "LLobbyRoom2", 20000);
+        InLobby("4003", "LLobbyRoom1", 500);
+        InLobby("4004", "LLobbyRoom1", 9000);
+
+        Game.ButtonInviteClickListener(false);
+        Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsLayerExisted("LInvite"), 100));
+        LInvite invite = VKLayerController.Instance.GetLayer<LInvite>();
+        Assert.Equal(2, invite.GetComponentsInChildren<UILInviteItem>().Count(r => r.gameObject.activeSelf));
+        invite.BtInviteAllClickListener();
+
+        InviteUsersRequest sent = SmartFoxServer.Requests.OfType<InviteUsersRequest>().Single();
+        Assert.Equal(new[] { "4001", "4004" }, sent.InvitedUsers.Cast<User>().Select(u => u.Name).OrderBy(n => n));
+        Assert.Equal(room.Id, sent.Params.GetInt("roomId"));
+    }
+
+    [Fact]
+    public void InviteReceivedInTheLobbyAndAcceptedJoinsThatRoomWithItsPassword()
+    {
+        Room room = LockedRoom("123", "2001");
+        StartSignedIn(server);
+        OpenLobbyRooms();
+
+        SFSObject invite = Info("2001", 1300);
+        invite.PutUtfString("command", "invite");
+        invite.PutInt("roomId", room.Id);
+        invite.PutLong("roomBet", 1000);
+        invite.PutUtfString("password", "123");
+        SmartFox client = SfsChessManager.Instance._sfs;
+        client.Dispatch(new Sfs2X.Core.SFSEvent(Sfs2X.Core.SFSEvent.INVITATION, new Dictionary<string, object>
+            { { "invitation", new Sfs2X.Entities.Invitation.Invitation(SmartFoxServer.GetUser("2001"), client.MySelf, 15, invite) } }));
+        Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsLayerExisted("LInviteLobby"), 100));
+        LInviteLobby popup = VKLayerController.Instance.GetLayer<LInviteLobby>();
+        Assert.Equal("2001", popup.txtUserId.text);
+        popup.BtOkClickListener();
+
+        Seat(room, null);
+        Assert.Contains(client.MySelf, room.PlayerList);
+        Assert.Equal("123", SmartFoxServer.Requests.OfType<JoinRoomRequest>().Last().Password);
+        Assert.Equal("2001", Game.uiEnemy.player.uid);
     }
 }
