@@ -5,6 +5,7 @@ using Sfs2X.Entities;
 using Sfs2X.Entities.Data;
 using Sfs2X.Entities.Variables;
 using Sfs2X.Requests;
+using Sfs2X.Util;
 using UnityEngine;
 using VKSdk;
 using VKSdk.Notify;
@@ -233,5 +234,68 @@ public class RoomTests : GameTest
         Assert.Contains(client.MySelf, room.PlayerList);
         Assert.Equal("123", SmartFoxServer.Requests.OfType<JoinRoomRequest>().Last().Password);
         Assert.Equal("2001", Game.uiEnemy.player.uid);
+    }
+
+    /// <summary>A game in progress as the game server sends it: the board after these moves from the start, red to
+    /// play after an even number of them.</summary>
+    static SFSObject GameInProgress(string[] moves, params string[] players)
+    {
+        char[,] board = ThisGameManager.GetCharBoardFromFen(ThisGameManager.ConvertFENMovesToFEN(ThisGameManager.FEN_START + " moves " + string.Join(" ", moves))[0]);
+        var pieces = new SFSArray();
+        for (int r = 0; r < 10; r++)
+            for (int c = 0; c < 9; c++)
+                if (board[r, c] != ' ')
+                    pieces.AddSFSObject(new SfsPiece { col = c, row = 9 - r, isRed = char.IsUpper(board[r, c]), rank = ChessBase.GetServerStringTypeByFEN(board[r, c]) }.GetSFSObject());
+        var details = new SFSObject();
+        details.PutSFSArray("pieces", pieces);
+        details.PutBool("isRedTurn", moves.Length % 2 == 0);
+        details.PutInt("moveCount", moves.Length);
+        var list = new SFSArray();
+        foreach (string p in players) lock (SmartFoxServer.Accounts) list.AddSFSObject(SmartFoxServer.Accounts[p]);
+        var game = new SFSObject();
+        game.PutSFSObject("boardDetails", details);
+        game.PutSFSArray("playerList", list);
+        game.PutUtfString("currentTurn", players[moves.Length % 2]);
+        game.PutInt("turnTime", 10);
+        game.PutInt("gameTime", 900);
+        return game;
+    }
+
+    [Fact]
+    public void EvalScoreOfAWatchedGameIsComputedDrawnAndAPositionSelectedLoadsItsBoard()
+    {
+        string[] moves = { "h2e2", "h9g7", "e2e6" };
+        Room room = GameRoom("2001", "2002");
+        StartSignedIn(server);
+        JoinRoom(room, GameInProgress(moves, "2001", "2002"));
+        Assert.Equal("3/1", Game.txtEvalScore.text);
+
+        Game.ButtonEvalScoreClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => SmartFoxServer.Requests.Any(r => r is ExtensionRequest e && e.Command == "getGameLog"), 300));
+        Assert.Equal("2/1", Game.txtEvalScore.text);
+        string log = "{\"actions\":[{\"time\":1,\"guserid\":\"2001\",\"action\":\"STAR\",\"actionObj\":{\"startPlayer\":["
+            + "{\"userid\":\"2001\",\"displayName\":\"Ky2001\",\"isRedSide\":true},{\"userid\":\"2002\",\"displayName\":\"Ky2002\",\"isRedSide\":false}]}}";
+        foreach (string m in moves)
+        {
+            log += ",{\"time\":2,\"guserid\":\"2001\",\"action\":\"MOVE\",\"actionObj\":{\"moveP\":{\"col\":" + (m[0] - 'a') + ",\"row\":" + m[1]
+                + "},\"targetP\":{\"rank\":\"NONE\"},\"toC\":" + (m[2] - 'a') + ",\"toR\":" + m[3] + "}}";
+        }
+        var answer = new SFSObject();
+        answer.PutByteArray("data", new ByteArray(System.Text.Encoding.UTF8.GetBytes(log + "]}")));
+        Answer("getGameLog", answer, room);
+        UILGamePlayScore chart = Game.uiEvalScore._score;
+        Assert.True(PlayerLoop.RunUntil(() => chart.vkLineRedChart.points.Count == 3, 300));
+
+        GameServer.Request eval = server.server.requests.Single(r => r.path == "/api/aiEvalScore");
+        Assert.Contains("moves%20h2e2%20h9g7%20e2e6", eval.body);
+        Assert.True(chart.IsActive());
+        Assert.Equal(new[] { 0f, 0f }, chart.vkLineRedChart.points.Take(2).Select(p => p.y));
+        Assert.True(chart.vkLineRedChart.points[2].y > 0);
+        Assert.Equal("-2", chart.txtScores[3].text);
+
+        chart.SelectDot(new Vector3(chart.vkLineRedChart.points[0].x, 0, 0));
+        var pieces = GamePlayManager.Instance.GetListSfsPieces();
+        Assert.Contains(pieces, p => p.col == 4 && p.row == 2 && p.isRed && p.rank == "CANNON");
+        Assert.Contains(pieces, p => p.col == 4 && p.row == 6 && !p.isRed && p.rank == "PAWN");
     }
 }

@@ -1,8 +1,9 @@
 // Stand-in for the game's web API server: plain HTTP on 127.0.0.1 answering each path with the file of that
 // path in the folder it is given (the path as is, or with ".json" added); no such file is a 404. In the text it
 // sends, "${server}" becomes its own address, so that the links a file gives point back at it. Each request
-// is logged (Debug.Log) and kept in `requests`. A sign-in answer it sends (data with a userid and a token) puts that
-// account in the SmartFox stand-in's zone, as the game's two servers read one database.
+// is logged (Debug.Log) and kept in `requests`. The path of a service behind the web API (`computed`) is answered
+// by that service's stand-in, computed from the request's body. A sign-in answer it sends (data with a userid and a
+// token) puts that account in the SmartFox stand-in's zone, as the game's two servers read one database.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -28,6 +29,11 @@ public class GameServer : IDisposable
     public string url { get { return "http://127.0.0.1:" + port; } }
     /// <summary>The requests received, in order.</summary>
     public readonly List<Request> requests = new List<Request>();
+    /// <summary>Paths answered by computing from the request's body: the stand-ins of the services behind the web API.</summary>
+    static readonly Dictionary<string, Func<string, string>> computed = new Dictionary<string, Func<string, string>>
+    {
+        { EvalService.Path, EvalService.Answer },
+    };
     readonly HttpListener listener = new HttpListener();
 
     public GameServer(string folder, int port = 0)
@@ -72,7 +78,12 @@ public class GameServer : IDisposable
         string file = Path.GetFullPath(Path.Combine(folder, Uri.UnescapeDataString(req.path).TrimStart('/')));
         if (!File.Exists(file)) file += ".json";
         byte[] answer;
-        if (file.StartsWith(folder) && File.Exists(file))
+        if (computed.TryGetValue(req.path, out Func<string, string> compute))
+        {
+            req.status = 200;
+            answer = Encoding.UTF8.GetBytes(compute(req.body));
+        }
+        else if (file.StartsWith(folder) && File.Exists(file))
         {
             req.status = 200;
             answer = File.ReadAllBytes(file);
