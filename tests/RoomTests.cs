@@ -298,4 +298,41 @@ public class RoomTests : GameTest
         Assert.Contains(pieces, p => p.col == 4 && p.row == 2 && p.isRed && p.rank == "CANNON");
         Assert.Contains(pieces, p => p.col == 4 && p.row == 6 && !p.isRed && p.rank == "PAWN");
     }
+
+    static SFSObject Result(string name, int elo, int eloAdd)
+    {
+        var result = new SFSObject();
+        result.PutUtfString("userName", name);
+        result.PutUtfString("money", "20000");
+        result.PutUtfString("moneyAdd", "0");
+        result.PutUtfString("elo", elo.ToString());
+        result.PutUtfString("eloAdd", eloAdd.ToString());
+        return result;
+    }
+
+    [Fact]
+    public void GameOverTakingEloAcrossABandOpensLevelUpFromOneRankToTheNext()
+    {
+        Room room = GameRoom("2001");
+        StartSignedIn(server);
+        JoinRoom(room, GameInProgress(new[] { "h2e2" }, "2001", Me));
+
+        var results = new SFSArray();
+        results.AddSFSObject(Result(Me, 1310, 110));
+        results.AddSFSObject(Result("2001", 1090, -110));
+        var gameOver = new SFSObject();
+        gameOver.PutUtfString("winner", Me);
+        gameOver.PutUtfString("winType", "RESIGN");
+        gameOver.PutUtfString("vanId", "900001");
+        gameOver.PutSFSArray("userList", results);
+        Answer("gameOver", gameOver, room);
+        Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsLayerExisted("LLevelUp"), 300));
+
+        LLevelUp levelUp = VKLayerController.Instance.GetLayer<LLevelUp>();
+        Assert.True(levelUp.goLevelUps[0].activeSelf);
+        Assert.False(levelUp.goLevelDowns[0].activeSelf);
+        Assert.Equal("RANK_1", levelUp.txtLevelBefore.text);
+        Assert.Equal("RANK_2", levelUp.txtLevelNew.text);
+        Assert.Equal(1310, DatabaseManager._user.elo);
+    }
 }
