@@ -335,4 +335,33 @@ public class RoomTests : GameTest
         Assert.Equal("RANK_2", levelUp.txtLevelNew.text);
         Assert.Equal(1310, DatabaseManager._user.elo);
     }
+
+    [Fact]
+    public void ReconnectRejoinsTheUnfinishedGameAndItsBoardIsBack()
+    {
+        string[] moves = { "h2e2" };
+        Room room = GameRoom("2001");
+        StartSignedIn(server);
+        JoinRoom(room, GameInProgress(moves, "2001", Me));
+        Assert.True(VKLayerController.Instance.IsLayerExisted("LLobby"));
+
+        SfsChessManager.Instance._sfs.Dispatch(new Sfs2X.Core.SFSEvent(Sfs2X.Core.SFSEvent.CONNECTION_LOST, new Dictionary<string, object> { { "reason", "idle" } }));
+        Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsLayerExisted("LPopup"), 100));
+        VKLayerController.Instance.GetLayer<LPopup>().BtOkClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => SmartFoxServer.Requests.OfType<ExtensionRequest>().Count(e => e.Command == "reconnectUser") == 2, 600));
+        Assert.True(VKLayerController.Instance.IsLayerExisted("LReconnect"));
+        Assert.DoesNotContain(SfsChessManager.Instance._sfs.MySelf, room.UserList);
+
+        var reconnect = new SFSObject();
+        reconnect.PutInt("roomId", room.Id);
+        var answer = new SFSObject();
+        answer.PutSFSObject("result", reconnect);
+        Answer("reconnectUser", answer);
+        Seat(room, GameInProgress(moves, "2001", Me));
+        PlayerLoop.RunFrames(60);
+
+        Assert.False(VKLayerController.Instance.IsLayerExisted("LReconnect"));
+        Assert.Contains(SfsChessManager.Instance._sfs.MySelf, room.PlayerList);
+        Assert.Contains(GamePlayManager.Instance.GetListSfsPieces(), p => p.col == 4 && p.row == 2 && p.isRed && p.rank == "CANNON");
+    }
 }
