@@ -364,4 +364,18 @@ public class RoomTests : GameTest
         Assert.Contains(SfsChessManager.Instance._sfs.MySelf, room.PlayerList);
         Assert.Contains(GamePlayManager.Instance.GetListSfsPieces(), p => p.col == 4 && p.row == 2 && p.isRed && p.rank == "CANNON");
     }
+
+    [Fact]
+    public void EvalScorePackagesListTheShopsPacksWithTheUsersGao()
+    {
+        Room room = GameRoom("2001", "2002");
+        StartSignedIn(server);
+        JoinRoom(room);
+
+        Game.ButtonEvalScorePackageClickListener();
+        LEvalScorePackage packages = VKLayerController.Instance.GetLayer<LEvalScorePackage>();
+        Assert.True(PlayerLoop.RunUntil(() => packages.txtGaoCallania.text == "0", 300));
+        Assert.Equal(new[] { "x5", "x10" }, packages.uiPacks.Select(p => p.txtReward.text));
+        Assert.Equal(new[] { false, true }, packages.uiPacks.Select(p => p.isBuyByGold));
+    }
 }
