@@ -129,7 +129,7 @@ public class RoomTests : GameTest
     }
 
     [Fact]
-    public void Viewers()
+    public void ViewersWithNoSpectatorIsEmptyThenListsTheSpectatorsWithTheirElo()
     {
         Room room = GameRoom("2001");
         StartSignedIn(server);
@@ -347,7 +347,9 @@ public class RoomTests : GameTest
 
         SfsChessManager.Instance._sfs.Dispatch(new Sfs2X.Core.SFSEvent(Sfs2X.Core.SFSEvent.CONNECTION_LOST, new Dictionary<string, object> { { "reason", "idle" } }));
         Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsLayerExisted("LPopup"), 100));
-        VKLayerController.Instance.GetLayer<LPopup>().BtOkClickListener();
+        LPopup disconnected = VKLayerController.Instance.GetLayer<LPopup>();
+        Assert.Equal("50_PopupContents/SYS_ERROR_DISCONNECT", disconnected.txtContent.text);
+        disconnected.BtOkClickListener();
         Assert.True(PlayerLoop.RunUntil(() => SmartFoxServer.Requests.OfType<ExtensionRequest>().Count(e => e.Command == "reconnectUser") == 2, 600));
         Assert.True(VKLayerController.Instance.IsLayerExisted("LReconnect"));
         Assert.DoesNotContain(SfsChessManager.Instance._sfs.MySelf, room.UserList);
