@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using VKSdk.UI;
 using Xunit;
@@ -16,6 +17,9 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("UNITY_DATA_PATH", dataPath);
         PlayerLoop.Reset();
         Sfs2X.SmartFoxServer.Reset();
+        // A fresh process: the game's data that DatabaseManager keeps in statics starts empty.
+        foreach (FieldInfo f in typeof(DatabaseManager).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
     }
 
     /// <summary>The program's start as the Host runs it, signed in as a guest, run until the main menu shows and the
