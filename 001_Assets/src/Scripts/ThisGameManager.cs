@@ -133,6 +133,8 @@ public class ThisGameManager : MonoBehaviour
         if (SfsChessManager.Instance != null) SfsChessManager.Instance.SFSDisconnect();
         SfsChessManager._gameInfo = null;
         DatabaseManager._signinType = SigninType.NONE;
+        DatabaseManager._setting.signinType = (int)SigninType.NONE;
+        DatabaseManager.Instance.SaveLocalData();
         VKLayerController.Instance.HideAllLayer();
         MenuBarController.Instance.HideMenu();
         VKLayerController.Instance.ShowLayer("LSignin");

@@ -87,7 +87,7 @@ public class LSignin : VKLayer
     public void BtSigninCALLANIAClickListener()
     {
         lSigninPopupCallania = (LSigninPopupCallania)VKLayerController.Instance.ShowLayer("LSigninPopupCallania");
-        lSigninPopupCallania.SetSDKType(GTVIDSDKType.SIGNIN);
+        lSigninPopupCallania.SetSDKType(GTVIDSDKType.LIVETV);
         VKAudioController.Instance.PlaySound("buttonclick_1");
     }
 
@@ -180,7 +180,7 @@ public class LSignin : VKLayer
                 VKLayerController.Instance.HideLoading();
                 if ((VKWebServiceStatus)wstatus == VKWebServiceStatus.OK)
                 {
-                    LoginSuccess(data, SigninType.GAMETV);
+                    LoginSuccess(data, SigninType.TUONGKY);
                     VKAnalytics.TrackSignUp(DatabaseManager._signinType.ToString());
                     VKAnalytics.TrackFirst("first_signup_tuongky");
                     LPopup.OpenPopup("SIGNUP", "50_PopupContents/SU_SUCCESS", true);
