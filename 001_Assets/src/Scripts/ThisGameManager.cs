@@ -291,7 +291,7 @@ public class ThisGameManager : MonoBehaviour
                 GameWebService.SendGetBaiHocRequest(param);
                 break;
             case AutoActionType.HISTORY:
-                GameWebService.SendGetHistoryRecordRequest(param);
+                GameWebService.SendGetHistoryInfoRequest(param);
                 break;
             case AutoActionType.PLAYERINFO:
                 GameWebService.SendGetPlayerInfoRequest(param);

@@ -591,7 +591,7 @@ public class GamePlayManager : MonoBehaviour
             itemFrom.AddChessNormal(chess);
         }
         chess.ClearLastMove();
-        if (move.targetP != null)
+        if (move.targetP != null && (move.targetP.isUp || move.targetP.rank != "NONE"))
         {
             ChessPlayer playerDie = move.targetP.isRed ? ChessPlayer.RED : ChessPlayer.BLACK;
             ChessType typeDie = move.targetP.isUp ? itemTo.defaultChessType : ThisGameManager.GetChessType(move.targetP.rank);

@@ -104,6 +104,21 @@ public class GamePuzzleManager : MonoBehaviour
         return solution[moves.Count];
     }
 
+    // An undo takes back the player's last move and the answer to it.
+    public bool CanUndo()
+    {
+        return !isDone && moves.Count >= 2 && moves.Count % 2 == 0;
+    }
+
+    public void Undo()
+    {
+        layer.HideHint();
+        GamePlayManager.Instance.UndoLastMove();
+        GamePlayManager.Instance.UndoLastMove();
+        moves.RemoveRange(moves.Count - 2, 2);
+        lastTurn = GamePlayManager.currentTurn;
+    }
+
     // The hint arrow clicked: its move is played as the player's click on its two points.
     public void PuzzleArrowMove()
     {

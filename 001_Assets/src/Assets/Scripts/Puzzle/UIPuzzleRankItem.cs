@@ -1,13 +1,25 @@
 using UnityEngine;
 using UnityEngine.UI;
+using Scrmizu;
 
 // A row of the puzzle ranking: place, player, puzzles solved and their total time.
-public class UIPuzzleRankItem : MonoBehaviour
+public class UIPuzzleRankItem : MonoBehaviour, IInfiniteScrollItem
 {
     public Text txtIndex;
     public UIPlayerInfo uiPlayer;
     public Text txtThe;
     public Text txtTime;
+
+    public void UpdateItemData(object data)
+    {
+        gameObject.SetActive(true);
+        LoadRank((DPuzzleRankItem)data);
+    }
+
+    public void Hide()
+    {
+        gameObject.SetActive(false);
+    }
 
     public void LoadRank(DPuzzleRankItem item)
     {
