@@ -1,16 +1,21 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using VKSdk.UI;
 using Xunit;
-using Xunit.Abstractions;
 
+/// <summary>Puzzles from the main menu's puzzle button, and the match history and its replays from the menu bar's
+/// user info, as a guest plays them with the web API stand-in's answers.</summary>
 public class PuzzleTests : GameTest
 {
     readonly TestServer server = new TestServer();
-    readonly ITestOutputHelper output;
-    public PuzzleTests(ITestOutputHelper output) { this.output = output; }
+
+    // The last test's signed-in user (a static of the game) would be saved into this test's fresh data folder.
+    public PuzzleTests()
+    {
+        DatabaseManager._userCache = null;
+    }
 
     public override void Dispose()
     {
@@ -18,15 +23,129 @@ public class PuzzleTests : GameTest
         server.Dispose();
     }
 
-    [Fact]
-    public void Explore()
+    List<GameServer.Request> Requests(string api)
     {
-        var errors = new List<string>();
-        Application.logMessageReceived += (c, s, t) => { if (t == LogType.Exception || t == LogType.Error) errors.Add(c + "\n" + s); };
+        lock (server.server.requests) return server.server.requests.Where(r => r.path.EndsWith("/" + api)).ToList();
+    }
+
+    static TableItem Item(int col, int row)
+    {
+        Vector2Int point = GamePlayManager.Instance.MappingPositionWithClient(col, row);
+        return GamePlayManager.Instance.GetTableItem(point.x, point.y);
+    }
+
+    LPuzzleLobby OpenLobby()
+    {
         StartSignedIn(server);
         VKLayerController.Instance.GetLayer<LMainMenu>().BtCoTheClickListener();
-        PlayerLoop.RunFrames(60);
-        foreach (var e in errors) output.WriteLine(e);
-        output.WriteLine(string.Join("\n", server.server.requests));
+        LPuzzleLobby lobby = VKLayerController.Instance.GetLayer<LPuzzleLobby>();
+        Assert.True(PlayerLoop.RunUntil(() => !string.IsNullOrEmpty(lobby.tabMenu.txtDailyTitle.text), 600));
+        return lobby;
+    }
+
+    static LGamePuzzle OpenDaily(LPuzzleLobby lobby)
+    {
+        lobby.tabMenu.BtDailyClickListener();
+        LGamePuzzle game = VKLayerController.Instance.GetLayer<LGamePuzzle>();
+        Assert.True(PlayerLoop.RunUntil(() => game.puzzle != null && GamePuzzleManager.Instance.moves != null, 600));
+        return game;
+    }
+
+    // The player's move clicked on the board, then the line's answer if one comes.
+    static void Play(string move)
+    {
+        TableItem[] items = GamePlayManager.Instance.GetMoveTableFromSfsMove(new SfsMove(move));
+        ExecuteEvents.Click(items[0].gameObject);
+        ExecuteEvents.Click(items[1].gameObject);
+        int count = GamePuzzleManager.Instance.moves.Count;
+        PlayerLoop.RunUntil(() => GamePuzzleManager.Instance.moves.Count > count, 100);
+        PlayerLoop.RunUntil(() => GamePuzzleManager.Instance.isDone || GamePuzzleManager.Instance.moves.Count % 2 == 0, 200);
+        PlayerLoop.RunFrames(30);
+    }
+
+    static void Solve(LGamePuzzle game)
+    {
+        Play("a0a9");
+        Play("a9a8");
+        Assert.True(game.goWin.activeSelf);
+    }
+
+    [Fact]
+    public void DailyPuzzleSolvedIsSentAndCountedAWrongMoveLoses()
+    {
+        LGamePuzzle game = OpenDaily(OpenLobby());
+        Assert.Equal(4, DatabaseManager.Instance.GetBagItemContain(ProductType.PUZZLE, "energie").GetNumber());
+
+        Play("a0a1");
+        Assert.True(game.goLose.activeSelf);
+        Assert.False(game.goWin.activeSelf);
+        PlayerLoop.RunFrames(30);
+        Assert.Empty(Requests("userGiaiThe"));
+
+        game.ButtonRetryClickListener();
+        Play("a0a9");
+        Assert.True(Item(3, 8).HasChess());
+        Play("a9a8");
+        Assert.True(game.goWin.activeSelf);
+        Assert.True(PlayerLoop.RunUntil(() => LPuzzleLobby._puzzleDaily.current_done == "1", 600));
+        string sent = System.Uri.UnescapeDataString(Requests("userGiaiThe").Single().body).Replace('+', ' ');
+        Assert.Contains("id=101", sent);
+        Assert.Contains("numberMoves=2", sent);
+        Assert.Contains("fen=3k5/9/9/9/9/9/9/9/9/R3K4 w moves a0a9 d9d8 a9a8", sent);
+        Assert.Contains("daily=1", sent);
+
+        Assert.True(game.goNext.activeSelf);
+        game.ButtonNextClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => Requests("cotheDetail").Count == 2, 600));
+        Assert.Equal("?id=102&daily=1", Requests("cotheDetail")[1].query);
+    }
+
+    [Fact]
+    public void HintsFreeThenPaidAndUndoTakesTheLastMoveBack()
+    {
+        LGamePuzzle game = OpenDaily(OpenLobby());
+        game.ButtonHintClickListener();
+        ChessLessonArrow arrow = game.chessArrowPool.GetComponentInChildren<ChessLessonArrow>(true);
+        Assert.True(arrow.gameObject.activeSelf);
+        Assert.Equal(0, LPuzzleLobby._puzzleDaily.freeHint);
+        Assert.Empty(Requests("cotheUseItem"));
+
+        arrow.ButtonArrowClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => GamePuzzleManager.Instance.moves.Count == 2, 200));
+        Assert.False(arrow.gameObject.activeSelf);
+        game.ButtonHintClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => arrow.gameObject.activeSelf, 600));
+        Assert.Equal("shopid=92", Requests("cotheUseItem").Single().body);
+        Assert.Equal(0, DatabaseManager.Instance.GetBagItemContain(ProductType.PUZZLE, "hint").GetNumber());
+
+        game.ButtonUndoClickListener();
+        Assert.Empty(GamePuzzleManager.Instance.moves);
+        Assert.Equal(0, LPuzzleLobby._puzzleDaily.freeUndo);
+        Assert.Equal(ChessType.ROOK, Item(0, 0).chess.type);
+        Assert.Equal(ChessType.KING, Item(3, 9).chess.type);
+        Assert.False(Item(0, 9).HasChess() || Item(3, 8).HasChess());
+        Assert.True(GamePlayManager.isMyTurn);
+    }
+
+    [Fact]
+    public void RankTabAndPuzzleRankListTheAnswersPlayers()
+    {
+        LPuzzleLobby lobby = OpenLobby();
+        lobby.tabMenu.BtRankClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => lobby.tabRank.rankDaily != null, 600));
+        UIPuzzleRankItem[] rows = lobby.tabRank._infiniteScroll.GetComponentsInChildren<UIPuzzleRankItem>();
+        Assert.Equal(new[] { "KyThu1003", "KyThu1002" }, rows.Select(a => a.uiPlayer.txtName.text));
+        Assert.Equal("02:20", rows[0].txtTime.text);
+        Assert.True(lobby.tabRank.uiRankMe.gameObject.activeSelf);
+
+        LGamePuzzle game = OpenDaily(lobby);
+        Solve(game);
+        game.ButtonRankClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsLayerExisted("LPuzzleRank"), 600));
+        LPuzzleRank rank = VKLayerController.Instance.GetLayer<LPuzzleRank>();
+        Assert.Equal("?id=101", Requests("cotheRankThe").Single().query);
+        Assert.Equal(new[] { "KyThu1002", "KyThu1003", "" }, rank.txtPlayers.Take(3).Select(a => a.text));
+        Assert.Equal("2", rank.txtPlayerNums[0].text);
+        Assert.False(rank.goIndexs[2].activeSelf);
     }
 }

@@ -29,7 +29,9 @@ namespace UnityEngine
         /// <summary>Ends every object and clears the engine's state (time, PlayerPrefs cache, scenes), as a fresh start.</summary>
         public static void Reset()
         {
-            foreach (GameObject go in live.ToArray()) if (go.transform.parentValue == null) DestroyNow(go, true);
+            // An OnDestroy may make a new object (a singleton asked for its Instance): it is ended too.
+            while (live.Any(g => g.transform.parentValue == null))
+                foreach (GameObject go in live.ToArray()) if (go.transform.parentValue == null) DestroyNow(go, true);
             live.Clear(); routines.Clear(); destroyQueue.Clear(); delayed.Clear();
             onFrame = null;
             realTimeWork = () => false;
