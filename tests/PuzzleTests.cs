@@ -148,4 +148,58 @@ public class PuzzleTests : GameTest
         Assert.Equal("2", rank.txtPlayerNums[0].text);
         Assert.False(rank.goIndexs[2].activeSelf);
     }
+
+    static LGameReplay WaitReplay()
+    {
+        Assert.True(PlayerLoop.RunUntil(() => GameReplayManager.Instance != null && GameReplayManager.Instance.dGameLog != null, 600));
+        PlayerLoop.RunFrames(5);
+        return VKLayerController.Instance.GetLayer<LGameReplay>();
+    }
+
+    static void Step(System.Action click)
+    {
+        click();
+        PlayerLoop.RunFrames(40);
+    }
+
+    [Fact]
+    public void HistoryListsTheGamesAndARowReplaysForwardAndBack()
+    {
+        StartSignedIn(server);
+        MenuBarController.Instance.OpenTabUserInfo();
+        LUserInfo userInfo = VKLayerController.Instance.GetLayer<LUserInfo>();
+        userInfo.tabSlide.buttons[3].onClick.Invoke();
+        userInfo.OnTabChange();
+        TabLUserInfoHistory history = userInfo.tabHistory;
+        Assert.True(PlayerLoop.RunUntil(() => history.uiItems[0].gameObject.activeSelf, 600));
+        Assert.Equal(new[] { "#900001", "#900000" }, history.uiItems.Where(a => a.gameObject.activeSelf).Select(a => a.txtId.text));
+        Assert.Equal(history.cBackgrounds[1], history.uiItems[1].imgBackground.color);
+
+        history.uiItems[0].BtItemClickListener();
+        LGameReplay replay = WaitReplay();
+        Assert.Equal("?vanid=900001", Requests("historyInfo").Single().query);
+        for (int i = 0; i < 4; i++) Step(replay.ButtonNextClickListener);
+        Assert.Equal(ChessType.CANNON, Item(4, 6).chess.type);
+        Assert.False(replay.btNext.interactable);
+
+        Step(replay.ButtonBackClickListener);
+        Step(replay.ButtonBackClickListener);
+        Assert.Equal(ChessType.SOLDIER, Item(4, 6).chess.type);
+        Assert.Equal(ChessType.CANNON, Item(4, 2).chess.type);
+        Assert.False(Item(4, 7).HasChess());
+        Assert.Equal(ChessPlayer.BLACK, Item(7, 7).chess.player);
+        Step(replay.ButtonBackClickListener);
+        Assert.False(replay.btBack.interactable);
+        Assert.False(Item(4, 2).HasChess());
+        Assert.Equal(32, Enumerable.Range(0, 90).Count(i => Item(i % 9, i / 9).HasChess()));
+    }
+
+    [Fact]
+    public void SharedReplayLinkOpensTheReplay()
+    {
+        StartSignedIn(server);
+        ThisGameManager.OpenActionFromDynamicLink(ThisGameManager.GetLongActionLink("900001", AutoActionType.HISTORY));
+        WaitReplay();
+        Assert.Equal("900001", GameReplayManager.Instance.vanId);
+    }
 }
