@@ -114,6 +114,16 @@ public class ThisGameManager : MonoBehaviour
                     VKLayerController.Instance.ShowLayer("LGameReplay");
                 }
                 break;
+            case "getBaihoc":
+                VKLayerController.Instance.HideLoading();
+                if (status == VKWebServiceStatus.OK)
+                {
+                    DLessonServer dLesson = JsonMapper.ToObject<DLessonServer>(data);
+                    LLessonPopup popup = VKLayerController.Instance.GetLayer<LLessonPopup>();
+                    if (popup != null) popup.GetLessonSuccess(dLesson);
+                    else if (LKnowledge.Instance != null) LKnowledge.Instance.GetLessonSuccess(dLesson);
+                }
+                break;
             case "gameInfo":
                 if (status == VKWebServiceStatus.OK)
                 {
@@ -288,6 +298,8 @@ public class ThisGameManager : MonoBehaviour
                     SfsChessManager.Instance.JoinRoomGame(roomId, "", true);
                 break;
             case AutoActionType.LESSON:
+                GameLessonManager.lessonMode = LessonMode.VIEW_ONLY;
+                MenuBarController.Instance.OpenTabKnowledge();
                 GameWebService.SendGetBaiHocRequest(param);
                 break;
             case AutoActionType.HISTORY:

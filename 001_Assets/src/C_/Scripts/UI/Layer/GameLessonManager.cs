@@ -227,6 +227,16 @@ public class GameLessonManager : MonoBehaviour
         {
             layer.HideTurnUI();
         }
+        if (lessonMode == LessonMode.VIEW_ONLY && !node.HasMoveNext()) SetLessonDone();
+    }
+
+    // A lesson from the server walked to its end is done: kept in the user's cache, shown in the lesson list.
+    private void SetLessonDone()
+    {
+        if (DatabaseManager._userCache.lessonDone.Contains(dLessonServer.id_lesson_chess)) return;
+        DatabaseManager._userCache.lessonDone.Add(dLessonServer.id_lesson_chess);
+        DatabaseManager.Instance.SaveLocalData();
+        if (LKnowledge.Instance != null) LKnowledge.Instance.uiContent.ReloadGroupAndLesson();
     }
 
     private void LoadBoard(string fen, string booty, string lastMove)
