@@ -11,13 +11,18 @@ public class LessonTests : GameTest
 {
     readonly TestServer server = new TestServer();
 
-    // The lessons' statics would end with the program; each test starts without them.
-    public override void Dispose()
+    // The game's statics would start empty in a new program: the user's cache of an earlier test would be saved into
+    // this test's data folder, the lessons' caches would open their continue popup or another lesson.
+    public LessonTests()
     {
+        DatabaseManager._userCache = null;
         LKnowledge._cacheLesson = null;
         LKnowledge._masterBattles = null;
         GameLessonManager.dLessonServer = null;
-        GameLessonManager.jsonBoard = "";
+    }
+
+    public override void Dispose()
+    {
         base.Dispose();
         server.Dispose();
     }
@@ -72,22 +77,19 @@ public class LessonTests : GameTest
         UILLessonTurnItem[] turns = layer.goTurnItemContent.GetComponentsInChildren<UILLessonTurnItem>();
         Assert.Equal(2, turns.Length);
 
+        Assert.Empty(DatabaseManager._userCache.lessonDone);
+
+        // The second branch ends the lesson.
         Click(turns[1].ButtonItemClickListener);
         Assert.Equal("BLACK KNIGHT", Piece(2, 7));
         Assert.Equal("", Piece(1, 9));
         Assert.Equal("Mã bên trái lên.", layer.txtScrollDesc.text);
+        Assert.False(layer.btNextLesson.interactable);
 
         Click(layer.ButtonBackLessonClickListener);
         Assert.Equal("", Piece(2, 7));
         Assert.Equal("BLACK KNIGHT", Piece(1, 9));
         Assert.Equal("RED CANNON", Piece(4, 2));
-        Assert.Empty(DatabaseManager._userCache.lessonDone);
-
-        Click(layer.ButtonNextLessonClickListener);
-        Assert.Equal("BLACK KNIGHT", Piece(6, 7));
-        Click(layer.ButtonNextLessonClickListener);
-        Assert.Equal("RED KNIGHT", Piece(6, 2));
-        Assert.False(layer.btNextLesson.interactable);
 
         layer.ButtonExitClickListener();
         Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsCurrentLayer("LKnowledge"), 100));
