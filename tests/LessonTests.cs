@@ -76,7 +76,6 @@ public class LessonTests : GameTest
         Assert.True(layer.goLessonTurn.activeSelf);
         UILLessonTurnItem[] turns = layer.goTurnItemContent.GetComponentsInChildren<UILLessonTurnItem>();
         Assert.Equal(2, turns.Length);
-
         Assert.Empty(DatabaseManager._userCache.lessonDone);
 
         // The second branch ends the lesson.
