@@ -167,6 +167,7 @@ namespace UnityEngine
         {
             if (target is GameObject go)
             {
+                if (data["activeSelf"] != null) go.activeSelfValue = data["activeSelf"].ToObject<bool>();
                 foreach (Component c in go.components) if (c is MonoBehaviour) Apply(c, data);
                 return;
             }

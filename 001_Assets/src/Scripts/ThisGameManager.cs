@@ -167,11 +167,11 @@ public class ThisGameManager : MonoBehaviour
         DatabaseManager.Instance.SaveLocalData();
     }
 
-    // A chat message that is an emoticon id ("#emo_xx") gives its sticker.
+    // A chat message that is a sticker ("@emo:" and its id, as UILChatItem sends it) gives its sticker.
     public Sprite GetEmoSpriteFromMessage(string msg)
     {
-        if (string.IsNullOrEmpty(msg) || !msg.StartsWith("#")) return null;
-        return AssetManager.Instance.GetStickerById(msg.Substring(1));
+        if (string.IsNullOrEmpty(msg) || !msg.StartsWith("@emo:")) return null;
+        return AssetManager.Instance.GetStickerById(msg.Substring(5));
     }
 
     public static void OpenLinkPurchase()

@@ -195,6 +195,7 @@ public class GamePlayManager : MonoBehaviour
         ChessKing king = GetKing(turnPlayer);
         if (king != null)
         {
+            king.itemBlocks.Clear();
             king.LoadTeammateLock();
         }
     }
