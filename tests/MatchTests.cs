@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Sfs2X;
 using Sfs2X.Entities;
@@ -81,10 +82,12 @@ public class MatchTests : GameTest
         PlayerLoop.RunFrames(10);
     }
 
+    /// <summary>A move as the server sends it to the room (in red's coordinates), then whose turn it is.</summary>
     void PushMove(string userName, int fromCol, int fromRow, int toCol, int toRow, string turnAfter, SfsPiece pieceFrom = null)
     {
-        if (pieceFrom == null) Push("move", ("userName", userName), ("fromCol", fromCol), ("fromRow", fromRow), ("toCol", toCol), ("toRow", toRow), ("isCheck", false));
-        else Push("move", ("userName", userName), ("fromCol", fromCol), ("fromRow", fromRow), ("toCol", toCol), ("toRow", toRow), ("isCheck", false), ("pieceFrom", pieceFrom.GetSFSObject()));
+        var move = new List<(string, object)> { ("userName", userName), ("fromCol", fromCol), ("fromRow", fromRow), ("toCol", toCol), ("toRow", toRow), ("isCheck", false) };
+        if (pieceFrom != null) move.Add(("pieceFrom", pieceFrom.GetSFSObject()));
+        Push("move", move.ToArray());
         Push("updateCurrentTurn", ("currentTurn", turnAfter), ("turnTime", 60), ("gameTime", 600));
     }
 
