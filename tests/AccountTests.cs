@@ -10,13 +10,6 @@ public class AccountTests : GameTest
 {
     readonly TestServer server = new TestServer();
 
-    /// <summary>A start in a new process has no user's cache yet: the one a previous test left in the static would be
-    /// saved with this start's settings (DatabaseManager.SaveLocalData) and read back as this user's.</summary>
-    public AccountTests()
-    {
-        DatabaseManager._userCache = null;
-    }
-
     public override void Dispose()
     {
         base.Dispose();

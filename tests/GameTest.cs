@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using VKSdk.UI;
@@ -17,10 +19,15 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("UNITY_DATA_PATH", dataPath);
         PlayerLoop.Reset();
         Sfs2X.SmartFoxServer.Reset();
-        // A fresh process: the game's data that DatabaseManager keeps in statics starts empty.
-        foreach (FieldInfo f in typeof(DatabaseManager).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-            if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+        // A fresh process: the game's statics (the user's cache, the last chat's time, a lesson left open…) as it starts.
+        foreach (var pair in freshStatics) pair.Key.SetValue(null, pair.Value);
     }
+
+    static readonly Dictionary<FieldInfo, object> freshStatics = typeof(SceneStart).Assembly.GetTypes()
+        .Where(t => !t.ContainsGenericParameters)
+        .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+        .Where(f => !f.IsLiteral && !f.IsInitOnly)
+        .ToDictionary(f => f, f => f.GetValue(null));
 
     /// <summary>The program's start as the Host runs it, signed in as a guest, run until the main menu shows and the
     /// game server's client is logged in.</summary>

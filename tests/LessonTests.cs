@@ -11,16 +11,6 @@ public class LessonTests : GameTest
 {
     readonly TestServer server = new TestServer();
 
-    // The game's statics would start empty in a new program: the user's cache of an earlier test would be saved into
-    // this test's data folder, the lessons' caches would open their continue popup or another lesson.
-    public LessonTests()
-    {
-        DatabaseManager._userCache = null;
-        LKnowledge._cacheLesson = null;
-        LKnowledge._masterBattles = null;
-        GameLessonManager.dLessonServer = null;
-    }
-
     public override void Dispose()
     {
         base.Dispose();

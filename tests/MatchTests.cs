@@ -18,13 +18,6 @@ public class MatchTests : GameTest
     readonly TestServer server = new TestServer();
     Room room;
 
-    public MatchTests()
-    {
-        // As a fresh program has them: no chat sent yet, no user's cache kept from an earlier test's sign-in.
-        LChat.lastTimeChat = DateTime.MinValue;
-        DatabaseManager._userCache = null;
-    }
-
     public override void Dispose()
     {
         base.Dispose();

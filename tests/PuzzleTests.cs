@@ -12,11 +12,6 @@ public class PuzzleTests : GameTest
     readonly TestServer server = new TestServer();
 
     // The last test's signed-in user (a static of the game) would be saved into this test's fresh data folder.
-    public PuzzleTests()
-    {
-        DatabaseManager._userCache = null;
-    }
-
     public override void Dispose()
     {
         base.Dispose();
