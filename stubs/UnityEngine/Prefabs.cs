@@ -242,6 +242,12 @@ namespace UnityEngine
             {
                 copy.transform.parentValue = parent;
                 parent.children.Add(copy.transform);
+                // A row made under a screen refers to the screen that holds it, as an item kept in the screen's prefab does.
+                foreach (Object made in map.Values)
+                    if (made is Component nc && !IsStandIn(nc.GetType()))
+                        foreach (FieldInfo f in Serialized(nc.GetType(), false))
+                            if (f.GetValue(nc) is Component held && map.ContainsValue(held) && Ancestor(copy, f.FieldType) is Component above)
+                                f.SetValue(nc, above);
             }
             SetAsset(copy, parent != null ? parent.gameObjectValue.isAsset : false);
             return copy;
