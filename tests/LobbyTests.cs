@@ -1,0 +1,171 @@
+using System.Collections.Generic;
+using System.Linq;
+using Sfs2X;
+using Sfs2X.Entities;
+using Sfs2X.Entities.Data;
+using Sfs2X.Entities.Variables;
+using Sfs2X.Requests;
+using UnityEngine;
+using VKSdk.Notify;
+using VKSdk.UI;
+using Xunit;
+
+/// <summary>The main menu, the lobby's tabs and its rooms, as a player reaches them from the program's start; the rooms are
+/// those the game server holds, put in the SmartFox stand-in as it would keep them.</summary>
+public class LobbyTests : GameTest
+{
+    readonly TestServer server = new TestServer();
+
+    public LobbyTests()
+    {
+        // A fresh program holds no user yet: the user cache left by the previous test's start would be saved at this sign-in.
+        DatabaseManager._userCache = null;
+    }
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        server.Dispose();
+    }
+
+    /// <summary>A game room as the game server keeps it: its details (with the players seated and the room's elo) in its
+    /// roomDetails variable, and its players logged in and joined.</summary>
+    private static Room GameRoom(string name, int bet, bool fast, int elo, string password, params string[] players)
+    {
+        SFSObject details = new SfsRoomConfig { roomName = name, roomBet = bet, gameTime = fast ? 300 : 900, turnTime = fast ? 60 : 300 }.GetSfsObject();
+        details.PutInt("elo", elo);
+        for (int i = 0; i < players.Length; i++)
+        {
+            SFSObject player = new SFSObject();
+            player.PutUtfString("userName", players[i]);
+            player.PutUtfString("displayName", players[i]);
+            player.PutUtfString("avatar", "1");
+            player.PutInt("elo", elo);
+            details.PutSFSObject("player" + (i + 1), player);
+        }
+        RoomSettings settings = new RoomSettings(name) { GroupId = "games", Password = password, IsGame = true, MaxUsers = 2 };
+        settings.Variables.Add(new SFSRoomVariable("roomDetails", details));
+        Room room = SmartFoxServer.CreateRoom(settings);
+        foreach (string player in players) SmartFoxServer.JoinRoom(SmartFoxServer.Login(player), room, false, password);
+        return room;
+    }
+
+    private LLobby OpenLobby()
+    {
+        StartSignedIn(server);
+        VKLayerController.Instance.GetLayer<LMainMenu>().BtCoTuongClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsCurrentLayer("LLobby"), 300));
+        PlayerLoop.RunFrames(5);
+        return VKLayerController.Instance.GetLayer<LLobby>();
+    }
+
+    private TabLLobbyRoom OpenRoomTab()
+    {
+        LLobby lobby = OpenLobby();
+        lobby.tabChoice.BtRoomGoldClickListener();
+        PlayerLoop.RunFrames(5);
+        Assert.True(lobby.tabRoom.gameObject.activeSelf);
+        return lobby.tabRoom;
+    }
+
+    private static List<UILLobbyRoom> Rows(TabLLobbyRoom tabRoom)
+    {
+        return tabRoom._infiniteScroll.GetComponentsInChildren<UILLobbyRoom>().Where(r => r.gameObject.activeInHierarchy && r.sfsRoom != null).ToList();
+    }
+
+    private static void Choose(TMPro.TMP_Dropdown dropdown, string option)
+    {
+        dropdown.value = dropdown.options.FindIndex(o => o.text == option);
+    }
+
+    private static string PopupContent()
+    {
+        Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsCurrentLayer("LPopup"), 120));
+        return VKLayerController.Instance.GetLayer<LPopup>().txtContent.text;
+    }
+
+    private static bool Sent<T>() where T : BaseRequest { return SmartFoxServer.Requests.OfType<T>().Any(); }
+
+    private void WriteGuestGold(int gold)
+    {
+        server.Write("api/playNow.json", server.Read("api/playNow.json").Replace("\"gold_money\": 50000", "\"gold_money\": " + gold));
+    }
+
+    private static bool Joined(Room room)
+    {
+        return VKLayerController.Instance.IsCurrentLayer("LGamePlay") && room.UserList.Any(u => u.Name == DatabaseManager._user.userid.ToString());
+    }
+
+    [Fact]
+    public void The_main_menu_shows_the_banners_and_news_and_opens_the_lobbies_and_puzzles()
+    {
+        StartSignedIn(server);
+        LMainMenu menu = VKLayerController.Instance.GetLayer<LMainMenu>();
+        Assert.True(PlayerLoop.RunUntil(() => menu._infiniteScrollNew.GetComponentsInChildren<UILMainMenuNewsItem>().Length == 2, 300));
+        Assert.Equal(new[] { "tournament.png", "lesson.png" }, menu.bannerSlide.content.Cast<Transform>().Select(t => t.name.Split('/').Last()));
+        Assert.Equal(new[] { "Khai mạc giải Tướng Kỳ mùa hè", "Bài học mới: khai cuộc Pháo đầu" },
+            menu._infiniteScrollNew.GetComponentsInChildren<UILMainMenuNewsItem>().Select(n => n.txtTitle.text));
+
+        menu.BtCoTuongClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsCurrentLayer("LLobby"), 300));
+        Assert.True(VKLayerController.Instance.GetLayer<LLobby>().tabChoice.gameObject.activeSelf);
+
+        VKLayerController.Instance.GetLayer<LLobby>().Close();
+        menu.BtCoUpClickListener();
+        PlayerLoop.RunFrames(5);
+        TabLLobbyRoom tabRoom = VKLayerController.Instance.GetLayer<LLobby>().tabRoom;
+        Assert.True(VKLayerController.Instance.IsCurrentLayer("LLobby") && tabRoom.gameObject.activeSelf && tabRoom._fillter.isCoUp);
+
+        VKLayerController.Instance.GetLayer<LLobby>().Close();
+        menu.BtCoTheClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsCurrentLayer("LPuzzleLobby"), 300));
+    }
+
+    [Fact]
+    public void The_lobby_choice_tab_shows_the_hot_rooms_of_the_game_server()
+    {
+        GameRoom("Room2hot", 20000, false, 1750, "", "u1", "u2");
+        GameRoom("Room1low", 1000, false, 1300, "", "u3", "u4");
+        GameRoom("Room2open", 20000, false, 1800, "", "u5");
+
+        TabLLobbyChoice tabChoice = OpenLobby().tabChoice;
+
+        Assert.True(tabChoice.gameObject.activeSelf && Sent<FindRoomsRequest>());
+        Assert.Equal("0 - 1499", tabChoice.txtElos[0].text);
+        Assert.Equal("LLobby", SmartFoxServer.GetUser("1001").GetVariable("position").GetStringValue());
+        List<UILLobbyChoiceHotItem> hot = tabChoice.uiHotItems.Where(h => h.gameObject.activeSelf).ToList();
+        Assert.Equal(new[] { "Room2hot" }, hot.Select(h => h.sfsRoom.room.Name));
+        Assert.Equal(new[] { "u1", "u2" }, new[] { hot[0].uiPlayer1.txtName.text, hot[0].uiPlayer2.txtName.text });
+    }
+
+    [Fact]
+    public void The_lobby_room_tab_lists_its_rooms_by_bet_and_speed()
+    {
+        GameRoom("Room1slow", 1000, false, 1200, "");
+        GameRoom("Room1full", 2000, false, 1200, "", "u1", "u2");
+        GameRoom("Room1fast", 1000, true, 1200, "", "u3");
+        GameRoom("Room2rich", 20000, false, 1200, "", "u4");
+
+        TabLLobbyRoom tabRoom = OpenRoomTab();
+        Assert.Equal(new[] { "Room1full", "Room1slow" }, Rows(tabRoom).Select(r => r.sfsRoom.room.Name).OrderBy(n => n));
+        Assert.Equal(new[] { "JOIN_ROOM", "ALL_BET", "1,000", "2,000", "5,000", "10,000" }, tabRoom.dropPlayNow.options.Select(o => o.text));
+
+        tabRoom.btSlideTab.buttons[1].onClick.Invoke();
+        tabRoom.OnTabNhanhChamChange();
+        PlayerLoop.RunFrames(5);
+        Assert.Equal(new[] { "Room1fast" }, Rows(tabRoom).Select(r => r.sfsRoom.room.Name));
+    }
+
+    [Fact]
+    public void A_rank_game_with_too_little_gold_shows_not_enough_gold_and_sends_nothing()
+    {
+        WriteGuestGold(1000);
+        LLobby lobby = OpenLobby();
+        int sent = SmartFoxServer.Requests.Count;
+
+        lobby.BtCoTuongPlayNowClickListener();
+
+        Assert.EndsWith("GP_NOTENOUGH_GOLD", PopupContent());
+        Assert.Equal(sent, SmartFoxServer.Requests.Count);
+    }
+}
