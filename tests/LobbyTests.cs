@@ -168,4 +168,43 @@ public class LobbyTests : GameTest
         Assert.EndsWith("GP_NOTENOUGH_GOLD", PopupContent());
         Assert.Equal(sent, SmartFoxServer.Requests.Count);
     }
+
+    [Fact]
+    public void Creating_a_room_from_the_popup_refuses_too_little_gold_then_waits_in_it_for_a_player()
+    {
+        WriteGuestGold(3000);
+        TabLLobbyRoom tabRoom = OpenRoomTab();
+        tabRoom.OnDropDownCreateChange(tabRoom.dropCreate.captionText);
+        Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsCurrentLayer("LLobbyPopup"), 60));
+        LLobbyPopup popup = VKLayerController.Instance.GetLayer<LLobbyPopup>();
+
+        popup.dropBet.value = popup.dropBet.options.FindIndex(o => o.text == "5,000");
+        popup.BtCreateRoomClickListener();
+        PlayerLoop.RunFrames(5);
+        Assert.EndsWith("CR_GOLD_NOTENOUGHT", VKNotifyController.Instance.txtNotify.text);
+        Assert.True(VKLayerController.Instance.IsCurrentLayer("LLobbyPopup") && !Sent<CreateRoomRequest>());
+
+        popup.dropBet.value = popup.dropBet.options.FindIndex(o => o.text == "2,000");
+        popup.dropGameTime.value = 1;
+        popup.inpRoomPass.text = "123";
+        popup.BtCreateRoomClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsLayerExisted("LGamePlay"), 300));
+
+        RoomSettings settings = SmartFoxServer.Requests.OfType<CreateRoomRequest>().Single().Settings;
+        ISFSObject details = settings.Variables.Single(v => v.Name == "roomDetails").GetSFSObjectValue();
+        Assert.Equal(new[] { 2000, 900, 120 }, new[] { details.GetInt("roomBet"), details.GetInt("gameTime"), details.GetInt("turnTime") });
+        Assert.Equal("123", settings.Password);
+        Room room = SmartFoxServer.Rooms.Single(r => r.Name == settings.Name);
+        SFSObject master = new SFSObject();
+        master.PutUtfString("userName", "1001");
+        master.PutUtfString("avatar", "1");
+        ((SFSObject)room.GetVariable("roomDetails").GetSFSObjectValue()).PutSFSObject("player1", master);
+        SFSObject playingInfo = new SFSObject();
+        playingInfo.PutUtfString("command", "getPlayingInfo");
+        playingInfo.PutUtfString("roomMaster", "1001");
+        playingInfo.PutUtfString("redPlayer", "1001");
+        SmartFoxServer.SendExtensionResponse("getPlayingInfo", playingInfo, room);
+        PlayerLoop.RunFrames(5);
+        Assert.StartsWith("WAITING_PLAYER", VKLayerController.Instance.GetLayer<LGamePlay>().txtStatus.text);
+    }
 }
