@@ -207,4 +207,54 @@ public class LobbyTests : GameTest
         PlayerLoop.RunFrames(5);
         Assert.StartsWith("WAITING_PLAYER", VKLayerController.Instance.GetLayer<LGamePlay>().txtStatus.text);
     }
+
+    [Fact]
+    public void Joining_a_locked_room_by_its_id_needs_its_password()
+    {
+        Room locked = GameRoom("Room1locked", 1000, false, 1200, "123", "u1");
+        TabLLobbyRoom tabRoom = OpenRoomTab();
+
+        foreach (string password in new[] { "999", "123" })
+        {
+            tabRoom.OnDropDownPlayNowChange(tabRoom.dropPlayNow.captionText);
+            Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsCurrentLayer("LLobbyPopup"), 60));
+            LLobbyPopup popup = VKLayerController.Instance.GetLayer<LLobbyPopup>();
+            popup.inpJoinRoomID.text = locked.Id.ToString();
+            popup.inpJoinRoomPass.text = password;
+            popup.BtJoinRoomClickListener();
+            if (password == "999")
+            {
+                Assert.EndsWith("GP_PASSWORD_WRONG", PopupContent());
+                VKLayerController.Instance.GetLayer<LPopup>().BtOkClickListener();
+            }
+        }
+        Assert.True(PlayerLoop.RunUntil(() => Joined(locked), 300));
+    }
+
+    [Fact]
+    public void A_room_row_click_joins_the_open_room()
+    {
+        GameRoom("Room1full", 1000, false, 1200, "", "u1", "u2");
+        Room open = GameRoom("Room1open", 1000, false, 1200, "", "u3");
+        TabLLobbyRoom tabRoom = OpenRoomTab();
+
+        Rows(tabRoom).Single(r => r.sfsRoom.room == open).ButtonItemClickListener();
+
+        Assert.True(PlayerLoop.RunUntil(() => Joined(open), 300));
+        Assert.True(SmartFoxServer.GetUser("1001").IsPlayer);
+    }
+
+    [Fact]
+    public void Play_now_joins_an_open_room_of_the_bet_asked()
+    {
+        GameRoom("Room1small", 1000, false, 1200, "", "u1");
+        Room asked = GameRoom("Room1asked", 5000, false, 1200, "", "u2");
+        GameRoom("Room1asked2", 5000, false, 1200, "", "u3", "u4");
+        TabLLobbyRoom tabRoom = OpenRoomTab();
+
+        Choose(tabRoom.dropPlayNow, "5,000");
+        tabRoom.OnDropDownPlayNowChange(tabRoom.dropPlayNow.captionText);
+
+        Assert.True(PlayerLoop.RunUntil(() => Joined(asked), 300));
+    }
 }
