@@ -18,7 +18,8 @@ public class LobbyTests : GameTest
 
     public LobbyTests()
     {
-        // A fresh program holds no user yet: the user cache left by the previous test's start would be saved at this sign-in.
+        // A fresh program holds no user cache yet: the previous test's, still in memory, would be saved into this test's
+        // data folder by the guest sign-in (DatabaseManager.SavePassword) and read back as this user's.
         DatabaseManager._userCache = null;
     }
 
@@ -71,11 +72,6 @@ public class LobbyTests : GameTest
     private static List<UILLobbyRoom> Rows(TabLLobbyRoom tabRoom)
     {
         return tabRoom._infiniteScroll.GetComponentsInChildren<UILLobbyRoom>().Where(r => r.gameObject.activeInHierarchy && r.sfsRoom != null).ToList();
-    }
-
-    private static void Choose(TMPro.TMP_Dropdown dropdown, string option)
-    {
-        dropdown.value = dropdown.options.FindIndex(o => o.text == option);
     }
 
     private static string PopupContent()
@@ -252,7 +248,7 @@ public class LobbyTests : GameTest
         GameRoom("Room1asked2", 5000, false, 1200, "", "u3", "u4");
         TabLLobbyRoom tabRoom = OpenRoomTab();
 
-        Choose(tabRoom.dropPlayNow, "5,000");
+        tabRoom.dropPlayNow.value = tabRoom.dropPlayNow.options.FindIndex(o => o.text == "5,000");
         tabRoom.OnDropDownPlayNowChange(tabRoom.dropPlayNow.captionText);
 
         Assert.True(PlayerLoop.RunUntil(() => Joined(asked), 300));
