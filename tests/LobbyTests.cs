@@ -16,13 +16,6 @@ public class LobbyTests : GameTest
 {
     readonly TestServer server = new TestServer();
 
-    public LobbyTests()
-    {
-        // A fresh program holds no user cache yet: the previous test's, still in memory, would be saved into this test's
-        // data folder by the guest sign-in (DatabaseManager.SavePassword) and read back as this user's.
-        DatabaseManager._userCache = null;
-    }
-
     public override void Dispose()
     {
         base.Dispose();
