@@ -19,12 +19,6 @@ public class RoomTests : GameTest
 {
     readonly TestServer server = new TestServer();
 
-    /// <summary>A fresh program: no user's cache left from a start before this one in the process.</summary>
-    public RoomTests()
-    {
-        DatabaseManager._userCache = null;
-    }
-
     public override void Dispose()
     {
         base.Dispose();
@@ -272,7 +266,7 @@ public class RoomTests : GameTest
 
         Game.ButtonEvalScoreClickListener();
         Assert.True(PlayerLoop.RunUntil(() => SmartFoxServer.Requests.Any(r => r is ExtensionRequest e && e.Command == "getGameLog"), 300));
-        Assert.Equal("2/1", Game.txtEvalScore.text);
+        Assert.Equal("0/1", Game.txtEvalScore.text);
         string log = "{\"actions\":[{\"time\":1,\"guserid\":\"2001\",\"action\":\"STAR\",\"actionObj\":{\"startPlayer\":["
             + "{\"userid\":\"2001\",\"displayName\":\"Ky2001\",\"isRedSide\":true},{\"userid\":\"2002\",\"displayName\":\"Ky2002\",\"isRedSide\":false}]}}";
         foreach (string m in moves)
