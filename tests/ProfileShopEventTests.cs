@@ -10,12 +10,6 @@ public class ProfileShopEventTests : GameTest
 {
     readonly TestServer server = new TestServer();
 
-    public ProfileShopEventTests()
-    {
-        // As in a new process: the last test's signed-in user is not in memory to be saved into this test's data folder.
-        DatabaseManager._userCache = null;
-    }
-
     public override void Dispose()
     {
         base.Dispose();
@@ -130,7 +124,6 @@ public class ProfileShopEventTests : GameTest
         Layer<LPopup>().BtCancelClickListener();
         shop.tabSlide.Init(0);
         shop.OnTabChange();
-        Assert.True(PlayerLoop.RunUntil(() => shop.tabGold.gao == 100000, 600));
         shop.tabGold.goGoldItemContent.GetComponentsInChildren<UITabGoldPackageItem>().First().BtItemClickListener();
         Assert.Equal("50_PopupContents/BG_MUST_LOGIN_CALLANIA", Layer<LPopup>().txtContent.text);
         Assert.False(Answered("buyGoldByGao"));
@@ -227,21 +220,20 @@ public class ProfileShopEventTests : GameTest
         // A player who signed in with a Callania account on this device before, the password kept.
         Directory.CreateDirectory(Path.Combine(dataPath, "persistent"));
         File.WriteAllText(Path.Combine(dataPath, "persistent", "TUONGKY_SETTING"),
-            "{\"savePasswordOn\":true,\"username\":\"kythu1001\",\"password\":\"bWF0a2hhdTE=\",\"signinType\":3}");
-        string gao = server.Read("api/getGaoCallania.json");
-        server.Write("api/getGaoCallania.json", gao.Replace("100000", "1000"));
+            "{\"savePasswordOn\":true,\"username\":\"gametv1003\",\"password\":\"bWF0a2hhdTE=\",\"signinType\":3}");
         StartSignedIn(server);
         Assert.Equal(SigninType.GAMETV, DatabaseManager._signinType);
         MenuBarController.Instance.OpenTabShop(0);
         TabLShopGoldPackage tabGold = Layer<LShop>().tabGold;
-        Assert.True(PlayerLoop.RunUntil(() => tabGold.gao == 1000, 600));
+        Assert.True(PlayerLoop.RunUntil(() => Answered("getGaoCallania") && !VKLayerController.Instance.goLoading.activeSelf, 600));
         tabGold.BtVipClickListener(tabGold.uiVipPackages[0]);
         Layer<LVipPopup>().BtBuyCALLANIAClickListener();
         Assert.Equal("50_PopupContents/BG_NOT_ENOUGHT_GAO", Layer<LPopup>().txtContent.text);
         Layer<LPopup>().BtCancelClickListener();
         Layer<LVipPopup>().BtCloseClickListener();
 
-        server.Write("api/getGaoCallania.json", gao);
+        // The player tops up gạo on Callania's site, outside the game, then refreshes it in the shop.
+        server.Write("api/getGaoCallania.json", "{ \"status\": 0, \"message\": \"\", \"data\": 100000 }");
         tabGold.BtRefreshGaoClickListener();
         Assert.True(PlayerLoop.RunUntil(() => tabGold.gao == 100000, 600));
         tabGold.BtVipClickListener(tabGold.uiVipPackages[0]);

@@ -29,8 +29,8 @@ namespace UnityEngine
         /// <summary>Ends every object and clears the engine's state (time, PlayerPrefs cache, scenes), as a fresh start.</summary>
         public static void Reset()
         {
-            // An OnDestroy may ask a manager that has just ended for its Instance, making it anew: that one ends too.
-            for (int round = 0; round < 3 && live.Count > 0; round++)
+            // An OnDestroy may make a new object (a singleton asked for its Instance): it is ended too.
+            while (live.Any(g => g.transform.parentValue == null))
                 foreach (GameObject go in live.ToArray()) if (go.transform.parentValue == null) DestroyNow(go, true);
             live.Clear(); routines.Clear(); destroyQueue.Clear(); delayed.Clear();
             onFrame = null;

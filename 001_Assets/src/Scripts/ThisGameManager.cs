@@ -114,6 +114,16 @@ public class ThisGameManager : MonoBehaviour
                     VKLayerController.Instance.ShowLayer("LGameReplay");
                 }
                 break;
+            case "getBaihoc":
+                VKLayerController.Instance.HideLoading();
+                if (status == VKWebServiceStatus.OK)
+                {
+                    DLessonServer dLesson = JsonMapper.ToObject<DLessonServer>(data);
+                    LLessonPopup popup = VKLayerController.Instance.GetLayer<LLessonPopup>();
+                    if (popup != null) popup.GetLessonSuccess(dLesson);
+                    else if (LKnowledge.Instance != null) LKnowledge.Instance.GetLessonSuccess(dLesson);
+                }
+                break;
             case "gameInfo":
                 if (status == VKWebServiceStatus.OK)
                 {
@@ -133,6 +143,8 @@ public class ThisGameManager : MonoBehaviour
         if (SfsChessManager.Instance != null) SfsChessManager.Instance.SFSDisconnect();
         SfsChessManager._gameInfo = null;
         DatabaseManager._signinType = SigninType.NONE;
+        DatabaseManager._setting.signinType = (int)SigninType.NONE;
+        DatabaseManager.Instance.SaveLocalData();
         VKLayerController.Instance.HideAllLayer();
         MenuBarController.Instance.HideMenu();
         VKLayerController.Instance.ShowLayer("LSignin");
@@ -167,11 +179,11 @@ public class ThisGameManager : MonoBehaviour
         DatabaseManager.Instance.SaveLocalData();
     }
 
-    // A chat message that is an emoticon id ("#emo_xx") gives its sticker.
+    // A chat message that is a sticker ("@emo:" and its id, as UILChatItem sends it) gives its sticker.
     public Sprite GetEmoSpriteFromMessage(string msg)
     {
-        if (string.IsNullOrEmpty(msg) || !msg.StartsWith("#")) return null;
-        return AssetManager.Instance.GetStickerById(msg.Substring(1));
+        if (string.IsNullOrEmpty(msg) || !msg.StartsWith("@emo:")) return null;
+        return AssetManager.Instance.GetStickerById(msg.Substring(5));
     }
 
     public static void OpenLinkPurchase()
@@ -288,10 +300,12 @@ public class ThisGameManager : MonoBehaviour
                     SfsChessManager.Instance.JoinRoomGame(roomId, "", true);
                 break;
             case AutoActionType.LESSON:
+                GameLessonManager.lessonMode = LessonMode.VIEW_ONLY;
+                MenuBarController.Instance.OpenTabKnowledge();
                 GameWebService.SendGetBaiHocRequest(param);
                 break;
             case AutoActionType.HISTORY:
-                GameWebService.SendGetHistoryRecordRequest(param);
+                GameWebService.SendGetHistoryInfoRequest(param);
                 break;
             case AutoActionType.PLAYERINFO:
                 GameWebService.SendGetPlayerInfoRequest(param);
