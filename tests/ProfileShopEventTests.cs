@@ -71,7 +71,7 @@ public class ProfileShopEventTests : GameTest
         StartSignedIn(server);
         MenuBarController.Instance.OpenTabUserInfo(2);
         TabLUserInfoInbox inbox = Layer<LUserInfo>().tabInbox;
-        Assert.True(PlayerLoop.RunUntil(() => MenuBarController.Instance.txtMailCount.text == "2", 600));
+        Assert.True(PlayerLoop.RunUntil(() => MenuBarController.Instance.txtMailCount.text == "1", 600));
         UITabInboxItem mail = inbox.infiniteMailScroll.GetComponentsInChildren<UITabInboxItem>().First(i => i.dItem.id == "701");
         mail.BtItemClickListener();
         LInboxInfo info = Layer<LInboxInfo>();
@@ -82,7 +82,7 @@ public class ProfileShopEventTests : GameTest
         Assert.Equal("avatar_2", reward.uiItems.Single(i => i.gameObject.activeSelf).dReward.img_id);
         Assert.Equal(70000, DatabaseManager._user.gold_money);
         Assert.Equal("2025-06-16 08:30:00", DatabaseManager.Instance.GetBagItem(ProductType.AVATAR, "avatar_2").time_expire);
-        Assert.Equal("1", MenuBarController.Instance.txtMailCount.text);
+        Assert.False(MenuBarController.Instance.goMailNotify.activeSelf);
         Assert.True(mail.dItem.IsRead());
     }
 
