@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using VKSdk.UI;
@@ -29,6 +28,16 @@ public class ProfileShopEventTests : GameTest
         LEvent events = Layer<LEvent>();
         Assert.True(PlayerLoop.RunUntil(() => events.GetComponentsInChildren<UILEventItem>().Any(i => i.dItem?.type == type), 600), type);
         events.GetComponentsInChildren<UILEventItem>().First(i => i.dItem.type == type).ButtonItemClickListener();
+    }
+
+    /// <summary>The profile opened from the menu bar, then its settings tab as the tab row's click selects it.</summary>
+    static TabLUserInfoSetting SettingsTab()
+    {
+        MenuBarController.Instance.OpenTabUserInfo(0);
+        LUserInfo userInfo = Layer<LUserInfo>();
+        userInfo.tabSlide.buttons[4].onClick.Invoke();
+        userInfo.OnTabChange();
+        return userInfo.tabSetting;
     }
 
     static void CloseReward(long gold)
@@ -198,11 +207,7 @@ public class ProfileShopEventTests : GameTest
         Assert.Equal("2000", Layer<LReward>().uiItems.Single(i => i.gameObject.activeSelf).dReward.value);
         CloseReward(52000);
 
-        MenuBarController.Instance.OpenTabUserInfo(0);
-        LUserInfo userInfo = Layer<LUserInfo>();
-        userInfo.tabSlide.Init(4);
-        userInfo.OnTabChange();
-        userInfo.tabSetting.BtGiftcodeClickListener();
+        SettingsTab().BtGiftcodeClickListener();
         LGiftcode giftcode = Layer<LGiftcode>();
         giftcode.BtGiftcodeClickListener();
         Assert.Equal("50_PopupContents/GC_GIFTCODE_MISSING", VKSdk.Notify.VKNotifyController.Instance.txtNotify.text);
@@ -217,11 +222,15 @@ public class ProfileShopEventTests : GameTest
     [Fact]
     public void VipWithTooLittleGaoIsRefusedThenBought()
     {
-        // A player who signed in with a Callania account on this device before, the password kept.
-        Directory.CreateDirectory(Path.Combine(dataPath, "persistent"));
-        File.WriteAllText(Path.Combine(dataPath, "persistent", "TUONGKY_SETTING"),
-            "{\"savePasswordOn\":true,\"username\":\"gametv1003\",\"password\":\"bWF0a2hhdTE=\",\"signinType\":3}");
         StartSignedIn(server);
+        SettingsTab().BtSignOutAccountClickListener();
+        Layer<LPopup>().BtOkClickListener();
+        Layer<LSignin>().BtSigninCALLANIAClickListener();
+        LSigninPopupCallania signin = Layer<LSigninPopupCallania>();
+        signin.inpSigninUsername.text = "gtv1003";
+        signin.inpSigninPassword.text = "matkhau3";
+        signin.BtSigninOkClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsCurrentLayer("LMainMenu"), 600));
         Assert.Equal(SigninType.GAMETV, DatabaseManager._signinType);
         MenuBarController.Instance.OpenTabShop(0);
         TabLShopGoldPackage tabGold = Layer<LShop>().tabGold;
