@@ -2,6 +2,7 @@ using System.Linq;
 using Sfs2X;
 using UnityEngine;
 using VKSdk.Notify;
+using VKSdk.QRCode;
 using VKSdk.UI;
 using Xunit;
 
@@ -9,6 +10,12 @@ using Xunit;
 public class CommunityTests : GameTest
 {
     readonly TestServer server = new TestServer();
+
+    /// <summary>Each test starts as a fresh program would: the user's local cache that the test before left in the game's
+    /// statics would be saved with the sign-in into this test's data (its first sign-in day making the main menu ask to link).</summary>
+    public CommunityTests() { FreshProgram(); }
+
+    internal static void FreshProgram() { DatabaseManager._userCache = null; }
 
     public override void Dispose()
     {
@@ -76,5 +83,30 @@ public class CommunityTests : GameTest
         Assert.True(PlayerLoop.RunUntil(() => Rows<UITabFriendItem>(friends.vkInfiniteScroll).Length == 1, 600));
         Assert.Null(SfsChessManager.Instance.GetBuddyByName("1003"));
         Assert.False(DatabaseManager.Instance.CheckIsFriend("1003"));
+    }
+
+    [Fact]
+    public void QRCodeMineReadsBackAndAPlayersOpensThatPlayer()
+    {
+        StartSignedIn(server);
+        TabLCommunityFriend friends = OpenFriends(0);
+        friends.BtQRCodeClickListener();
+        UIQRCodeScanner scanner = friends.uiQRCodeScanner;
+        Assert.NotNull(scanner);
+        PlayerLoop.RunFrames(3);
+        Assert.True(scanner.goBlackPlane.activeSelf);
+        scanner.BtMyQRCodeClickListener();
+        LQRCode myCode = Layer<LQRCode>();
+        Assert.Equal("@Khach1001", myCode.txtName.text);
+        string link = VKQRCodeDecodeController.DecodeByStaticPic((Texture2D)myCode.imgQRCode.texture);
+        Assert.Equal("https://qrlink.example/?action=7&param=1001", link);
+
+        // The camera reads another player's code: the scanner hands its query on.
+        Assert.Equal(AutoActionType.PLAYERINFO, ThisGameManager.OpenActionFromDynamicLink(link.Replace("1001", "1002").Split('?')[1]));
+        LUserDetail detail = Layer<LUserDetail>();
+        Assert.NotNull(detail);
+        Assert.Equal("1002", detail.txtUserId.text);
+        Assert.True(PlayerLoop.RunUntil(() => detail.txtTotal.text == "40", 600));
+        Assert.Equal("12", detail.txtTotalLose.text);
     }
 }

@@ -294,10 +294,11 @@ public class ThisGameManager : MonoBehaviour
                 GameWebService.SendGetHistoryRecordRequest(param);
                 break;
             case AutoActionType.PLAYERINFO:
-                GameWebService.SendGetPlayerInfoRequest(param);
+                ((LUserDetail)VKLayerController.Instance.ShowLayer("LUserDetail")).Init(new DUserInfoShort { userid = param, display_name = "" }, LUserDetail.UserDetailType.Normal);
                 break;
             case AutoActionType.CLAN:
-                MenuBarController.Instance.OpenTabFriend(1);
+                LCommunity._cacheClanID = param;
+                (VKLayerController.Instance.GetLayer<LCommunity>() ?? (LCommunity)VKLayerController.Instance.ShowLayer("LCommunity")).OpenTabClan();
                 break;
             case AutoActionType.TOURNAMENT:
                 VKLayerController.Instance.ShowLayer("LTournament");
