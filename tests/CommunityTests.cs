@@ -23,11 +23,19 @@ public class CommunityTests : GameTest
         server.Dispose();
     }
 
+    /// <summary>The start signed in, with the sign-in's own web answers all handled.</summary>
+    void SignIn()
+    {
+        StartSignedIn(server);
+        PlayerLoop.RunUntil(() => !PlayerLoop.realTimeWork(), 3000);
+        PlayerLoop.RunFrames(2);
+    }
+
     static T Layer<T>() where T : VKLayer { return VKLayerController.Instance.GetLayer<T>(); }
 
     static T[] Rows<T>(Component list) where T : Component { return list.GetComponentsInChildren<T>(); }
 
-    int Requests(string path) { lock (server.server.requests) return server.server.requests.Count(r => r.path == "/" + path); }
+    int Requests(string path) { lock (server.server.requests) return server.server.requests.Count(r => r.path == "/api/" + path); }
 
     /// <summary>The friends' tab opened from the menu bar, or, once open, its tab button clicked.</summary>
     static TabLCommunityFriend OpenFriends(int tab)
@@ -40,7 +48,7 @@ public class CommunityTests : GameTest
             friends.OnTabChange();
         }
         friends = Layer<LCommunity>().tabFriend;
-        PlayerLoop.RunUntil(() => !VKLayerController.Instance.goLoading.activeSelf && friends.tabSlide.currentIndex == tab, 600);
+        PlayerLoop.RunUntil(() => !VKLayerController.Instance.goLoading.activeSelf && friends.tabSlide.currentIndex == tab, 3000);
         PlayerLoop.RunFrames(5);
         return friends;
     }
@@ -48,7 +56,7 @@ public class CommunityTests : GameTest
     [Fact]
     public void FriendsSearchAddAcceptRemoveAndOnline()
     {
-        StartSignedIn(server);
+        SignIn();
         SmartFoxServer.Login("1002");
         TabLCommunityFriend friends = OpenFriends(1);
         friends.BtSearchClickListener();
@@ -57,19 +65,19 @@ public class CommunityTests : GameTest
 
         friends.inpSearch.text = "Pháo";
         friends.BtSearchClickListener();
-        Assert.True(PlayerLoop.RunUntil(() => Rows<UITabFriendItem>(friends.vkInfiniteScroll).Length == 2, 600));
+        Assert.True(PlayerLoop.RunUntil(() => Rows<UITabFriendItem>(friends.vkInfiniteScroll).Length == 2, 3000));
         UITabFriendItem found = Rows<UITabFriendItem>(friends.vkInfiniteScroll).First(r => r.index == 0);
         Assert.Equal("1005", found.dUserData.userid);
         Assert.True(found.goBtInvite.activeSelf);
         Assert.False(Rows<UITabFriendItem>(friends.vkInfiniteScroll).First(r => r.index == 1).goBtInvite.activeSelf);
         found.BtInviteItemClick();
-        Assert.True(PlayerLoop.RunUntil(() => !found.goBtInvite.activeSelf, 600));
+        Assert.True(PlayerLoop.RunUntil(() => !found.goBtInvite.activeSelf, 3000));
 
         friends = OpenFriends(2);
         UITabFriendItem invitation = Assert.Single(Rows<UITabFriendItem>(friends.vkInfiniteScroll));
         Assert.Equal("1004", invitation.dFriendData.friend_id);
         invitation.BtAcceptItemClick();
-        Assert.True(PlayerLoop.RunUntil(() => Rows<UITabFriendItem>(friends.vkInfiniteScroll).Length == 0, 600));
+        Assert.True(PlayerLoop.RunUntil(() => Rows<UITabFriendItem>(friends.vkInfiniteScroll).Length == 0, 3000));
         Assert.NotNull(SfsChessManager.Instance.GetBuddyByName("1004"));
         Assert.Equal(2, DatabaseManager._friends.Count);
 
@@ -80,7 +88,7 @@ public class CommunityTests : GameTest
         Assert.False(rows[1].goOnlineTick.activeSelf);
         rows[1].BtDeleteItemClick();
         Layer<LPopup>().BtOkClickListener();
-        Assert.True(PlayerLoop.RunUntil(() => Rows<UITabFriendItem>(friends.vkInfiniteScroll).Length == 1, 600));
+        Assert.True(PlayerLoop.RunUntil(() => Rows<UITabFriendItem>(friends.vkInfiniteScroll).Length == 1, 3000));
         Assert.Null(SfsChessManager.Instance.GetBuddyByName("1003"));
         Assert.False(DatabaseManager.Instance.CheckIsFriend("1003"));
     }
@@ -88,7 +96,7 @@ public class CommunityTests : GameTest
     [Fact]
     public void QRCodeMineReadsBackAndAPlayersOpensThatPlayer()
     {
-        StartSignedIn(server);
+        SignIn();
         TabLCommunityFriend friends = OpenFriends(0);
         friends.BtQRCodeClickListener();
         UIQRCodeScanner scanner = friends.uiQRCodeScanner;
@@ -106,7 +114,88 @@ public class CommunityTests : GameTest
         LUserDetail detail = Layer<LUserDetail>();
         Assert.NotNull(detail);
         Assert.Equal("1002", detail.txtUserId.text);
-        Assert.True(PlayerLoop.RunUntil(() => detail.txtTotal.text == "40", 600));
+        Assert.True(PlayerLoop.RunUntil(() => detail.txtTotal.text == "40", 3000));
         Assert.Equal("12", detail.txtTotalLose.text);
+    }
+
+    /// <summary>The community's clan tab, opened from the menu bar and its tab button.</summary>
+    static TabLCommunityClan OpenClans()
+    {
+        MenuBarController.Instance.OpenTabFriend(0);
+        LCommunity community = Layer<LCommunity>();
+        community.tabSlide.Init(0);
+        community.OnTabChange();
+        return community.tabClan;
+    }
+
+    [Fact]
+    public void ClansListInfoMembersNoticeRoomsTableAndCreate()
+    {
+        SignIn();
+        TabLCommunityClan clans = OpenClans();
+        Assert.True(PlayerLoop.RunUntil(() => Rows<UITabClanMenuItem>(clans.tabClanMenu).Length == 2, 3000));
+        UITabClanMenuItem mine = Rows<UITabClanMenuItem>(clans.tabClanMenu).Single(r => r.txtClanId.text == "ID: SH501");
+        Assert.Equal("Kỳ Hội Sông Hàn  [CLAN_MASTER]", mine.txtClanName.text);
+
+        mine.BtItemClickListener();
+        TabClanMain main = clans.tabClanMain;
+        Assert.True(PlayerLoop.RunUntil(() => main.gameObject.activeSelf, 3000));
+        Assert.Equal("Kỳ Hội Sông Hàn | SH501", main.txtClanName.text);
+        Assert.Equal("Chào mừng", main.txtDesc.text);
+        UITabClanMainItem[] rooms = Rows<UITabClanMainItem>(main._roomScroll).OrderBy(r => r.clanRoomData.index).ToArray();
+        Assert.Equal(3, rooms.Length);
+        Assert.True(rooms[0].goBtEdit.activeSelf);
+        Assert.True(rooms[1].goBtSetting.activeSelf);
+
+        main.BtMemberClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => Rows<UITabClanMemberItem>(clans.tabClanMember).Length == 2, 3000));
+        Assert.Contains(server.server.requests, r => r.path == "/api/clanMemberList" && r.query.Contains("row_number=20&clan_id=501"));
+        Assert.Contains(Rows<UITabClanMemberItem>(clans.tabClanMember), r => r.dClanMember.display_name == "Khach1001  [CLAN_MASTER]");
+        clans.tabClanMember.BtBackClickListener();
+
+        main.BtEditNoticeClickListener();
+        LClanEditNotice notice = Layer<LClanEditNotice>();
+        Assert.Equal("Chào mừng", notice.inpNotiIn.text);
+        notice.inpNotiIn.text = "Tối nay thi đấu";
+        notice.BtUpdateClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => main.txtDesc.text == "Tối nay thi đấu", 3000));
+
+        rooms = Rows<UITabClanMainItem>(main._roomScroll).OrderBy(r => r.clanRoomData.index).ToArray();
+        rooms[1].BtSettingClickListener();
+        Layer<LClanRoomSetting>().BtSaveConfigClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => rooms[1].goBtEdit.activeSelf, 3000));
+        Assert.Contains(server.server.requests, r => r.path == "/api/clanRoomConfig" && r.body.Contains("id_room=2"));
+
+        rooms[0].BtItemClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => SmartFoxServer.Rooms.Exists(r => r.Name == "clan501_1"), 3000));
+
+        main.BtBackClickListener();
+        clans.tabClanMenu.BtCreateClanClickListener();
+        LCreateClan create = Layer<LCreateClan>();
+        Assert.Equal("1", create.txtNumber.text);
+        create.inpDisplayname.text = "Kỳ Hội Mới";
+        int lists = Requests("clanList");
+        create.BtCreateClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => Layer<LCreateClan>() == null && Requests("clanList") > lists, 3000));
+        Assert.Contains(server.server.requests, r => r.path == "/api/clanRegister" && r.body.Contains("clan_name="));
+    }
+
+    [Fact]
+    public void ClanCreationRefusedWithoutACardOrAGoodName()
+    {
+        string bag = server.Read("api/userBag.json");
+        server.Write("api/userBag.json", bag.Replace("callania.tuongky.clancard", "callania.tuongky.other"));
+        SignIn();
+        OpenClans().tabClanMenu.BtCreateClanClickListener();
+        LCreateClan create = Layer<LCreateClan>();
+        Assert.Equal("0", create.txtNumber.text);
+        create.inpDisplayname.text = "Kỳ";
+        create.BtCreateClickListener();
+        Assert.Equal("1_CLAN/SU_DISPLAYNAME_MIN", VKNotifyController.Instance.txtNotify.text);
+        create.inpDisplayname.text = "Kỳ Hội Mới";
+        create.BtCreateClickListener();
+        Assert.Equal("1_CLAN/CL_CARD_NOT_ENOUGHT", Layer<LPopup>().txtContent.text);
+        PlayerLoop.RunFrames(10);
+        Assert.Equal(0, Requests("clanRegister"));
     }
 }

@@ -29,7 +29,9 @@ namespace UnityEngine
         /// <summary>Ends every object and clears the engine's state (time, PlayerPrefs cache, scenes), as a fresh start.</summary>
         public static void Reset()
         {
-            foreach (GameObject go in live.ToArray()) if (go.transform.parentValue == null) DestroyNow(go, true);
+            // What an OnDestroy makes (a singleton asked for again) is ended too.
+            for (int pass = 0; pass < 3 && live.Count > 0; pass++)
+                foreach (GameObject go in live.ToArray()) if (go.transform.parentValue == null) DestroyNow(go, true);
             live.Clear(); routines.Clear(); destroyQueue.Clear(); delayed.Clear();
             onFrame = null;
             realTimeWork = () => false;
