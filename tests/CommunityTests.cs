@@ -23,8 +23,10 @@ public class CommunityTests : GameTest
         server.Dispose();
     }
 
+    void SignIn() { SignIn(server); }
+
     /// <summary>The start signed in, with the sign-in's own web answers all handled.</summary>
-    void SignIn()
+    internal static void SignIn(TestServer server)
     {
         StartSignedIn(server);
         PlayerLoop.RunUntil(() => !PlayerLoop.realTimeWork(), 3000);
