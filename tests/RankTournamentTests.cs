@@ -48,4 +48,58 @@ public class RankTournamentTests : GameTest
         Assert.Equal(rank.cBackgrounds[3], mine.uIPlayerInfo.txtName.color);
         Assert.False(rank.uiRankMe.gameObject.activeSelf);
     }
+
+    /// <summary>The tournaments from the menu bar, the first one's rules opened from its row.</summary>
+    static LTournament OpenFirstTournament()
+    {
+        MenuBarController.Instance.OpenTabTournament();
+        LTournament tournament = Layer<LTournament>();
+        Assert.True(PlayerLoop.RunUntil(() => tournament.tabMenu._tournamentScroll.GetComponentsInChildren<UITabMenuItem>().Length == 2, 3000));
+        tournament.tabMenu._tournamentScroll.GetComponentsInChildren<UITabMenuItem>().Single(r => r.txtName.text == "Giải Mùa Hè").ButtonItemClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => tournament.tabRule.gameObject.activeSelf, 3000));
+        return tournament;
+    }
+
+    [Fact]
+    public void TournamentRegistrationTakesTheFeeAndTheScheduleListsTheMatches()
+    {
+        CommunityTests.SignIn(server);
+        LTournament tournament = OpenFirstTournament();
+        Assert.Equal(VKSdk.VKCommon.ConvertStringMoney("5000"), tournament.tabRule.txtFee.text);
+        Assert.StartsWith(VKSdk.VKCommon.FillColorString("2/", VKSdk.VKCommon.HEX_WHITE), tournament.tabRule.txtPlayers.text);
+        Assert.True(tournament.tabDetail.goBtRegister.activeSelf);
+
+        tournament.tabDetail.BtRegisterClickListener();
+        Layer<LPopup>().BtOkClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => DatabaseManager._user.gold_money == 45000, 3000));
+        Assert.StartsWith(VKSdk.VKCommon.FillColorString("3/", VKSdk.VKCommon.HEX_WHITE), tournament.tabRule.txtPlayers.text);
+        Assert.False(tournament.tabDetail.goBtRegister.activeSelf);
+        Assert.Contains(tournament._tournament.users, u => u.userid == "1001");
+
+        tournament.tabDetail.vkTabSlide.Init(2);
+        tournament.tabDetail.OnTabChange();
+        TabLTournamentMatch schedule = tournament.tabMatch;
+        Assert.True(PlayerLoop.RunUntil(() => schedule.GetComponentsInChildren<UITabMatchMatchItem>().Length == 2, 3000));
+        UITabMatchMatchItem first = schedule.GetComponentsInChildren<UITabMatchMatchItem>().First();
+        Assert.Equal("Cao Thủ Pháo", first.uiPlayer1.txtName.text);
+        Assert.Equal("Xe Ngựa", first.uiPlayer2.txtName.text);
+        Assert.Equal("07/06/2025 19:00", first.txtTime.text);
+        Assert.Equal(new[] { "TOURNAMENT_GROUP_STAGE", "TOURNAMENT_FINAL" },
+            schedule.GetComponentsInChildren<UITabMatchGroupItem>().Select(g => g.txtName.text));
+    }
+
+    [Fact]
+    public void TournamentRegistrationRefusedChangesNothing()
+    {
+        server.Write("api/tournamentRegister.json", "{ \"status\": 1, \"message\": \"Hết hạn đăng ký\" }");
+        CommunityTests.SignIn(server);
+        LTournament tournament = OpenFirstTournament();
+        tournament.tabDetail.BtRegisterClickListener();
+        Layer<LPopup>().BtOkClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => server.server.requests.Exists(r => r.path == "/api/tournamentRegister"), 3000));
+        PlayerLoop.RunFrames(10);
+        Assert.Equal(50000, DatabaseManager._user.gold_money);
+        Assert.Equal(2, tournament._tournament.users.Count);
+        Assert.True(tournament.tabDetail.goBtRegister.activeSelf);
+    }
 }

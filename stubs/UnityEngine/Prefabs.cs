@@ -162,11 +162,23 @@ namespace UnityEngine
         /// <summary>Applies a prefab data file: field name to value; an array of engine objects given as a count
         /// gets that many new elements, filled as any child, and given as a list of objects one such element for
         /// each, with the fields that object sets; a nested object sets the fields of the object the field holds, a name
-        /// sets a prefab or asset of that name, and "activeSelf" whether the object starts active.</summary>
+        /// sets a prefab or asset of that name, "activeSelf" whether the object starts active, and on a plain object
+        /// "component" the game component it carries (an item template inside the screen).</summary>
         public static void Apply(object target, JObject data)
         {
             if (target is GameObject go)
             {
+                // An item template kept inside the screen: the component it carries, whose references reach the screen.
+                Type carried = data["component"] != null ? FindType(data["component"].ToObject<string>()) : null;
+                if (carried != null && go.GetComponent(carried) == null)
+                {
+                    Component made = go.AddComponent(carried);
+                    Fill(made, 1, new HashSet<Type> { carried });
+                    // a field the data empties holds no child of its own
+                    foreach (var p in data.Properties())
+                        if (p.Value.Type == JTokenType.Null && carried.GetField(p.Name)?.GetValue(made) is Component held && held.transform.parentValue == go.transform)
+                            go.transform.children.Remove(held.transform);
+                }
                 foreach (Component c in go.components) if (c is MonoBehaviour) Apply(c, data);
                 return;
             }
