@@ -102,4 +102,26 @@ public class RankTournamentTests : GameTest
         Assert.Equal(2, tournament._tournament.users.Count);
         Assert.True(tournament.tabDetail.goBtRegister.activeSelf);
     }
+
+    [Fact]
+    public void DefenseArenaConfirmingUsesACard()
+    {
+        CommunityTests.SignIn(server);
+        // A banned viewer of a defense arena asks to play again (LGamePlay opens the confirm).
+        var confirm = (LDefenseArenaConfirm)VKLayerController.Instance.ShowLayer("LDefenseArenaConfirm");
+        Assert.Equal("1", confirm.txtNumber.text);
+        Assert.True(confirm.goBtOK.activeSelf);
+        confirm.BtOkClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => Layer<LDefenseArenaConfirm>() == null, 3000));
+        Assert.Contains(server.server.requests, r => r.path == "/api/cotheUseItem" && r.body == "shopid=7");
+        Assert.Equal(0, DatabaseManager.Instance.GetBagItemContain(ProductType.CARD, "callania.tuongky.defensearena").GetNumber());
+        Assert.Contains(Sfs2X.SmartFoxServer.Requests, r => r is Sfs2X.Requests.ExtensionRequest e && e.Command == "removeBanId");
+
+        confirm = (LDefenseArenaConfirm)VKLayerController.Instance.ShowLayer("LDefenseArenaConfirm");
+        Assert.True(confirm.goBtBuyMore.activeSelf);
+        confirm.BtBuyMoreClickListener();
+        LDefenseArenaPackage packages = Layer<LDefenseArenaPackage>();
+        Assert.Equal(new[] { "x3", "x10" }, packages.uiPacks.Select(p => p.txtReward.text));
+        Assert.True(PlayerLoop.RunUntil(() => packages.txtGaoCallania.text == "120", 3000));
+    }
 }
