@@ -100,9 +100,10 @@ public class CommunityTests : GameTest
     {
         SignIn();
         TabLCommunityFriend friends = OpenFriends(0);
+        int scanners = Object.FindObjectsOfType<UIQRCodeScanner>().Length;
         friends.BtQRCodeClickListener();
+        Assert.Equal(scanners + 1, Object.FindObjectsOfType<UIQRCodeScanner>().Length);
         UIQRCodeScanner scanner = friends.uiQRCodeScanner;
-        Assert.NotNull(scanner);
         PlayerLoop.RunFrames(3);
         Assert.True(scanner.goBlackPlane.activeSelf);
         scanner.BtMyQRCodeClickListener();
@@ -199,5 +200,17 @@ public class CommunityTests : GameTest
         Assert.Equal("1_CLAN/CL_CARD_NOT_ENOUGHT", Layer<LPopup>().txtContent.text);
         PlayerLoop.RunFrames(10);
         Assert.Equal(0, Requests("clanRegister"));
+    }
+
+    [Fact]
+    public void ClanLinkOpensThatClanAndFollowsIt()
+    {
+        SignIn();
+        Assert.Equal(AutoActionType.CLAN, ThisGameManager.OpenActionFromDynamicLink(ThisGameManager.GetLongActionLink("501", AutoActionType.CLAN).Split('?')[1]));
+        TabClanMain main = Layer<LCommunity>().tabClan.tabClanMain;
+        Assert.True(PlayerLoop.RunUntil(() => main.gameObject.activeSelf && main.goFollowed.activeSelf, 3000));
+        Assert.Equal("Kỳ Hội Sông Hàn | SH501", main.txtClanName.text);
+        Assert.Contains(server.server.requests, r => r.path == "/api/clanInfo" && r.query == "?clan_id=501");
+        Assert.Contains(server.server.requests, r => r.path == "/api/clanMemberFollow" && r.body == "clan_id=501");
     }
 }
