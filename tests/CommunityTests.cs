@@ -11,12 +11,6 @@ public class CommunityTests : GameTest
 {
     readonly TestServer server = new TestServer();
 
-    /// <summary>Each test starts as a fresh program would: the user's local cache that the test before left in the game's
-    /// statics would be saved with the sign-in into this test's data (its first sign-in day making the main menu ask to link).</summary>
-    public CommunityTests() { FreshProgram(); }
-
-    internal static void FreshProgram() { DatabaseManager._userCache = null; }
-
     public override void Dispose()
     {
         base.Dispose();

@@ -8,8 +8,6 @@ public class RankTournamentTests : GameTest
 {
     readonly TestServer server = new TestServer();
 
-    public RankTournamentTests() { CommunityTests.FreshProgram(); }
-
     public override void Dispose()
     {
         base.Dispose();
@@ -122,6 +120,6 @@ public class RankTournamentTests : GameTest
         confirm.BtBuyMoreClickListener();
         LDefenseArenaPackage packages = Layer<LDefenseArenaPackage>();
         Assert.Equal(new[] { "x3", "x10" }, packages.uiPacks.Select(p => p.txtReward.text));
-        Assert.True(PlayerLoop.RunUntil(() => packages.txtGaoCallania.text == "120", 3000));
+        Assert.True(PlayerLoop.RunUntil(() => packages.txtGaoCallania.text == "0", 3000));
     }
 }

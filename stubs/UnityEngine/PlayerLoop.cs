@@ -29,8 +29,8 @@ namespace UnityEngine
         /// <summary>Ends every object and clears the engine's state (time, PlayerPrefs cache, scenes), as a fresh start.</summary>
         public static void Reset()
         {
-            // What an OnDestroy makes (a singleton asked for again) is ended too.
-            for (int pass = 0; pass < 3 && live.Count > 0; pass++)
+            // An OnDestroy may make a new object (a singleton asked for its Instance): it is ended too.
+            while (live.Any(g => g.transform.parentValue == null))
                 foreach (GameObject go in live.ToArray()) if (go.transform.parentValue == null) DestroyNow(go, true);
             live.Clear(); routines.Clear(); destroyQueue.Clear(); delayed.Clear();
             onFrame = null;

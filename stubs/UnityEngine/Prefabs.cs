@@ -162,23 +162,12 @@ namespace UnityEngine
         /// <summary>Applies a prefab data file: field name to value; an array of engine objects given as a count
         /// gets that many new elements, filled as any child, and given as a list of objects one such element for
         /// each, with the fields that object sets; a nested object sets the fields of the object the field holds, a name
-        /// sets a prefab or asset of that name, "activeSelf" whether the object starts active, and on a plain object
-        /// "component" the game component it carries (an item template inside the screen).</summary>
+        /// sets a prefab or asset of that name, "activeSelf" whether the object starts active, and null empties a field (the child it held goes).</summary>
         public static void Apply(object target, JObject data)
         {
             if (target is GameObject go)
             {
-                // An item template kept inside the screen: the component it carries, whose references reach the screen.
-                Type carried = data["component"] != null ? FindType(data["component"].ToObject<string>()) : null;
-                if (carried != null && go.GetComponent(carried) == null)
-                {
-                    Component made = go.AddComponent(carried);
-                    Fill(made, 1, new HashSet<Type> { carried });
-                    // a field the data empties holds no child of its own
-                    foreach (var p in data.Properties())
-                        if (p.Value.Type == JTokenType.Null && carried.GetField(p.Name)?.GetValue(made) is Component held && held.transform.parentValue == go.transform)
-                            go.transform.children.Remove(held.transform);
-                }
+                if (data["activeSelf"] != null) go.activeSelfValue = data["activeSelf"].ToObject<bool>();
                 foreach (Component c in go.components) if (c is MonoBehaviour) Apply(c, data);
                 return;
             }
@@ -217,7 +206,17 @@ namespace UnityEngine
                     object v = f.GetValue(target);
                     if (v != null) Apply(v, jo); else f.SetValue(target, jo.ToObject(ft));
                 }
-                else f.SetValue(target, p.Value.ToObject(ft));
+                else
+                {
+                    // a field the data empties holds no child of its own
+                    if (p.Value.Type == JTokenType.Null && f.GetValue(target) is Component held && target is Component owner
+                        && held.transform.parentValue == owner.transform)
+                    {
+                        owner.transform.children.Remove(held.transform);
+                        held.transform.parentValue = null;
+                    }
+                    f.SetValue(target, p.Value.ToObject(ft));
+                }
             }
         }
 
@@ -254,6 +253,12 @@ namespace UnityEngine
             {
                 copy.transform.parentValue = parent;
                 parent.children.Add(copy.transform);
+                // A row made under a screen refers to the screen that holds it, as an item kept in the screen's prefab does.
+                foreach (Object made in map.Values)
+                    if (made is Component nc && !IsStandIn(nc.GetType()))
+                        foreach (FieldInfo f in Serialized(nc.GetType(), false))
+                            if (f.GetValue(nc) is Component held && map.ContainsValue(held) && Ancestor(copy, f.FieldType) is Component above)
+                                f.SetValue(nc, above);
             }
             SetAsset(copy, parent != null ? parent.gameObjectValue.isAsset : false);
             return copy;
