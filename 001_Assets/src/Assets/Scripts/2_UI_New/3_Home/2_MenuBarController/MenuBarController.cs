@@ -87,8 +87,7 @@ public class MenuBarController : MonoBehaviour
     #region Tabs
     public void OpenTabMainMenu()
     {
-        if (VKLayerController.Instance.IsCurrentLayer("LMainMenu")) return;
-        VKLayerController.Instance.ShowLayer("LMainMenu");
+        OpenTab("LMainMenu");
     }
 
     public void OpenTabShop(int tabIndex = 0)
@@ -114,26 +113,28 @@ public class MenuBarController : MonoBehaviour
 
     public void OpenTabEvent()
     {
-        if (VKLayerController.Instance.IsCurrentLayer("LEvent")) return;
-        VKLayerController.Instance.ShowLayer("LEvent");
+        OpenTab("LEvent");
     }
 
     public void OpenTabRank()
     {
-        if (VKLayerController.Instance.IsCurrentLayer("LRank")) return;
-        VKLayerController.Instance.ShowLayer("LRank");
+        OpenTab("LRank");
     }
 
     public void OpenTabKnowledge()
     {
-        if (VKLayerController.Instance.IsCurrentLayer("LKnowledge")) return;
-        VKLayerController.Instance.ShowLayer("LKnowledge");
+        OpenTab("LKnowledge");
     }
 
     public void OpenTabTournament()
     {
-        if (VKLayerController.Instance.IsCurrentLayer("LTournament")) return;
-        VKLayerController.Instance.ShowLayer("LTournament");
+        OpenTab("LTournament");
+    }
+
+    private void OpenTab(string layerKey)
+    {
+        if (VKLayerController.Instance.IsCurrentLayer(layerKey)) return;
+        VKLayerController.Instance.ShowLayer(layerKey);
     }
     #endregion
 
