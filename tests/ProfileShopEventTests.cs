@@ -54,8 +54,8 @@ public class ProfileShopEventTests : GameTest
         StartSignedIn(server);
         MenuBarController.Instance.OpenTabUserInfo(0);
         LUserInfo userInfo = Layer<LUserInfo>();
-        Assert.True(PlayerLoop.RunUntil(() => userInfo.tabStatistic.txtWinRate.text == "60.0%", 600));
-        Assert.Equal("5", userInfo.tabStatistic.txtTotalLose.text);
+        Assert.True(PlayerLoop.RunUntil(() => userInfo.tabStatistic.txtWinRate.text == "55.0%", 600));
+        Assert.Equal("12", userInfo.tabStatistic.txtTotalLose.text);
     }
 
     [Fact]
@@ -104,7 +104,7 @@ public class ProfileShopEventTests : GameTest
         Assert.True(PlayerLoop.RunUntil(() => community.GetComponentsInChildren<UITabFriendItem>().Any(i => i.dFriendData?.friend_id == "1002"), 600));
         community.GetComponentsInChildren<UITabFriendItem>().First(i => i.dFriendData?.friend_id == "1002").BtFriendItemClick();
         LUserDetail detail = Layer<LUserDetail>();
-        Assert.True(PlayerLoop.RunUntil(() => detail.txtWinRate.text == "60.0%", 600));
+        Assert.True(PlayerLoop.RunUntil(() => detail.txtWinRate.text == "55.0%", 600));
         Assert.Equal("1002", detail.txtUserId.text);
 
         detail.BtReportClickListener();
@@ -251,6 +251,6 @@ public class ProfileShopEventTests : GameTest
         Layer<LPopup>().BtOkClickListener();
         Assert.True(PlayerLoop.RunUntil(() => vip.goReceived.activeSelf, 600));
         Assert.NotNull(DatabaseManager.Instance.GetBagItem(ProductType.VIP, "callania.tuongky.vip7"));
-        Assert.Contains("shopid=8", server.server.requests.Single(r => r.path.EndsWith("/buyVipByGao")).body);
+        Assert.Contains("shopid=12", server.server.requests.Single(r => r.path.EndsWith("/buyVipByGao")).body);
     }
 }

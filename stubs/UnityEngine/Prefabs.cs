@@ -162,7 +162,7 @@ namespace UnityEngine
         /// <summary>Applies a prefab data file: field name to value; an array of engine objects given as a count
         /// gets that many new elements, filled as any child, and given as a list of objects one such element for
         /// each, with the fields that object sets; a nested object sets the fields of the object the field holds, a name
-        /// sets a prefab or asset of that name, and "activeSelf" whether the object starts active.</summary>
+        /// sets a prefab or asset of that name, "activeSelf" whether the object starts active, and null empties a field (the child it held goes).</summary>
         public static void Apply(object target, JObject data)
         {
             if (target is GameObject go)
@@ -206,7 +206,17 @@ namespace UnityEngine
                     object v = f.GetValue(target);
                     if (v != null) Apply(v, jo); else f.SetValue(target, jo.ToObject(ft));
                 }
-                else f.SetValue(target, p.Value.ToObject(ft));
+                else
+                {
+                    // a field the data empties holds no child of its own
+                    if (p.Value.Type == JTokenType.Null && f.GetValue(target) is Component held && target is Component owner
+                        && held.transform.parentValue == owner.transform)
+                    {
+                        owner.transform.children.Remove(held.transform);
+                        held.transform.parentValue = null;
+                    }
+                    f.SetValue(target, p.Value.ToObject(ft));
+                }
             }
         }
 

@@ -1,0 +1,125 @@
+using System.Linq;
+using UnityEngine;
+using VKSdk.UI;
+using Xunit;
+
+/// <summary>Rankings, tournaments and the defense arena from the program's start.</summary>
+public class RankTournamentTests : GameTest
+{
+    readonly TestServer server = new TestServer();
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        server.Dispose();
+    }
+
+    static T Layer<T>() where T : VKLayer { return VKLayerController.Instance.GetLayer<T>(); }
+
+    static UILRankItem[] RankRows(LRank rank)
+    {
+        return rank.vkInfiniteScroll.GetComponentsInChildren<UILRankItem>().OrderBy(r => int.Parse(r.txtRank.text)).ToArray();
+    }
+
+    [Fact]
+    public void RankingsListThePlayersInOrderWithMyOwnRow()
+    {
+        CommunityTests.SignIn(server);
+        MenuBarController.Instance.OpenTabRank();
+        LRank rank = Layer<LRank>();
+        Assert.True(PlayerLoop.RunUntil(() => RankRows(rank).Length == 3, 3000));
+        Assert.Equal(new[] { "Cao Thủ Pháo", "Pháo Đầu", "Xe Ngựa" }, RankRows(rank).Select(r => r.uIPlayerInfo.txtName.text));
+        Assert.Equal("1350", RankRows(rank)[0].uIPlayerInfo.txtElo.text);
+        Assert.True(rank.uiRankMe.gameObject.activeSelf);
+        Assert.Equal("Khach1001", rank.uiRankMe.uIPlayerInfo.txtName.text);
+
+        rank.vkTabSlide.Init(1);
+        rank.OnTabChange();
+        Assert.True(PlayerLoop.RunUntil(() => RankRows(rank).Length == 3 && RankRows(rank)[0].uIPlayerInfo.txtElo.text == "1280", 3000));
+        Assert.Contains(server.server.requests, r => r.path == "/api/rank" && r.query.Contains("playtype=2"));
+
+        rank.vkTabSlide.Init(2);
+        rank.OnTabChange();
+        Assert.True(PlayerLoop.RunUntil(() => RankRows(rank).Length == 2, 3000));
+        UILRankItem mine = RankRows(rank)[1];
+        Assert.Equal("Khach1001", mine.uIPlayerInfo.txtName.text);
+        Assert.Equal(rank.cBackgrounds[3], mine.uIPlayerInfo.txtName.color);
+        Assert.False(rank.uiRankMe.gameObject.activeSelf);
+    }
+
+    /// <summary>The tournaments from the menu bar, the first one's rules opened from its row.</summary>
+    static LTournament OpenFirstTournament()
+    {
+        MenuBarController.Instance.OpenTabTournament();
+        LTournament tournament = Layer<LTournament>();
+        Assert.True(PlayerLoop.RunUntil(() => tournament.tabMenu._tournamentScroll.GetComponentsInChildren<UITabMenuItem>().Length == 2, 3000));
+        tournament.tabMenu._tournamentScroll.GetComponentsInChildren<UITabMenuItem>().Single(r => r.txtName.text == "Giải Mùa Hè").ButtonItemClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => tournament.tabRule.gameObject.activeSelf, 3000));
+        return tournament;
+    }
+
+    [Fact]
+    public void TournamentRegistrationTakesTheFeeAndTheScheduleListsTheMatches()
+    {
+        CommunityTests.SignIn(server);
+        LTournament tournament = OpenFirstTournament();
+        Assert.Equal(VKSdk.VKCommon.ConvertStringMoney("5000"), tournament.tabRule.txtFee.text);
+        Assert.StartsWith(VKSdk.VKCommon.FillColorString("2/", VKSdk.VKCommon.HEX_WHITE), tournament.tabRule.txtPlayers.text);
+        Assert.True(tournament.tabDetail.goBtRegister.activeSelf);
+
+        tournament.tabDetail.BtRegisterClickListener();
+        Layer<LPopup>().BtOkClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => DatabaseManager._user.gold_money == 45000, 3000));
+        Assert.StartsWith(VKSdk.VKCommon.FillColorString("3/", VKSdk.VKCommon.HEX_WHITE), tournament.tabRule.txtPlayers.text);
+        Assert.False(tournament.tabDetail.goBtRegister.activeSelf);
+        Assert.Contains(tournament._tournament.users, u => u.userid == "1001");
+
+        tournament.tabDetail.vkTabSlide.Init(2);
+        tournament.tabDetail.OnTabChange();
+        TabLTournamentMatch schedule = tournament.tabMatch;
+        Assert.True(PlayerLoop.RunUntil(() => schedule.GetComponentsInChildren<UITabMatchMatchItem>().Length == 2, 3000));
+        UITabMatchMatchItem first = schedule.GetComponentsInChildren<UITabMatchMatchItem>().First();
+        Assert.Equal("Cao Thủ Pháo", first.uiPlayer1.txtName.text);
+        Assert.Equal("Xe Ngựa", first.uiPlayer2.txtName.text);
+        Assert.Equal("07/06/2025 19:00", first.txtTime.text);
+        Assert.Equal(new[] { "TOURNAMENT_GROUP_STAGE", "TOURNAMENT_FINAL" },
+            schedule.GetComponentsInChildren<UITabMatchGroupItem>().Select(g => g.txtName.text));
+    }
+
+    [Fact]
+    public void TournamentRegistrationRefusedChangesNothing()
+    {
+        server.Write("api/tournamentRegister.json", "{ \"status\": 1, \"message\": \"Hết hạn đăng ký\" }");
+        CommunityTests.SignIn(server);
+        LTournament tournament = OpenFirstTournament();
+        tournament.tabDetail.BtRegisterClickListener();
+        Layer<LPopup>().BtOkClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => server.server.requests.Exists(r => r.path == "/api/tournamentRegister"), 3000));
+        PlayerLoop.RunFrames(10);
+        Assert.Equal(50000, DatabaseManager._user.gold_money);
+        Assert.Equal(2, tournament._tournament.users.Count);
+        Assert.True(tournament.tabDetail.goBtRegister.activeSelf);
+    }
+
+    [Fact]
+    public void DefenseArenaConfirmingUsesACard()
+    {
+        CommunityTests.SignIn(server);
+        // A banned viewer of a defense arena asks to play again (LGamePlay opens the confirm).
+        var confirm = (LDefenseArenaConfirm)VKLayerController.Instance.ShowLayer("LDefenseArenaConfirm");
+        Assert.Equal("1", confirm.txtNumber.text);
+        Assert.True(confirm.goBtOK.activeSelf);
+        confirm.BtOkClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => Layer<LDefenseArenaConfirm>() == null, 3000));
+        Assert.Contains(server.server.requests, r => r.path == "/api/cotheUseItem" && r.body == "shopid=7");
+        Assert.Equal(0, DatabaseManager.Instance.GetBagItemContain(ProductType.CARD, "callania.tuongky.defensearena").GetNumber());
+        Assert.Contains(Sfs2X.SmartFoxServer.Requests, r => r is Sfs2X.Requests.ExtensionRequest e && e.Command == "removeBanId");
+
+        confirm = (LDefenseArenaConfirm)VKLayerController.Instance.ShowLayer("LDefenseArenaConfirm");
+        Assert.True(confirm.goBtBuyMore.activeSelf);
+        confirm.BtBuyMoreClickListener();
+        LDefenseArenaPackage packages = Layer<LDefenseArenaPackage>();
+        Assert.Equal(new[] { "x3", "x10" }, packages.uiPacks.Select(p => p.txtReward.text));
+        Assert.True(PlayerLoop.RunUntil(() => packages.txtGaoCallania.text == "0", 3000));
+    }
+}
