@@ -232,6 +232,8 @@ public class ProfileShopEventTests : GameTest
         signin.BtSigninOkClickListener();
         Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsCurrentLayer("LMainMenu"), 600));
         Assert.Equal(SigninType.GAMETV, DatabaseManager._signinType);
+        string gao = server.Read("api/getGaoCallania.json");
+        server.Write("api/getGaoCallania.json", "{ \"status\": 0, \"message\": \"\", \"data\": 0 }");
         MenuBarController.Instance.OpenTabShop(0);
         TabLShopGoldPackage tabGold = Layer<LShop>().tabGold;
         Assert.True(PlayerLoop.RunUntil(() => Answered("getGaoCallania") && !VKLayerController.Instance.goLoading.activeSelf, 600));
@@ -242,7 +244,7 @@ public class ProfileShopEventTests : GameTest
         Layer<LVipPopup>().BtCloseClickListener();
 
         // The player tops up gạo on Callania's site, outside the game, then refreshes it in the shop.
-        server.Write("api/getGaoCallania.json", "{ \"status\": 0, \"message\": \"\", \"data\": 100000 }");
+        server.Write("api/getGaoCallania.json", gao);
         tabGold.BtRefreshGaoClickListener();
         Assert.True(PlayerLoop.RunUntil(() => tabGold.gao == 100000, 600));
         tabGold.BtVipClickListener(tabGold.uiVipPackages[0]);

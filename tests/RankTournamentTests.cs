@@ -120,6 +120,6 @@ public class RankTournamentTests : GameTest
         confirm.BtBuyMoreClickListener();
         LDefenseArenaPackage packages = Layer<LDefenseArenaPackage>();
         Assert.Equal(new[] { "x3", "x10" }, packages.uiPacks.Select(p => p.txtReward.text));
-        Assert.True(PlayerLoop.RunUntil(() => packages.txtGaoCallania.text == "0", 3000));
+        Assert.True(PlayerLoop.RunUntil(() => packages.txtGaoCallania.text == "100.000", 3000));
     }
 }

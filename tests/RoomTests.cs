@@ -370,7 +370,7 @@ public class RoomTests : GameTest
 
         Game.ButtonEvalScorePackageClickListener();
         LEvalScorePackage packages = VKLayerController.Instance.GetLayer<LEvalScorePackage>();
-        Assert.True(PlayerLoop.RunUntil(() => packages.txtGaoCallania.text == "0", 300));
+        Assert.True(PlayerLoop.RunUntil(() => packages.txtGaoCallania.text == "100.000", 300));
         Assert.Equal(new[] { "x5", "x10" }, packages.uiPacks.Select(p => p.txtReward.text));
         Assert.Equal(new[] { false, true }, packages.uiPacks.Select(p => p.isBuyByGold));
     }
