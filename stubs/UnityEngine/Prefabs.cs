@@ -39,13 +39,16 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The prefab of that path: null when no component of its name exists and no data file ships.</summary>
+        /// <summary>The prefab of that path: null when no component of its name exists and no data file ships; a data file
+        /// may name the component its prefab carries ("component"), a variant of that component's prefab.</summary>
         public static GameObject Load(string path)
         {
             string name = path.Replace('\\', '/').Split('/').Last();
             if (cache.TryGetValue(path, out GameObject cached) && cached) return cached;
-            Type t = FindType(name);
             string data = FindFile(name + ".json");
+            JObject json = data != null ? JObject.Parse(File.ReadAllText(data)) : null;
+            // A prefab variant: a data file of another name giving the component it carries ("component").
+            Type t = FindType(name) ?? (json?["component"] != null ? FindType((string)json["component"]) : null);
             if (t == null && data == null) return null;
             var go = new GameObject(name, true);
             if (t != null)
@@ -53,7 +56,7 @@ namespace UnityEngine
                 Component c = go.AddComponent(t);
                 Fill(c, 0, new HashSet<Type> { t });
             }
-            if (data != null) Apply(go, JObject.Parse(File.ReadAllText(data)));
+            if (json != null) Apply(go, json);
             cache[path] = go;
             return go;
         }
