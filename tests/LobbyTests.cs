@@ -86,7 +86,7 @@ public class LobbyTests : GameTest
     }
 
     [Fact]
-    public void The_main_menu_shows_the_banners_and_news_and_opens_the_lobbies_and_puzzles()
+    public void TheMainMenuShowsTheBannersAndNewsAndOpensTheLobbiesAndPuzzles()
     {
         StartSignedIn(server);
         LMainMenu menu = VKLayerController.Instance.GetLayer<LMainMenu>();
@@ -111,7 +111,7 @@ public class LobbyTests : GameTest
     }
 
     [Fact]
-    public void The_lobby_choice_tab_shows_the_hot_rooms_of_the_game_server()
+    public void TheLobbyChoiceTabShowsTheHotRoomsOfTheGameServer()
     {
         GameRoom("Room2hot", 20000, false, 1750, "", "u1", "u2");
         GameRoom("Room1low", 1000, false, 1300, "", "u3", "u4");
@@ -128,7 +128,7 @@ public class LobbyTests : GameTest
     }
 
     [Fact]
-    public void The_lobby_room_tab_lists_its_rooms_by_bet_and_speed()
+    public void TheLobbyRoomTabListsItsRoomsByBetAndSpeed()
     {
         GameRoom("Room1slow", 1000, false, 1200, "");
         GameRoom("Room1full", 2000, false, 1200, "", "u1", "u2");
@@ -146,7 +146,7 @@ public class LobbyTests : GameTest
     }
 
     [Fact]
-    public void A_rank_game_with_too_little_gold_shows_not_enough_gold_and_sends_nothing()
+    public void ARankGameWithTooLittleGoldShowsNotEnoughGoldAndSendsNothing()
     {
         WriteGuestGold(1000);
         LLobby lobby = OpenLobby();
@@ -159,7 +159,7 @@ public class LobbyTests : GameTest
     }
 
     [Fact]
-    public void Creating_a_room_from_the_popup_refuses_too_little_gold_then_waits_in_it_for_a_player()
+    public void CreatingARoomFromThePopupRefusesTooLittleGoldThenWaitsInItForAPlayer()
     {
         WriteGuestGold(3000);
         TabLLobbyRoom tabRoom = OpenRoomTab();
@@ -198,7 +198,7 @@ public class LobbyTests : GameTest
     }
 
     [Fact]
-    public void Joining_a_locked_room_by_its_id_needs_its_password()
+    public void JoiningALockedRoomByItsIdNeedsItsPassword()
     {
         Room locked = GameRoom("Room1locked", 1000, false, 1200, "123", "u1");
         TabLLobbyRoom tabRoom = OpenRoomTab();
@@ -221,7 +221,7 @@ public class LobbyTests : GameTest
     }
 
     [Fact]
-    public void A_room_row_click_joins_the_open_room()
+    public void ARoomRowClickJoinsTheOpenRoom()
     {
         GameRoom("Room1full", 1000, false, 1200, "", "u1", "u2");
         Room open = GameRoom("Room1open", 1000, false, 1200, "", "u3");
@@ -234,7 +234,7 @@ public class LobbyTests : GameTest
     }
 
     [Fact]
-    public void Play_now_joins_an_open_room_of_the_bet_asked()
+    public void PlayNowJoinsAnOpenRoomOfTheBetAsked()
     {
         GameRoom("Room1small", 1000, false, 1200, "", "u1");
         Room asked = GameRoom("Room1asked", 5000, false, 1200, "", "u2");
