@@ -39,6 +39,8 @@ public class LessonTests : GameTest
         PlayerLoop.RunFrames(3);
     }
 
+    static bool Notified(string key) { return VKSdk.Notify.VKNotifyController.Instance.txtNotify.text == "50_PopupContents/" + key; }
+
     [Fact]
     public void LessonListOpensALessonWalksItAndMarksItDone()
     {
@@ -100,7 +102,7 @@ public class LessonTests : GameTest
     }
 
     [Fact]
-    public void CreateLessonFromFenWithMovesIsRefusedWithoutVip()
+    public void CreateLessonFromFenWithMovesIsRefusedWithoutVipThenSavedWithVipAndName()
     {
         StartSignedIn(server);
         LKnowledge knowledge = OpenKnowledge();
@@ -146,6 +148,60 @@ public class LessonTests : GameTest
         Assert.True(VKLayerController.Instance.IsCurrentLayer("LShop"));
         Assert.False(VKLayerController.Instance.IsLayerExisted("LGameLesson"));
         Assert.Equal(new[] { "", "CANNON", "KNIGHT", "KNIGHT" }, LKnowledge._cacheLesson.moveLists[0].moves.Select(a => a.rank));
+
+        // A guest buys VIP with gạo only once signed in with Callania; the 30-day VIP unlocks saving.
+        TabLShopGoldPackage tabGold = Layer<LShop>().tabGold;
+        Assert.True(PlayerLoop.RunUntil(() => !VKLayerController.Instance.goLoading.activeSelf, 600));
+        tabGold.BtVipClickListener(tabGold.uiVipPackages[1]);
+        Layer<LVipPopup>().BtBuyCALLANIAClickListener();
+        Assert.Equal("50_PopupContents/BG_MUST_LOGIN_CALLANIA", Layer<LPopup>().txtContent.text);
+        Layer<LPopup>().BtOkClickListener();
+        Layer<LVipPopup>().BtCloseClickListener();
+        MenuBarController.Instance.OpenTabUserInfo(0);
+        LUserInfo userInfo = Layer<LUserInfo>();
+        userInfo.tabSlide.buttons[4].onClick.Invoke();
+        userInfo.OnTabChange();
+        userInfo.tabSetting.BtSignOutAccountClickListener();
+        Layer<LPopup>().BtOkClickListener();
+        Layer<LSignin>().BtSigninCALLANIAClickListener();
+        LSigninPopupCallania signin = Layer<LSigninPopupCallania>();
+        signin.inpSigninUsername.text = "gtv1003";
+        signin.inpSigninPassword.text = "matkhau3";
+        signin.BtSigninOkClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsCurrentLayer("LMainMenu"), 600));
+        MenuBarController.Instance.OpenTabShop(0);
+        tabGold = Layer<LShop>().tabGold;
+        Assert.True(PlayerLoop.RunUntil(() => tabGold.gao == 100000 && !VKLayerController.Instance.goLoading.activeSelf, 600));
+        tabGold.BtVipClickListener(tabGold.uiVipPackages[1]);
+        LVipPopup vip = Layer<LVipPopup>();
+        vip.BtBuyCALLANIAClickListener();
+        Layer<LPopup>().BtOkClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => vip.goReceived.activeSelf, 600));
+        Assert.Equal(30, DatabaseManager.Instance.GetVipLevel());
+
+        // The lessons screen offers the kept lesson; with a name it is saved with its moves.
+        MenuBarController.Instance.OpenTabKnowledge();
+        Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsLayerExisted("LPopup"), 100));
+        Assert.Equal("50_PopupContents/LS_LESSON_CONTINUE", Layer<LPopup>().txtContent.text);
+        Layer<LPopup>().BtOkClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => GameLessonManager.Instance != null && GameLessonManager.Instance.current != null, 100));
+        layer = Layer<LGameLesson>();
+        layer.ButtonSaveLessonClickListener();
+        popup = Layer<LLessonPopup>();
+        popup.BtSaveLessonClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => Notified("LS_LESSON_NAME_MISSING"), 600));
+        Assert.True(popup.goSaveLesson.activeSelf);
+        popup.inpLessonName.text = "Pháo đầu mã";
+        popup.BtSaveLessonClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsCurrentLayer("LKnowledge"), 600));
+        string body = Uri.UnescapeDataString(server.server.requests.Single(a => a.path == "/api/saveBaihoc").body.Replace('+', ' '));
+        Assert.Contains("name=Pháo đầu mã&groupName=Khai cuộc&data=", body);
+        DLessonJson saved = LitJson.JsonMapper.ToObject<DLessonJson>(body.Substring(body.IndexOf("&data=") + 6));
+        Assert.Equal(new[] { "", "CANNON", "KNIGHT", "KNIGHT" }, saved.moveLists[0].moves.Select(a => a.rank));
+        Assert.True(PlayerLoop.RunUntil(() => Notified("LS_SAVE_LESSON_SUCCESS"), 600));
+        Assert.False(VKLayerController.Instance.IsLayerExisted("LGameLesson"));
+        Assert.True(Layer<LKnowledge>().tabLessonMe.gameObject.activeSelf);
+        Assert.True(Layer<LKnowledge>().tabLessonMe.goVipLocks.All(a => !a.activeSelf));
     }
 
     [Fact]
