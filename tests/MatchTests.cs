@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Sfs2X;
 using Sfs2X.Entities;
 using Sfs2X.Entities.Data;
@@ -34,10 +35,12 @@ public class MatchTests : GameTest
         return sfo;
     }
 
-    /// <summary>From the main menu to the lobby's room tab, then the room joined by its id; the server has seated the user as player 2.</summary>
-    LGamePlay JoinGame(bool isCoUp)
+    /// <summary>From the main menu (after what the user does there first) to the lobby's room tab, then the room joined by its id;
+    /// the server has seated the user as player 2.</summary>
+    LGamePlay JoinGame(bool isCoUp, Action onMainMenu = null)
     {
         StartSignedIn(server);
+        onMainMenu?.Invoke();
         SFSObject details = new SfsRoomConfig { roomName = "ban1", roomBet = 1000, gameTime = 600, turnTime = 60, isCoUp = isCoUp }.GetSfsObject();
         details.PutSFSObject("player1", Player("1002"));
         RoomSettings settings = new RoomSettings("ban1") { GroupId = "games", IsGame = true, MaxUsers = 2 };
@@ -193,10 +196,22 @@ public class MatchTests : GameTest
         Assert.Contains(Item(0, 1), GamePlayManager.Instance.chessSelected.itemCanMoves);
     }
 
+    /// <summary>The bag's sticker tab: the user ticks the sticker the bag holds, then closes the profile (back to the main menu).</summary>
+    static void ChooseStickerInTheBag()
+    {
+        MenuBarController.Instance.OpenTabUserInfo(1);
+        TabLUserInfoBag bag = VKLayerController.Instance.GetLayer<LUserInfo>().tabBag;
+        Assert.True(PlayerLoop.RunUntil(() => bag.uiItems.Any(i => i.gameObject.activeSelf), 600));
+        bag.tabItemType.buttons[3].onClick.Invoke();
+        bag.OnTabChange();
+        bag.uiItems.Single(i => i.gameObject.activeSelf).BtItemClickListener();
+        VKLayerController.Instance.GetLayer<LUserInfo>().Close();
+    }
+
     [Fact]
     public void ChatInTheRoomSendsAndShowsMessagesAndStickers()
     {
-        LGamePlay game = JoinGame(false);
+        LGamePlay game = JoinGame(false, ChooseStickerInTheBag);
         Push("getPlayingInfo", ("roomMaster", "1002"), ("redPlayer", "1002"));
         game.ButtonChatClickListener();
         LChat chat = VKLayerController.Instance.GetLayer<LChat>();
@@ -224,5 +239,13 @@ public class MatchTests : GameTest
         Assert.False(rows[1].imgEmo.gameObject.activeSelf);
         Assert.Equal("emo_1", rows[0].imgEmo.sprite.name);
         Assert.True(rows[0].imgEmo.gameObject.activeSelf);
+
+        // The user's own sticker, once the chat's 3 s between messages have passed; the server sends it back to the room.
+        Thread.Sleep(3000);
+        VKLayerController.Instance.GetLayer<LChat>().goEmoContent.GetComponentsInChildren<UILChatItem>().Single().ButtonItemClickListener();
+        Assert.Equal("@emo:emo_1", LastSent("chat").Params.GetUtfString("message"));
+        Push("chat", ("userId", "1001"), ("displayName", "Khach1001"), ("message", "@emo:emo_1"));
+        Assert.True(game.uiMe.goChatEmo.activeSelf);
+        Assert.Equal("emo_1", game.uiMe.imgChatEmo.sprite.name);
     }
 }
