@@ -74,13 +74,16 @@ namespace UnityEngine
             if (realTimeWork()) System.Threading.Thread.Sleep(1);
         }
 
-        /// <summary>Runs frames until the condition holds or the frame budget runs out; returns whether it held.</summary>
+        /// <summary>Runs frames until the condition holds or the frame budget runs out; returns whether it held. A frame that
+        /// waits on real-time work (an answer of the network) is not counted, for up to a minute, so a slow machine gets its answers.</summary>
         public static bool RunUntil(Func<bool> condition, int maxFrames = 20000)
         {
+            var waited = System.Diagnostics.Stopwatch.StartNew();
             for (int i = 0; i < maxFrames; i++)
             {
                 if (condition()) return true;
                 RunFrame();
+                if (realTimeWork() && waited.Elapsed.TotalSeconds < 60) i--;
             }
             return condition();
         }
