@@ -78,7 +78,7 @@ public class AccountTests : GameTest
     }
 
     [Fact]
-    public void SignUpRefusesADifferentRepeatedPasswordThenMakesTheAccountAndSignsIn()
+    public void SignUpRefusesADifferentRepeatedPasswordThenMakesTheAccountWhoseNewPlayerChoosesANameThenADefaultBoard()
     {
         StartSignedIn(server);
         SignOut().BtSigninClickListener();
@@ -100,6 +100,18 @@ public class AccountTests : GameTest
         Assert.Equal("1002", DatabaseManager._user.userid);
         Assert.Equal(SigninType.TUONGKY, DatabaseManager._signinType);
         Assert.Equal("kythu1002", DatabaseManager._setting.username);
+
+        // A new player's name is chosen first, then one of the bag's default boards, as none is in use.
+        Layer<LPopup>().BtOkClickListener();
+        Assert.Equal("", DatabaseManager.Instance.GetBoardUsing());
+        LUpdateName rename = Layer<LUpdateName>();
+        rename.inpDisplayname.text = "KyThuMoi";
+        rename.BtChangeClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => Exists<LBoardDefault>(), 300));
+        Layer<LBoardDefault>().uiItems.Single(i => i.gameObject.activeSelf && i.dItem.img_id == "board_default_1").BtItemClickListener();
+        Assert.False(Exists<LBoardDefault>());
+        Assert.Equal("board_default_1", DatabaseManager.Instance.GetBoardUsing());
+        Assert.Equal("1", DatabaseManager.Instance.GetBagItem(ProductType.BOARD, "board_default_1").active);
     }
 
     [Fact]

@@ -304,12 +304,12 @@ public class DatabaseManager : MonoBehaviour
         return GetBagItemByType(type).FirstOrDefault(a => a.img_id != null && a.img_id.Contains(imgId));
     }
 
-    // The board in use: the bag's active board, else the one chosen on this device.
+    // The board in use: the bag's active board, else the bag's board chosen on this device; none for a new player.
     public string GetBoardUsing()
     {
         DBagItem board = GetBagItemByType(ProductType.BOARD).FirstOrDefault(a => a.active == "1");
-        if (board != null) return board.img_id;
-        return _userCache != null ? _userCache.board : "";
+        if (board == null && _userCache != null) board = GetBagItem(ProductType.BOARD, _userCache.board);
+        return board != null ? board.img_id : "";
     }
 
     public void UpdateUserBoard(string imgId)
