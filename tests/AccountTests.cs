@@ -103,6 +103,7 @@ public class AccountTests : GameTest
 
         // A new player's name is chosen first, then one of the bag's default boards, as none is in use.
         Layer<LPopup>().BtOkClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => DatabaseManager.Instance.GetBagItem(ProductType.BOARD, "board_default_1") != null, 300));
         Assert.Equal("", DatabaseManager.Instance.GetBoardUsing());
         LUpdateName rename = Layer<LUpdateName>();
         rename.inpDisplayname.text = "KyThuMoi";
