@@ -18,18 +18,9 @@ public class LayerTests : GameTest
         server.Dispose();
     }
 
-    const string GameLog = @"{""status"":0,""message"":"""",""data"":{""vanid"":""900001"",""gameid"":1,""bet"":1000,
-        ""isCoUp"":false,""actions"":[
-        {""time"":1,""guserid"":""1001"",""action"":""STAR"",""actionObj"":{""startPlayer"":[
-            {""userid"":""1001"",""displayName"":""Khach1001"",""isRedSide"":true},{""userid"":""1002"",""displayName"":""Khach1002"",""isRedSide"":false}]}},
-        {""time"":2,""guserid"":""1001"",""action"":""MOVE"",""fen"":"""",""actionObj"":{""moveP"":{""col"":1,""row"":2,""isRed"":true,""rank"":""CANNON""},
-            ""targetP"":{""rank"":""NONE""},""toC"":4,""toR"":2}},
-        {""time"":3,""guserid"":""1002"",""action"":""GOV"",""actionObj"":{""winType"":""RESIGN"",""winner"":""1001"",""endPlayer"":[]}}]}}";
-
     [Fact]
     public void EveryLayerOpensAndShowsWithoutAnException()
     {
-        server.Write("api/historyInfo.json", GameLog);
         Program.LoadFirstScene(server.url);
         Assert.True(PlayerLoop.RunUntil(() => DatabaseManager._user != null, 3000));
         var errors = new List<string>();
