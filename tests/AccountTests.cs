@@ -16,7 +16,6 @@ public class AccountTests : GameTest
         server.Dispose();
     }
 
-    static T Layer<T>() where T : VKLayer { return VKLayerController.Instance.GetLayer<T>(); }
     static bool Exists<T>() where T : VKLayer { return VKLayerController.Instance.IsLayerExisted<T>(); }
     static string Notify { get { return VKNotifyController.Instance.txtNotify.text; } }
     static bool RunToMainMenu(int frames = 300) { return PlayerLoop.RunUntil(() => VKLayerController.Instance.IsCurrentLayer("LMainMenu"), frames); }

@@ -27,7 +27,6 @@ public class CommunityTests : GameTest
         PlayerLoop.RunFrames(2);
     }
 
-    static T Layer<T>() where T : VKLayer { return VKLayerController.Instance.GetLayer<T>(); }
 
     static T[] Rows<T>(Component list) where T : Component { return list.GetComponentsInChildren<T>(); }
 

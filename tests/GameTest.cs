@@ -40,6 +40,9 @@ public abstract class GameTest : IDisposable
         PlayerLoop.RunFrames(5);
     }
 
+    /// <summary>The open layer of that type, or null.</summary>
+    protected static T Layer<T>() where T : VKLayer { return VKLayerController.Instance.GetLayer<T>(); }
+
     public virtual void Dispose()
     {
         PlayerLoop.Reset();

@@ -17,7 +17,6 @@ public class LessonTests : GameTest
         server.Dispose();
     }
 
-    static T Layer<T>() where T : VKLayer { return VKLayerController.Instance.GetLayer<T>(); }
 
     static LKnowledge OpenKnowledge()
     {

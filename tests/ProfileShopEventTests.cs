@@ -15,7 +15,8 @@ public class ProfileShopEventTests : GameTest
         server.Dispose();
     }
 
-    static T Layer<T>() where T : VKLayer
+    /// <summary>The layer of that type, once it has opened.</summary>
+    static new T Layer<T>() where T : VKLayer
     {
         Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsLayerExisted(typeof(T).Name), 600), typeof(T).Name);
         return VKLayerController.Instance.GetLayer<T>();

@@ -14,7 +14,6 @@ public class RankTournamentTests : GameTest
         server.Dispose();
     }
 
-    static T Layer<T>() where T : VKLayer { return VKLayerController.Instance.GetLayer<T>(); }
 
     static UILRankItem[] RankRows(LRank rank)
     {
