@@ -257,10 +257,11 @@ namespace UnityEngine
                 copy.transform.parentValue = parent;
                 parent.children.Add(copy.transform);
                 // A row made under a screen refers to the screen that holds it, as an item kept in the screen's prefab does.
-                foreach (Object made in map.Values)
-                    if (made is Component nc && !IsStandIn(nc.GetType()))
+                var made = new HashSet<Object>(map.Values);
+                foreach (Object o in made)
+                    if (o is Component nc && !IsStandIn(nc.GetType()))
                         foreach (FieldInfo f in Serialized(nc.GetType(), false))
-                            if (f.GetValue(nc) is Component held && map.ContainsValue(held) && Ancestor(copy, f.FieldType) is Component above)
+                            if (f.GetValue(nc) is Component held && made.Contains(held) && Ancestor(copy, f.FieldType) is Component above)
                                 f.SetValue(nc, above);
             }
             SetAsset(copy, parent != null ? parent.gameObjectValue.isAsset : false);
