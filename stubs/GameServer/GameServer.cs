@@ -109,6 +109,7 @@ public class GameServer : IDisposable
 
     static void OpenAccount(string text)
     {
+        if (!text.Contains("\"token\"")) return;
         JObject data;
         try { data = JObject.Parse(text)["data"] as JObject; } catch (Exception) { return; }
         if (data == null || data["userid"] == null || data["token"] == null) return;
