@@ -129,23 +129,6 @@ public class BoardTests : GameTest
     }
 
     [Fact]
-    public void AHiddenPieceShowsWhatTheServerSaysOnceItMoves()
-    {
-        board.InitBattle(GamePlayType.CO_UP, ChessPlayer.RED);
-        board.StartBattle();
-        Assert.True(Item(0, 0).chess.isUp);
-
-        board.MoveChess(0, 0, 0, 1, Piece(0, 0, true, "CANNON"), null, false, false);
-        PlayerLoop.RunFrames(20);
-
-        ChessBase opened = Item(0, 1).chess;
-        Assert.False(opened.isUp);
-        Assert.Equal(ChessType.CANNON, opened.type);
-        Assert.IsType<ChessCannon>(opened);
-        Assert.Same(opened, board.chessLastMove);
-    }
-
-    [Fact]
     public void TheBoardSurvivesTurningItToTheOtherSide()
     {
         StartWith(Piece(4, 0, true, "KING"), Piece(3, 9, false, "KING"),

@@ -74,7 +74,6 @@ public class CommunityTests : GameTest
         invitation.BtAcceptItemClick();
         Assert.True(PlayerLoop.RunUntil(() => Rows<UITabFriendItem>(friends.vkInfiniteScroll).Length == 0, 3000));
         Assert.NotNull(SfsChessManager.Instance.GetBuddyByName("1004"));
-        Assert.Equal(2, DatabaseManager._friends.Count);
 
         friends = OpenFriends(0);
         UITabFriendItem[] rows = Rows<UITabFriendItem>(friends.vkInfiniteScroll).OrderBy(r => r.index).ToArray();

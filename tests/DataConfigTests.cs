@@ -1,7 +1,7 @@
 using LitJson;
 using Xunit;
 
-/// <summary>The configs of the version file (compiled once SVersionConfig.cs comes in with VKSdk).</summary>
+/// <summary>The configs of the version file.</summary>
 public class DataConfigTests : GameTest
 {
     [Fact]

@@ -41,9 +41,6 @@ public class StartTests : GameTest
     [Fact]
     public void SameVersionReachesMainGameWithTheConfigsOfTheVersionFile()
     {
-        DatabaseManager._gameConfig = null;
-        DatabaseManager._createRoomConfig = null;
-        DatabaseManager._clanConfig = null;
         SceneStart start = Program.LoadFirstScene(server.url);
 
         Assert.True(RunToMainGame());

@@ -1,5 +1,7 @@
 // Stand-in for the game's web API server: plain HTTP on 127.0.0.1 answering each path with the file of that
-// path in the folder it is given (the path as is, or with ".json" added); no such file is a 404. In the text it
+// path in the folder it is given (the path as is, or with ".json" added); no such file is a 404. A request
+// whose query carries `name=value` is answered first by `<path>.<name>=<value>.json` where one ships (the answer
+// for what it asks for: `friendList.status=0.json`, the invitations). In the text it
 // sends, "${server}" becomes its own address, so that the links a file gives point back at it. Each request
 // is logged (Debug.Log) and kept in `requests`. The path of a service behind the web API (`computed`) is answered
 // by that service's stand-in, computed from the request's body. A sign-in answer it sends (data with a userid and a
@@ -7,6 +9,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -75,7 +78,9 @@ public class GameServer : IDisposable
             query = ctx.Request.Url.Query,
         };
         using (var reader = new StreamReader(ctx.Request.InputStream, Encoding.UTF8)) req.body = reader.ReadToEnd();
-        string file = Path.GetFullPath(Path.Combine(folder, Uri.UnescapeDataString(req.path).TrimStart('/')));
+        string file = Path.Combine(folder, Uri.UnescapeDataString(req.path).TrimStart('/'));
+        // The answer for a query parameter's value first, where one ships.
+        file = Path.GetFullPath(req.query.TrimStart('?').Split('&').Select(p => file + "." + p + ".json").FirstOrDefault(File.Exists) ?? file);
         if (!File.Exists(file)) file += ".json";
         byte[] answer;
         if (computed.TryGetValue(req.path, out Func<string, string> compute))

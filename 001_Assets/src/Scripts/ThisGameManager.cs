@@ -158,7 +158,7 @@ public class ThisGameManager : MonoBehaviour
     #endregion
 
     #region Shop and bag
-    // A bought item: the bag is read again so the new item shows.
+    // A bought item is recorded for analytics.
     public void ShopBuyItem(DShopItem data, int day)
     {
         VKAnalytics.TrackStringParam("shop_buy", "item", data.img_id + (day > 0 ? "_" + day : ""));

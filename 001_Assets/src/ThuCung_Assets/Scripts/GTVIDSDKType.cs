@@ -1,8 +1,8 @@
-// What LSigninPopupCallania's GameTV account form is opened for.
+// What LSigninPopupCallania's GameTV account form is opened for: it signs in on LIVETV, so SIGNIN is LIVETV.
 public enum GTVIDSDKType
 {
-    SIGNIN,
     LINK,
     UNLINK,
-    LIVETV
+    LIVETV,
+    SIGNIN = LIVETV
 }

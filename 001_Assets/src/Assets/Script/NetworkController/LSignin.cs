@@ -87,7 +87,7 @@ public class LSignin : VKLayer
     public void BtSigninCALLANIAClickListener()
     {
         lSigninPopupCallania = (LSigninPopupCallania)VKLayerController.Instance.ShowLayer("LSigninPopupCallania");
-        lSigninPopupCallania.SetSDKType(GTVIDSDKType.LIVETV);
+        lSigninPopupCallania.SetSDKType(GTVIDSDKType.SIGNIN);
         VKAudioController.Instance.PlaySound("buttonclick_1");
     }
 

@@ -438,7 +438,7 @@ public class DatabaseManager : MonoBehaviour
                 LShop.lastTimeGetShop = DateTime.Now;
                 break;
             case "friendList":
-                _friends = JsonMapper.ToObject<DFriendList>(data).data.FindAll(a => a.status == "1");
+                _friends = JsonMapper.ToObject<DFriendList>(data).data;
                 break;
             case "freeGoldCheck":
                 _freeGold = JsonMapper.ToObject<DFreeGold>(data);

@@ -153,7 +153,7 @@ public class TabLCommunityFriend : MonoBehaviour
     {
         VKAudioController.Instance.PlaySound("buttonclick_1", false);
 
-        var uiQrcode = Resources.Load("UI/Others/UIQRCodeScanner") as GameObject;
+        var uiQrcode = Resources.Load("UI/Others/UIQRCodeScaner") as GameObject;
         if (uiQrcode != null)
         {
             uiQrcode = Instantiate(uiQrcode);

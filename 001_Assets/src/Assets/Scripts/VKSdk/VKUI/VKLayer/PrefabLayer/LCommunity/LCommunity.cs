@@ -90,7 +90,7 @@ public class LCommunity : VKLayer
 				VKLayerController.Instance.HideLoading();
 				if (status == VKWebServiceStatus.OK)
 				{
-					tabFriend.LoadData(tabFriend.tabSlide.currentIndex == 2 ? LitJson.JsonMapper.ToObject<DFriendList>(data).data.FindAll(a => a.status == "0") : DatabaseManager._friends);
+					tabFriend.LoadData(DatabaseManager._friends);
 				}
 			}
 				break;
