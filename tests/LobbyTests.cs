@@ -85,27 +85,39 @@ public class LobbyTests : GameTest
         return VKLayerController.Instance.IsCurrentLayer("LGamePlay") && room.UserList.Any(u => u.Name == DatabaseManager._user.userid.ToString());
     }
 
-    [Fact]
-    public void TheMainMenuShowsTheBannersAndNewsAndOpensTheLobbiesAndPuzzles()
+    private static void Mark(Room room, string key)
     {
+        ((SFSObject)room.GetVariable("roomDetails").GetSFSObjectValue()).PutBool(key, true);
+    }
+
+    [Fact]
+    public void TheMainMenuShowsTheBannersNewsAndShowMatchAndOpensTheLobbiesAndPuzzles()
+    {
+        Mark(GameRoom("Room2show", 0, false, 1800, "", "u1", "u2"), "isShowMatch");
+        Room coUp = GameRoom("Room1up", 1000, false, 1200, "", "u3");
+        Mark(coUp, "isCoUp");
+        GameRoom("Room1ngua", 1000, false, 1200, "", "u4");
         StartSignedIn(server);
         LMainMenu menu = VKLayerController.Instance.GetLayer<LMainMenu>();
         Assert.True(PlayerLoop.RunUntil(() => menu._infiniteScrollNew.GetComponentsInChildren<UILMainMenuNewsItem>().Length == 2, 300));
         Assert.Equal(new[] { "tournament.png", "lesson.png" }, menu.bannerSlide.content.Cast<Transform>().Select(t => t.name.Split('/').Last()));
         Assert.Equal(new[] { "Khai mạc giải Tướng Kỳ mùa hè", "Bài học mới: khai cuộc Pháo đầu" },
             menu._infiniteScrollNew.GetComponentsInChildren<UILMainMenuNewsItem>().Select(n => n.txtTitle.text));
+        Assert.True(PlayerLoop.RunUntil(() => menu.goGameEvent.activeSelf, 60));
+        Assert.Equal("SHOWMATCH", menu.txtGameEvent.text);
 
         menu.BtCoTuongClickListener();
         Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsCurrentLayer("LLobby"), 300));
         Assert.True(VKLayerController.Instance.GetLayer<LLobby>().tabChoice.gameObject.activeSelf);
 
-        VKLayerController.Instance.GetLayer<LLobby>().Close();
+        MenuBarController.Instance.OpenTabMainMenu();
         menu.BtCoUpClickListener();
         PlayerLoop.RunFrames(5);
         TabLLobbyRoom tabRoom = VKLayerController.Instance.GetLayer<LLobby>().tabRoom;
         Assert.True(VKLayerController.Instance.IsCurrentLayer("LLobby") && tabRoom.gameObject.activeSelf && tabRoom._fillter.isCoUp);
+        Assert.Equal(new[] { coUp }, Rows(tabRoom).Select(r => r.sfsRoom.room));
 
-        VKLayerController.Instance.GetLayer<LLobby>().Close();
+        MenuBarController.Instance.OpenTabMainMenu();
         menu.BtCoTheClickListener();
         Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsCurrentLayer("LPuzzleLobby"), 300));
     }
@@ -221,16 +233,25 @@ public class LobbyTests : GameTest
     }
 
     [Fact]
-    public void ARoomRowClickJoinsTheOpenRoom()
+    public void ARoomRowClickJoinsTheOpenRoomAndLeavingItShowsTheLobbyWithItsMenuBar()
     {
         GameRoom("Room1full", 1000, false, 1200, "", "u1", "u2");
         Room open = GameRoom("Room1open", 1000, false, 1200, "", "u3");
         TabLLobbyRoom tabRoom = OpenRoomTab();
+        Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsCurrentLayer("LTournamentRule"), 60));
+        VKLayerController.Instance.GetLayer<LTournamentRule>().BtBackClickListener();
 
         Rows(tabRoom).Single(r => r.sfsRoom.room == open).ButtonItemClickListener();
 
         Assert.True(PlayerLoop.RunUntil(() => Joined(open), 300));
         Assert.True(SmartFoxServer.GetUser("1001").IsPlayer);
+        PlayerLoop.RunFrames(5);
+        Assert.False(MenuBarController.Instance.goMenu.activeSelf);
+
+        VKLayerController.Instance.GetLayer<LGamePlay>().ButtonExitRoomClickListener();
+        PlayerLoop.RunFrames(5);
+        Assert.True(VKLayerController.Instance.IsCurrentLayer("LLobby"));
+        Assert.True(MenuBarController.Instance.goMenu.activeSelf && MenuBarController.Instance.canvasGroup.interactable);
     }
 
     [Fact]

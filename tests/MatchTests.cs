@@ -7,6 +7,7 @@ using Sfs2X.Entities;
 using Sfs2X.Entities.Data;
 using Sfs2X.Entities.Variables;
 using Sfs2X.Requests;
+using Sfs2X.Util;
 using UnityEngine;
 using VKSdk.Notify;
 using VKSdk.UI;
@@ -72,6 +73,7 @@ public class MatchTests : GameTest
             else if (value is bool b) sfo.PutBool(key, b);
             else if (value is ISFSObject o) sfo.PutSFSObject(key, o);
             else if (value is ISFSArray a) sfo.PutSFSArray(key, a);
+            else if (value is ByteArray d) sfo.PutByteArray(key, d);
             else sfo.PutUtfString(key, (string)value);
         }
         SmartFoxServer.SendExtensionResponse(command, sfo, room);
@@ -143,9 +145,9 @@ public class MatchTests : GameTest
     }
 
     [Fact]
-    public void AHiddenPieceOpensAsTheServerNamesIt()
+    public void AHiddenPieceOpensAsTheServerNamesItAndThePlayersRecordGoesToTheFirstAndLastMoves()
     {
-        JoinGame(true);
+        LGamePlay game = JoinGame(true);
         Push("getPlayingInfo", ("roomMaster", "1002"), ("redPlayer", "1001"));
         Push("startGame");
         Push("updateCurrentTurn", ("currentTurn", "1001"), ("turnTime", 60), ("gameTime", 600));
@@ -157,6 +159,20 @@ public class MatchTests : GameTest
         PushMove("1001", 0, 3, 0, 4, "1002", new SfsPiece { col = 0, row = 3, isRed = true, rank = "ROOK" });
 
         Assert.False(Item(0, 4).chess.isUp);
+        Assert.IsType<ChessRook>(Item(0, 4).chess);
+
+        game.ButtonRecordClickListener();
+        Assert.NotNull(LastSent("getGameLog"));
+        string log = "{\"actions\":[{\"time\":1,\"guserid\":\"1001\",\"action\":\"STAR\",\"actionObj\":{\"startPlayer\":[{\"userid\":\"1002\",\"isRedSide\":false},"
+            + "{\"userid\":\"1001\",\"isRedSide\":true}]}},{\"time\":2,\"guserid\":\"1001\",\"action\":\"MOVE\",\"actionObj\":{\"moveP\":{\"col\":0,\"row\":3,\"isRed\":true,\"rank\":\"ROOK\"},\"toC\":0,\"toR\":4}}]}";
+        Push("getGameLog", ("data", new ByteArray(System.Text.Encoding.UTF8.GetBytes(log))));
+        Assert.True(game.uiGameRecord.gameObject.activeSelf);
+        game.uiGameRecord.ButtonGoFirstClickListener();
+        Assert.True(Item(0, 3).chess.isUp);
+        Assert.False(Item(0, 4).HasChess());
+        PlayerLoop.RunFrames(5);
+        game.uiGameRecord.ButtonGoLastClickListener();
+        Assert.False(Item(0, 3).HasChess());
         Assert.IsType<ChessRook>(Item(0, 4).chess);
     }
 

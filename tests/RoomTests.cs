@@ -325,8 +325,8 @@ public class RoomTests : GameTest
         LLevelUp levelUp = VKLayerController.Instance.GetLayer<LLevelUp>();
         Assert.True(levelUp.goLevelUps[0].activeSelf);
         Assert.False(levelUp.goLevelDowns[0].activeSelf);
-        Assert.Equal("RANK_1", levelUp.txtLevelBefore.text);
-        Assert.Equal("RANK_2", levelUp.txtLevelNew.text);
+        Assert.Equal("6_Ranks/RANK_1_2", levelUp.txtLevelBefore.text);
+        Assert.Equal("6_Ranks/RANK_2_3", levelUp.txtLevelNew.text);
         Assert.Equal(1310, DatabaseManager._user.elo);
     }
 

@@ -58,10 +58,12 @@ public class ThisGameManager : MonoBehaviour
     }
 
     #region Lobby and sign-in
-    // Joins the game server (game info from the web API, then SmartFox connect and login); opens the lobby when asked.
+    // Joins the game server (game info from the web API, then SmartFox connect and login); opens the lobby when asked,
+    // afresh on the game type just chosen.
     public void StartWaitGoLobby(bool openLobby = false)
     {
         openLobbyWhenReady = openLobby;
+        if (openLobby && VKLayerController.Instance.IsLayerExisted("LLobby")) VKLayerController.Instance.GetLayer("LLobby").Close();
 
         if (SfsChessManager.Instance.IsConnected())
         {
@@ -75,7 +77,7 @@ public class ThisGameManager : MonoBehaviour
             ConnectAndWait();
     }
 
-    // After sign-in: the main menu opens and the game server is joined in the background.
+    // After sign-in: the main menu opens and the game server is joined in the background (then the menu searches its rooms).
     public void StartWaitGoMainMenu()
     {
         VKLayerController.Instance.ShowLayer("LMainMenu");
@@ -95,6 +97,8 @@ public class ThisGameManager : MonoBehaviour
         float timeOut = Time.time + 30f;
         yield return new WaitUntil(() => SfsChessManager.Instance.IsConnected() || Time.time > timeOut);
         ieWaitLobby = null;
+        if (SfsChessManager.Instance.IsConnected() && VKLayerController.Instance.IsLayerExisted("LMainMenu"))
+            VKLayerController.Instance.GetLayer<LMainMenu>().ReloadListRoom();
         if (!openLobbyWhenReady) yield break;
         VKLayerController.Instance.HideLoading();
         if (SfsChessManager.Instance.IsConnected())

@@ -50,6 +50,9 @@ public class UIPlayerInfo : MonoBehaviour
         int index = DatabaseManager._gameConfig.GetEloIndex(value);
         imgRank.sprite = isCoUp ? AssetManager.Instance.GetEloCoUpById(index) : AssetManager.Instance.GetEloCoNguaById(index);
         if (txtRankName != null)
-            txtRankName.text = VKLanguage.GetI2LanguageTranslation("RANK_" + index);
+        {
+            SGameConfigElo band = DatabaseManager._gameConfig.elos[index];
+            txtRankName.text = VKLanguage.GetI2LanguageTranslation("6_Ranks/RANK_" + band.icon + "_" + band.star);
+        }
     }
 }

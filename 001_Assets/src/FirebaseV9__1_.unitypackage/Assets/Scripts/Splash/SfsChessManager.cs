@@ -3309,7 +3309,7 @@ public class SfsChessManager : SfsBaseManager
                     }
                     else
                     {
-                        uiGamePlay.uiGameRecord.Init(JsonMapper.ToObject<List<DGameLogItem>>(strLog), sfsGameDetail, viewerSideId);
+                        uiGamePlay.uiGameRecord.Init(JsonMapper.ToObject<List<DGameLogItem>>(strLog), sfsGameDetail, playerMe.uid);
                     }
                 }
             }

@@ -4,7 +4,7 @@ namespace VKSdk.UI
 {
     /// <summary>A screen or popup: a prefab loaded by its class name and stacked by VKLayerController.
     /// Its life: StartLayer once when made, ShowLayer each time it opens, EnableLayer/DisableLayer as it comes
-    /// to the top or goes behind another, ReloadLayer when opened again while open, HideLayer when it closes.</summary>
+    /// to the top or goes behind another, ReloadLayer when opened again while open or uncovered, HideLayer when it closes.</summary>
     public class VKLayer : MonoBehaviour
     {
         public enum Position { Bootom, Middle, Top }

@@ -127,6 +127,7 @@ namespace VKSdk.UI
             if (wasTop && layers.Count > 0)
             {
                 layers.Last().EnableLayer();
+                layers.Last().ReloadLayer();
             }
         }
 
