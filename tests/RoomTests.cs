@@ -287,6 +287,17 @@ public class RoomTests : GameTest
         Assert.True(chart.vkLineRedChart.points[2].y > 0);
         Assert.Equal("-2", chart.txtScores[3].text);
 
+        // The last move took a pawn where the cannon on b2 could take a knight: the best move's arrow, and a rating.
+        UILGamePlayScoreManager score = Game.uiEvalScore;
+        ChessLessonArrow arrow = score.chessArrowPool.GetComponentInChildren<ChessLessonArrow>();
+        TableItem from = GamePlayManager.Instance.GetTableItem(1, 2), to = GamePlayManager.Instance.GetTableItem(1, 9);
+        Assert.Equal(from.transform.position, arrow.transform.position);
+        Assert.Equal(Vector3.Distance(from.transform.localPosition, to.transform.localPosition), arrow.rectArrow3.sizeDelta.y);
+        Assert.False(score.goScoreBest.activeSelf);
+        Assert.True(score.goScoreStatus.activeSelf);
+        Assert.Equal(score.cScoreStatus[2], score.imgScoreStatus.color);
+        Assert.EndsWith("GOOD", score.txtScoreStatus.text);
+
         chart.SelectDot(new Vector3(chart.vkLineRedChart.points[0].x, 0, 0));
         var pieces = GamePlayManager.Instance.GetListSfsPieces();
         Assert.Contains(pieces, p => p.col == 4 && p.row == 2 && p.isRed && p.rank == "CANNON");
