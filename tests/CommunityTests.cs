@@ -1,8 +1,8 @@
+using System.IO;
 using System.Linq;
 using Sfs2X;
 using UnityEngine;
 using VKSdk.Notify;
-using VKSdk.QRCode;
 using VKSdk.UI;
 using Xunit;
 
@@ -102,11 +102,21 @@ public class CommunityTests : GameTest
         scanner.BtMyQRCodeClickListener();
         LQRCode myCode = Layer<LQRCode>();
         Assert.Equal("@Khach1001", myCode.txtName.text);
-        string link = VKQRCodeDecodeController.DecodeByStaticPic((Texture2D)myCode.imgQRCode.texture);
-        Assert.Equal("https://qrlink.example/?action=7&param=1001", link);
+
+        // He saves his code to the gallery, and the scanner reads it back from the picture: his own player.
+        myCode.BtSaveClickListener();
+        Assert.Contains(Path.Combine(dataPath, "persistent", "Gallery", "TuongKy", "rqcode_1001"), Layer<LPopup>().txtContent.text);
+        Layer<LPopup>().BtOkClickListener();
+        myCode.BtCloseClickListener();
+        friends.BtQRCodeClickListener();
+        scanner = friends.uiQRCodeScanner;
+        PlayerLoop.RunFrames(3);
+        scanner.BtReadQRCodeClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => !scanner, 300));
+        Assert.Equal("1001", Layer<LUserDetail>().txtUserId.text);
 
         // The camera reads another player's code: the scanner hands its query on.
-        Assert.Equal(AutoActionType.PLAYERINFO, ThisGameManager.OpenActionFromDynamicLink(link.Replace("1001", "1002").Split('?')[1]));
+        Assert.Equal(AutoActionType.PLAYERINFO, ThisGameManager.OpenActionFromDynamicLink("action=7&param=1002"));
         LUserDetail detail = Layer<LUserDetail>();
         Assert.NotNull(detail);
         Assert.Equal("1002", detail.txtUserId.text);

@@ -1,6 +1,6 @@
 // Stand-in for the rest of Unity's core: Debug, Application, PlayerPrefs (kept in a folder that the
-// environment variable UNITY_DATA_PATH chooses), Screen, SystemInfo, the inspector attributes, and the blank
-// asset types (TextAsset, Sprite, Texture2D, AudioClip, Font, Material).
+// environment variable UNITY_DATA_PATH chooses), Screen, SystemInfo, the inspector attributes, and the asset
+// types (TextAsset, Sprite, Texture2D, AudioClip, Font, Material): blank, but for a texture's pixels.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -132,7 +132,9 @@ namespace UnityEngine
     }
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
-    /// <summary>A blank texture: it keeps its size and pixels (for the QR code), and the bytes it was loaded from.</summary>
+    /// <summary>A texture: it keeps its size and pixels (for the QR code), and the bytes it was loaded from. A PNG or
+    /// JPG picture is read into its pixels (StbImageSharp) and its pixels are written as one (StbImageWriteSharp), a
+    /// picture's rows top first as a texture's are bottom first; bytes it can't read leave it blank.</summary>
     public class Texture2D : Texture
     {
         Color32[] pixels;
@@ -146,10 +148,43 @@ namespace UnityEngine
         public void SetPixels32(Color32[] colors) { Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length)); }
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
-        public bool LoadImage(byte[] data) { encoded = data; return data != null && data.Length > 0; }
-        public byte[] EncodeToPNG() { return encoded ?? new byte[0]; }
-        public byte[] EncodeToJPG() { return EncodeToPNG(); }
-        public byte[] EncodeToJPG(int quality) { return EncodeToPNG(); }
+        public bool LoadImage(byte[] data)
+        {
+            try
+            {
+                var image = StbImageSharp.ImageResult.FromMemory(data, StbImageSharp.ColorComponents.RedGreenBlueAlpha);
+                Resize(image.Width, image.Height);
+                for (int i = 0; i < pixels.Length; i++)
+                {
+                    int at = Row(i) * 4;
+                    pixels[i] = new Color32(image.Data[at], image.Data[at + 1], image.Data[at + 2], image.Data[at + 3]);
+                }
+            }
+            catch (Exception) { }
+            encoded = data;
+            return data != null && data.Length > 0;
+        }
+        public byte[] EncodeToPNG() { return encoded ?? Encode(false, 0); }
+        public byte[] EncodeToJPG() { return EncodeToJPG(75); }
+        public byte[] EncodeToJPG(int quality) { return encoded ?? Encode(true, quality); }
+
+        /// <summary>The place in a picture (top row first) of the pixel at that index of the texture.</summary>
+        int Row(int i) { return (height - 1 - i / width) * width + i % width; }
+
+        byte[] Encode(bool jpg, int quality)
+        {
+            var rgba = new byte[pixels.Length * 4];
+            for (int i = 0; i < pixels.Length; i++)
+            {
+                Color32 c = pixels[i];
+                Array.Copy(new[] { c.r, c.g, c.b, c.a }, 0, rgba, Row(i) * 4, 4);
+            }
+            var stream = new MemoryStream();
+            var writer = new StbImageWriteSharp.ImageWriter();
+            if (jpg) writer.WriteJpg(rgba, width, height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, stream, quality);
+            else writer.WritePng(rgba, width, height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, stream);
+            return stream.ToArray();
+        }
     }
 
     public class Sprite : Object
