@@ -33,6 +33,7 @@ namespace Sfs2X.Core
         public const string INVITATION = "invitation";
         public const string INVITATION_REPLY_ERROR = "invitationReplyError";
         public const string EXTENSION_RESPONSE = "extensionResponse";
+        public const string PING_PONG = "pingPong";
 
         public SFSEvent(string type, Dictionary<string, object> args = null) : base(type, args) { }
     }

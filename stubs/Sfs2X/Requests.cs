@@ -21,6 +21,14 @@ namespace Sfs2X.Requests
         }
     }
 
+    /// <summary>The lag monitor's ping, timed from its making: the server answers it at once.</summary>
+    public class PingPongRequest : BaseRequest
+    {
+        internal readonly System.Diagnostics.Stopwatch sent = System.Diagnostics.Stopwatch.StartNew();
+
+        internal override void Execute(SmartFox sfs) { sfs.Dispatch(new SFSEvent(SFSEvent.PING_PONG, Args("request", this))); }
+    }
+
     public class LoginRequest : BaseRequest
     {
         public string UserName { get; private set; }

@@ -1,6 +1,9 @@
 // Stand-in for SmartFoxServer 2X's C# client (Sfs2X): the SmartFox client. It talks to the in-memory SmartFoxServer of this
 // program, reached on this machine only (127.0.0.1 / localhost); events are queued and handed out by ProcessEvents().
+// Its lag monitor pings that server and measures each round trip, as the real client does.
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
 using Sfs2X.Core;
 using Sfs2X.Entities;
 using Sfs2X.Requests;
@@ -12,6 +15,9 @@ namespace Sfs2X
         private readonly Dictionary<string, List<EventListenerDelegate>> listeners = new Dictionary<string, List<EventListenerDelegate>>();
         private readonly Queue<BaseEvent> events = new Queue<BaseEvent>();
         internal readonly List<Room> joinedRooms = new List<Room>();
+        private readonly Queue<int> lags = new Queue<int>();
+        private Stopwatch lagClock;
+        private int lagInterval, lagQueueSize;
 
         public bool IsConnected { get; private set; }
         public User MySelf { get; internal set; }
@@ -52,6 +58,17 @@ namespace Sfs2X
             Dispatch(new SFSEvent(SFSEvent.CONNECTION_LOST, new Dictionary<string, object> { { "reason", "manual" } }));
         }
 
+        /// <summary>The lag monitor (after login): every interval seconds a ping of the client's own (not recorded), whose
+        /// answer is handed out as PING_PONG with lagValue, the average in ms of the last queueSize round trips, each
+        /// measured from the ping sent to its answer handed out.</summary>
+        public void EnableLagMonitor(bool enabled, int interval = 4, int queueSize = 10)
+        {
+            lagClock = enabled ? Stopwatch.StartNew() : null;
+            lagInterval = interval;
+            lagQueueSize = queueSize;
+            lags.Clear();
+        }
+
         /// <summary>Sends a request to the server, which records it and answers with events.</summary>
         public void Send(BaseRequest request)
         {
@@ -69,10 +86,21 @@ namespace Sfs2X
             for (int n = events.Count; n > 0; n--)
             {
                 BaseEvent evt = events.Dequeue();
+                if (evt.Type == SFSEvent.PING_PONG)
+                {
+                    lags.Enqueue((int)((PingPongRequest)evt.Params["request"]).sent.ElapsedMilliseconds);
+                    if (lags.Count > lagQueueSize) lags.Dequeue();
+                    evt.Params["lagValue"] = (int)lags.Average();
+                }
                 if (listeners.TryGetValue(evt.Type, out List<EventListenerDelegate> list))
                 {
                     new List<EventListenerDelegate>(list).ForEach(l => l(evt));
                 }
+            }
+            if (lagClock != null && IsConnected && lagClock.Elapsed.TotalSeconds >= lagInterval)
+            {
+                lagClock.Restart();
+                new PingPongRequest().Execute(this);
             }
         }
 

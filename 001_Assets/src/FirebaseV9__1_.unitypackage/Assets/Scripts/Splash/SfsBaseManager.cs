@@ -58,6 +58,7 @@ public class SfsBaseManager : MonoBehaviour
         _sfs.AddEventListener(SFSEvent.INVITATION_REPLY_ERROR, OnInvitationReplyError);
         _sfs.AddEventListener(SFSEvent.EXTENSION_RESPONSE, OnExtensionResponse);
         _sfs.AddEventListener(SFSBuddyEvent.BUDDY_LIST_INIT, OnBuddyListInit);
+        _sfs.AddEventListener(SFSEvent.PING_PONG, OnPingPong);
     }
 
     public void SFSInit(string host, int port, string zone)
@@ -113,6 +114,7 @@ public class SfsBaseManager : MonoBehaviour
 
     public virtual void OnLoginResponse(BaseEvent evt)
     {
+        _sfs.EnableLagMonitor(true);
         _sfs.Send(new JoinRoomRequest(LOBBY));
         _sfs.Send(new InitBuddyListRequest());
     }
@@ -170,6 +172,12 @@ public class SfsBaseManager : MonoBehaviour
 
     public virtual void OnBuddyListInit(BaseEvent evt)
     {
+    }
+
+    /// <summary>The lag monitor's average round trip: the ping that the game screen shows and a join is refused at.</summary>
+    public void OnPingPong(BaseEvent evt)
+    {
+        ping = (int)evt.Params["lagValue"];
     }
 
     #endregion
