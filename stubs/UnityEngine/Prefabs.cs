@@ -262,7 +262,12 @@ namespace UnityEngine
                     if (o is Component nc && !IsStandIn(nc.GetType()))
                         foreach (FieldInfo f in Serialized(nc.GetType(), false))
                             if (f.GetValue(nc) is Component held && made.Contains(held) && Ancestor(copy, f.FieldType) is Component above)
+                            {
                                 f.SetValue(nc, above);
+                                // the copy of the screen that the prefab held in its place goes
+                                Transform t = held.transform;
+                                if (t.gameObjectValue != copy && t.parentValue != null) { t.parentValue.children.Remove(t); t.parentValue = null; }
+                            }
             }
             SetAsset(copy, parent != null ? parent.gameObjectValue.isAsset : false);
             return copy;
