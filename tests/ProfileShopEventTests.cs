@@ -50,13 +50,20 @@ public class ProfileShopEventTests : GameTest
     bool Answered(string path) { return server.server.requests.Any(r => r.path.EndsWith("/" + path)); }
 
     [Fact]
-    public void StatisticsComputeLoseCountAndWinRateFromPlayerInfo()
+    public void StatisticsComputeLoseCountAndWinRateAndListTheRanks()
     {
         StartSignedIn(server);
         MenuBarController.Instance.OpenTabUserInfo(0);
         LUserInfo userInfo = Layer<LUserInfo>();
         Assert.True(PlayerLoop.RunUntil(() => userInfo.tabStatistic.txtWinRate.text == "55.0%", 600));
         Assert.Equal("12", userInfo.tabStatistic.txtTotalLose.text);
+
+        userInfo.tabStatistic.statisticSlide.Init(2);
+        userInfo.tabStatistic.OnTabChange();
+        Assert.True(userInfo.tabStatistic.goRank.activeSelf);
+        UITabStatisticRankItem[] ranks = userInfo.tabStatistic.rankScroll.GetComponentsInChildren<UITabStatisticRankItem>();
+        Assert.Equal(new[] { "0 - 1099", "1100 - 1299", "1300 - 1599", "1600 - 99999" }, ranks.Select(r => r.txtPoint.text));
+        Assert.Equal("6_Ranks/RANK_3_4", ranks[3].txtName.text);
     }
 
     [Fact]
