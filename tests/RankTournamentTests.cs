@@ -1,4 +1,9 @@
 using System.Linq;
+using Sfs2X;
+using Sfs2X.Entities;
+using Sfs2X.Entities.Data;
+using Sfs2X.Entities.Variables;
+using Sfs2X.Requests;
 using UnityEngine;
 using VKSdk.UI;
 using Xunit;
@@ -58,7 +63,7 @@ public class RankTournamentTests : GameTest
     }
 
     [Fact]
-    public void TournamentRegistrationTakesTheFeeAndTheScheduleListsTheMatches()
+    public void TournamentRegistrationTakesTheFeeAndTheScheduleListsTheMatchesWithAPlayedOnesLog()
     {
         CommunityTests.SignIn(server);
         LTournament tournament = OpenFirstTournament();
@@ -83,6 +88,51 @@ public class RankTournamentTests : GameTest
         Assert.Equal("07/06/2025 19:00", first.txtTime.text);
         Assert.Equal(new[] { "TOURNAMENT_GROUP_STAGE", "TOURNAMENT_FINAL" },
             schedule.GetComponentsInChildren<UITabMatchGroupItem>().Select(g => g.txtName.text));
+
+        Assert.True(first.goFullTime.activeSelf);
+        first.ButtonItemClickListener();
+        TabLTournamentMatchInfo info = tournament.tabMatchInfo;
+        Assert.True(PlayerLoop.RunUntil(() => info.goLogContent.GetComponentsInChildren<UITabMatchInfoItem>().Length == 1, 3000));
+        Assert.Contains(server.server.requests, r => r.path == "/api/tournamentMatchLog" && r.query == "?tournament_id=701&room_match_id=801");
+        Assert.Equal(new[] { "1", "0", "FULLTIME" }, new[] { info.txtPoint1.text, info.txtPoint2.text, info.txtLive.text });
+        Assert.Equal(info.cTicks[0], info.goLogContent.GetComponentInChildren<UITabMatchInfoItem>().imgTicks[0].color);
+    }
+
+    [Fact]
+    public void TournamentRoomsListTheGameServersRoomsUnderTheirTournamentAndARowOpensItsGame()
+    {
+        SFSObject details = new SFSObject();
+        details.PutUtfString("roomName", "Bảng A");
+        details.PutBool("isTournament", true);
+        details.PutInt("tournamentId", 701);
+        details.PutUtfString("tournamentName", "Giải Mùa Hè");
+        string[] players = { "1002", "1003" };
+        for (int i = 0; i < players.Length; i++)
+        {
+            SFSObject player = new SFSObject();
+            player.PutUtfString("userName", players[i]);
+            player.PutUtfString("displayName", i == 0 ? "Pháo" : "Xe Ngựa");
+            details.PutSFSObject("player" + (i + 1), player);
+        }
+        RoomSettings settings = new RoomSettings("tournament701_901") { GroupId = "tournaments", IsGame = true, MaxUsers = 2, MaxSpectators = 100 };
+        settings.Variables.Add(new SFSRoomVariable("roomDetails", details));
+        Room room = SmartFoxServer.CreateRoom(settings);
+        foreach (string player in players) SmartFoxServer.JoinRoom(SmartFoxServer.Login(player), room);
+
+        CommunityTests.SignIn(server);
+        MenuBarController.Instance.OpenTabTournament();
+        TabLTournamentMenu menu = Layer<LTournament>().tabMenu;
+        menu.vkListTab.Init(1);
+        menu.OnListTabChange();
+        Assert.True(PlayerLoop.RunUntil(() => menu._matchScroll.GetComponentsInChildren<UILLobbyRoom>().Length == 1, 3000));
+        UILLobbyRoom row = menu._matchScroll.GetComponentsInChildren<UILLobbyRoom>().Single();
+        Assert.Equal(new[] { "Pháo", "Xe Ngựa" }, new[] { row.uiPlayer1.txtName.text, row.uiPlayer2.txtName.text });
+        Assert.Equal("Giải Mùa Hè", menu._matchScroll.GetComponentInChildren<UILLobbyTitle>().txtTitle.text);
+        Assert.Contains(row.uiItem, menu.uiMatchItems);
+
+        row.ButtonItemClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsCurrentLayer("LGamePlay") && room.UserList.Any(u => u.Name == "1001"), 3000));
+        Assert.False(SmartFoxServer.GetUser("1001").IsPlayer);
     }
 
     [Fact]
