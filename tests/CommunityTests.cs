@@ -125,7 +125,7 @@ public class CommunityTests : GameTest
     }
 
     [Fact]
-    public void ClansListInfoMembersNoticeRoomsTableAndCreate()
+    public void ClansListInfoBuyATableMembersNoticeRoomsTableAndCreate()
     {
         SignIn();
         TabLCommunityClan clans = OpenClans();
@@ -142,6 +142,19 @@ public class CommunityTests : GameTest
         Assert.Equal(3, rooms.Length);
         Assert.True(rooms[0].goBtEdit.activeSelf);
         Assert.True(rooms[1].goBtSetting.activeSelf);
+
+        main.BtBuyMoreTableClickListener();
+        LClanBuyTable buy = Layer<LClanBuyTable>();
+        Assert.Equal(VKSdk.VKCommon.ConvertStringMoney(20000), buy.txtGold.text);
+        buy.BtBuyClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => Rows<UITabClanMainItem>(main._roomScroll).Length == 4, 3000));
+        Assert.Contains(server.server.requests, r => r.path == "/api/clanBuyTable" && r.body == "clan_id=501&item_by=3");
+        Assert.Equal(30000, DatabaseManager._user.gold_money);
+        Assert.Equal("4", main.txtTableNumber.text);
+        Assert.True(Rows<UITabClanMainItem>(main._roomScroll).Single(r => r.clanRoomData.index == 1).goBtEdit.activeSelf);
+        Assert.Equal(VKSdk.VKCommon.ConvertStringMoney(50000), buy.txtGold.text);
+        Layer<LPopup>().BtOkClickListener();
+        buy.BtCloseClickListener();
 
         main.BtMemberClickListener();
         Assert.True(PlayerLoop.RunUntil(() => Rows<UITabClanMemberItem>(clans.tabClanMember).Length == 2, 3000));
