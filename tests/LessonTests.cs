@@ -91,13 +91,25 @@ public class LessonTests : GameTest
     public void LessonBannerOpensTheLessonOnTheLessonsScreen()
     {
         StartSignedIn(server);
-        ThisGameManager.AutoAction(AutoActionType.LESSON, "1");
+        LMainMenu menu = Layer<LMainMenu>();
+        Assert.True(PlayerLoop.RunUntil(() => menu.bannerSlide.content.Cast<Transform>().Count() == 2, 600));
+        // a swipe to the lesson's banner, then a tap on it
+        Touch(menu.bannerSlide.vkHandAction, 300f, 100f);
+        Touch(menu.bannerSlide.vkHandAction, 100f, 100f);
+        menu.OnBannerClickListener();
         Assert.True(PlayerLoop.RunUntil(() => GameLessonManager.Instance != null && GameLessonManager.Instance.current != null, 600));
         Assert.Equal(LessonMode.VIEW_ONLY, GameLessonManager.lessonMode);
         Assert.Equal("RED CANNON", Piece(7, 2));
+        Assert.Contains(server.server.requests, r => r.path == "/api/getBaihoc" && r.query == "?id=1");
 
         Layer<LGameLesson>().ButtonExitClickListener();
         Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsCurrentLayer("LKnowledge"), 100));
+    }
+
+    static void Touch(VKHandAction area, float fromX, float toX)
+    {
+        area.OnPointerDown(new PointerEventData { position = new Vector2(fromX, 0f) });
+        area.OnPointerUp(new PointerEventData { position = new Vector2(toX, 0f) });
     }
 
     [Fact]
