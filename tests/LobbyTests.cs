@@ -128,7 +128,7 @@ public class LobbyTests : GameTest
     }
 
     [Fact]
-    public void TheLobbyRoomTabListsItsRoomsByBetAndSpeed()
+    public void TheLobbyRoomTabListsItsRoomsByBetAndSpeedAndMakesAFastOne()
     {
         GameRoom("Room1slow", 1000, false, 1200, "");
         GameRoom("Room1full", 2000, false, 1200, "", "u1", "u2");
@@ -143,6 +143,12 @@ public class LobbyTests : GameTest
         tabRoom.OnTabNhanhChamChange();
         PlayerLoop.RunFrames(5);
         Assert.Equal(new[] { "Room1fast" }, Rows(tabRoom).Select(r => r.sfsRoom.room.Name));
+
+        tabRoom.dropCreate.value = tabRoom.dropCreate.options.FindIndex(o => o.text == "1,000");
+        tabRoom.OnDropDownCreateChange(tabRoom.dropCreate.captionText);
+        Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsLayerExisted("LGamePlay"), 300));
+        Room made = SmartFoxServer.Rooms.Single(r => r.Name == SmartFoxServer.Requests.OfType<CreateRoomRequest>().Single().Settings.Name);
+        Assert.True(new SfsRoom(made).sfsRoomDetail.IsCoNhanh());
     }
 
     [Fact]
