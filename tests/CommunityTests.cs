@@ -140,6 +140,8 @@ public class CommunityTests : GameTest
         Assert.Equal("Chào mừng", main.txtDesc.text);
         UITabClanMainItem[] rooms = Rows<UITabClanMainItem>(main._roomScroll).OrderBy(r => r.clanRoomData.index).ToArray();
         Assert.Equal(3, rooms.Length);
+        Assert.All(rooms, r => Assert.Same(main, r.tabClanMain));
+        Assert.Empty(Object.FindObjectsOfType<UIQRCodeScanner>());
         Assert.True(rooms[0].goBtEdit.activeSelf);
         Assert.True(rooms[1].goBtSetting.activeSelf);
 
