@@ -192,7 +192,7 @@ public class LessonTests : GameTest
 
         // The lessons screen offers the kept lesson; with a name it is saved with its moves.
         MenuBarController.Instance.OpenTabKnowledge();
-        Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsLayerExisted("LPopup"), 100));
+        Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsLayerExisted("LPopup") && !VKLayerController.Instance.goLoading.activeSelf, 600));
         Assert.Equal("50_PopupContents/LS_LESSON_CONTINUE", Layer<LPopup>().txtContent.text);
         Layer<LPopup>().BtOkClickListener();
         Assert.True(PlayerLoop.RunUntil(() => GameLessonManager.Instance != null && GameLessonManager.Instance.current != null, 100));
