@@ -204,7 +204,7 @@ public class LessonTests : GameTest
     }
 
     [Fact]
-    public void MasterBattlesListTheMastersAndTheirMatches()
+    public void MasterBattlesListTheMastersAndTheirMatchesAndAMatchReplays()
     {
         StartSignedIn(server);
         LKnowledge knowledge = OpenKnowledge();
@@ -230,5 +230,15 @@ public class LessonTests : GameTest
         tab.BtMasterInfoClickListener();
         Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsLayerExisted("LTournamentRule"), 600));
         Assert.Equal("Vô địch quốc gia.", Layer<LTournamentRule>().txtInfo.text);
+        Layer<LTournamentRule>().BtBackClickListener();
+
+        matches[0].BtItemClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => GameReplayManager.Instance != null && GameReplayManager.Instance.dGameLog != null, 600));
+        Assert.Equal("?vanid=800001", server.server.requests.Single(a => a.path == "/api/bestMatchLog").query);
+        Assert.Equal("800001", GameReplayManager.Instance.vanId);
+        Layer<LGameReplay>().ButtonNextClickListener();
+        PlayerLoop.RunFrames(40);
+        Assert.Equal("RED CANNON", Piece(4, 2));
+        Assert.Equal("", Piece(7, 2));
     }
 }

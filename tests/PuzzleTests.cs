@@ -38,9 +38,11 @@ public class PuzzleTests : GameTest
         return lobby;
     }
 
-    static LGamePuzzle OpenDaily(LPuzzleLobby lobby)
+    static LGamePuzzle OpenDaily(LPuzzleLobby lobby) { return OpenPuzzle(lobby.tabMenu.BtDailyClickListener); }
+
+    static LGamePuzzle OpenPuzzle(System.Action click)
     {
-        lobby.tabMenu.BtDailyClickListener();
+        click();
         LGamePuzzle game = VKLayerController.Instance.GetLayer<LGamePuzzle>();
         Assert.True(PlayerLoop.RunUntil(() => game.puzzle != null && GamePuzzleManager.Instance.moves != null, 600));
         return game;
@@ -96,9 +98,13 @@ public class PuzzleTests : GameTest
     }
 
     [Fact]
-    public void HintsFreeThenPaidAndUndoTakesTheLastMoveBack()
+    public void RandomPuzzleHintsFreeThenPaidUndoTakesTheLastMoveBackThenAPuzzlePackIsBought()
     {
-        LGamePuzzle game = OpenDaily(OpenLobby());
+        LPuzzleLobby lobby = OpenLobby();
+        // The energy the server counts shows on the menu bar, and a random puzzle spends it.
+        Assert.True(PlayerLoop.RunUntil(() => MenuBarController.Instance.txtPuzzleEnergie.text == "4", 600));
+        LGamePuzzle game = OpenPuzzle(lobby.tabMenu.BtPuzzleClickListener);
+        Assert.Equal("?id=205&daily=0", Requests("cotheDetail").Single().query);
         game.ButtonHintClickListener();
         ChessLessonArrow arrow = game.chessArrowPool.GetComponentInChildren<ChessLessonArrow>(true);
         Assert.True(arrow.gameObject.activeSelf);
@@ -120,6 +126,18 @@ public class PuzzleTests : GameTest
         Assert.Equal(ChessType.KING, Item(3, 9).chess.type);
         Assert.False(Item(0, 9).HasChess() || Item(3, 8).HasChess());
         Assert.True(GamePlayManager.isMyTurn);
+
+        // No free undo left, none in the bag and no ad: the puzzle packs, one bought with gold.
+        Play("a0a9");
+        game.ButtonUndoClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsLayerExisted("LPuzzlePackage"), 100));
+        VKLayerController.Instance.GetLayer<LPuzzlePackage>().uiPacks[0].BtItemClickListener();
+        VKLayerController.Instance.GetLayer<LPopup>().BtOkClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsLayerExisted("LReward"), 600));
+        Assert.Equal("shop_id=94&real_price=10000", Requests("shopBuyPack").Single().body);
+        Assert.Equal(new[] { "energie 5", "hint 3", "undo 3" }, VKLayerController.Instance.GetLayer<LReward>().uiItems
+            .Where(a => a.gameObject.activeSelf).Select(a => a.dReward.img_id + " " + a.dReward.value));
+        Assert.Equal(40000, DatabaseManager._user.gold_money);
     }
 
     [Fact]

@@ -107,6 +107,7 @@ public class ThisGameManager : MonoBehaviour
         switch (code)
         {
             case "historyInfo":
+            case "bestMatchLog":
                 VKLayerController.Instance.HideLoading();
                 if (status == VKWebServiceStatus.OK)
                 {

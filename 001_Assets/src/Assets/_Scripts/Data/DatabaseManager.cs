@@ -464,6 +464,9 @@ public class DatabaseManager : MonoBehaviour
             case "clanEvent":
                 _clanEvents = JsonMapper.ToObject<DClanList>(data);
                 break;
+            case "cotheEnergie":
+                ReplateUserNunberItem(ProductType.PUZZLE, "energie", JsonMapper.ToObject<DPuzzleEnergie>(data).puzzle_energie);
+                break;
         }
     }
 }
