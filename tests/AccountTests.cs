@@ -204,12 +204,15 @@ public class AccountTests : GameTest
     }
 
     [Fact]
-    public void RenameRefusesATooShortNameThenIsDoneWithARenameCardWhichIsUsedUp()
+    public void RenameFromTheShopsCardRefusesATooShortNameThenIsDoneWithTheCardWhichIsUsedUp()
     {
         StartSignedIn(server);
-        Assert.Equal(1, DatabaseManager.Instance.GetBagItem(ProductType.CARD, "renamecard").GetNumber());
-        // The shop's rename card opens it.
-        LUpdateName rename = (LUpdateName)VKLayerController.Instance.ShowLayer("LUpdateName");
+        // The shop's rename card, held once, opens it.
+        MenuBarController.Instance.OpenTabShop(0);
+        TabLShopGoldPackage tabGold = Layer<LShop>().tabGold;
+        Assert.Equal(1, tabGold.uiCardPackages[0].cardNumber);
+        tabGold.BtOtherPackageClickListener(tabGold.uiCardPackages[0]);
+        LUpdateName rename = Layer<LUpdateName>();
         rename.inpDisplayname.text = "Ngan";
         rename.BtChangeClickListener();
         Assert.Equal("50_PopupContents/SU_DISPLAYNAME_MIN", Notify);
@@ -220,7 +223,7 @@ public class AccountTests : GameTest
         Assert.True(PlayerLoop.RunUntil(() => !Exists<LUpdateName>(), 300));
         Assert.Equal("display_name=KyThuMoi", LastBody("updateInfo"));
         Assert.Equal("KyThuMoi", DatabaseManager._user.display_name);
-        Assert.Equal(0, DatabaseManager.Instance.GetBagItem(ProductType.CARD, "renamecard").GetNumber());
+        Assert.Equal(0, tabGold.uiCardPackages[0].cardNumber);
     }
 
     [Fact]

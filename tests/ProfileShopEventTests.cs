@@ -69,6 +69,7 @@ public class ProfileShopEventTests : GameTest
         bag.uiItems.First(i => i.dItem.img_id == "board_default_1").BtItemClickListener();
         Assert.True(PlayerLoop.RunUntil(() => DatabaseManager.Instance.GetBoardUsing() == "board_default_1", 600));
         Assert.True(bag.uiItems.First(i => i.dItem.img_id == "board_default_1").goTick.activeSelf);
+        Assert.Equal("board_default_1", bag.uiItems.First(i => i.dItem.img_id == "board_default_1").imgIconBoard.sprite.name);
 
         bag.uiItems.First(i => i.dItem.img_id == "board_2").BtItemClickListener();
         Assert.Equal("EXPIRED", Layer<LPopup>().txtTitle.text);
@@ -140,7 +141,7 @@ public class ProfileShopEventTests : GameTest
     }
 
     [Fact]
-    public void EventsDailyRewardFirstPurchaseAndPigBankClaimTheirRewards()
+    public void EventsDailyRewardFirstPurchaseAndPigBankClaimTheirRewardsAndTheSpecialPackShowsItsItems()
     {
         StartSignedIn(server);
         OpenEvent("2");
@@ -149,6 +150,7 @@ public class ProfileShopEventTests : GameTest
         CloseReward(51000);
 
         OpenEvent("1");
+        Assert.True(PlayerLoop.RunUntil(() => Layer<LEventFirstPurchase>().imgBg.sprite.texture != null, 600));
         Layer<LEventFirstPurchase>().BtReceivedClickListener();
         Assert.Equal(2, Layer<LReward>().uiItems.Count(i => i.gameObject.activeSelf));
         CloseReward(60000);
@@ -161,6 +163,12 @@ public class ProfileShopEventTests : GameTest
         Assert.True(PlayerLoop.RunUntil(() => pig.goReceiveds[0].activeSelf, 600));
         Assert.Contains("point=50", server.server.requests.Single(r => r.path.EndsWith("/eventPigReceive")).body);
         CloseReward(60000);
+        pig.BtCloseClickListener();
+
+        OpenEvent("7");
+        LEventSpecialPack pack = Layer<LEventSpecialPack>();
+        Assert.Equal(new[] { "100000", "10", "3" }, pack.goItemContent.GetComponentsInChildren<UILRewardItem>().Select(i => i.dReward.value));
+        Assert.True(pack.eventCountdown.gameObject.activeSelf);
     }
 
     [Fact]
@@ -250,6 +258,7 @@ public class ProfileShopEventTests : GameTest
         Assert.True(PlayerLoop.RunUntil(() => tabGold.gao == 100000, 600));
         tabGold.BtVipClickListener(tabGold.uiVipPackages[0]);
         LVipPopup vip = Layer<LVipPopup>();
+        Assert.Equal("VIP 7 ngày", vip.txtTitle.text);
         vip.BtBuyCALLANIAClickListener();
         Layer<LPopup>().BtOkClickListener();
         Assert.True(PlayerLoop.RunUntil(() => vip.goReceived.activeSelf, 600));
