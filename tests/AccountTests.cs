@@ -24,20 +24,9 @@ public class AccountTests : GameTest
     int Requests(string api) { lock (server.server.requests) return server.server.requests.Count(r => r.path == "/api/" + api); }
     string LastBody(string api) { lock (server.server.requests) return server.server.requests.Last(r => r.path == "/api/" + api).body; }
 
-    /// <summary>The profile as the menu bar opens it, then its settings tab as the tab row's click selects it
-    /// (the row's change is wired to LUserInfo.OnTabChange in the prefab).</summary>
-    static TabLUserInfoSetting OpenSettings()
-    {
-        MenuBarController.Instance.OpenTabUserInfo();
-        LUserInfo userInfo = Layer<LUserInfo>();
-        userInfo.tabSlide.buttons[4].onClick.Invoke();
-        userInfo.OnTabChange();
-        return userInfo.tabSetting;
-    }
-
     static LSignin SignOut()
     {
-        OpenSettings().BtSignOutAccountClickListener();
+        SettingsTab().BtSignOutAccountClickListener();
         Layer<LPopup>().BtOkClickListener();
         PlayerLoop.RunFrames(60);
         return Layer<LSignin>();
@@ -169,7 +158,7 @@ public class AccountTests : GameTest
     public void AccountDetailShowsTheServersValues()
     {
         StartSignedIn(server);
-        OpenSettings().BtInfoAccountClickListener();
+        SettingsTab().BtInfoAccountClickListener();
         Assert.True(PlayerLoop.RunUntil(() => Exists<LAccountDetail>(), 300));
         LAccountDetail detail = Layer<LAccountDetail>();
         Assert.Equal("Nguyễn Văn An", detail.txtName.text);
@@ -182,7 +171,7 @@ public class AccountTests : GameTest
     public void AccountEditIsSavedAndShownAgainOnReopening()
     {
         StartSignedIn(server);
-        TabLUserInfoSetting settings = OpenSettings();
+        TabLUserInfoSetting settings = SettingsTab();
         settings.BtUpdateAccountClickListener();
         LAccountEdit edit = Layer<LAccountEdit>();
         edit.inpName.text = "Trần Thị Bình";
@@ -230,7 +219,7 @@ public class AccountTests : GameTest
     public void LinkingAGuestToATuongKyAccountSwapsTheLinkButtons()
     {
         StartSignedIn(server);
-        OpenSettings().BtLinkAccountClickListener();
+        SettingsTab().BtLinkAccountClickListener();
         LAccountLink link = Layer<LAccountLink>();
         Assert.True(link.goBtLinkTuongKy.activeSelf);
         Assert.False(link.goBtUnLinkTuongKy.activeSelf);
@@ -251,7 +240,7 @@ public class AccountTests : GameTest
     public void LanguageOpenedFromTheSettingsTabClosesWithBack()
     {
         StartSignedIn(server);
-        OpenSettings().BtLanguageClickListener();
+        SettingsTab().BtLanguageClickListener();
         Layer<LLanguage>().BtBackClickListener();
         PlayerLoop.RunFrames(10);
         Assert.False(Exists<LLanguage>());

@@ -43,6 +43,30 @@ public abstract class GameTest : IDisposable
     /// <summary>The open layer of that type, or null.</summary>
     protected static T Layer<T>() where T : VKLayer { return VKLayerController.Instance.GetLayer<T>(); }
 
+    /// <summary>The profile as the menu bar opens it, then its settings tab as the tab row's click selects it
+    /// (the row's change is wired to LUserInfo.OnTabChange in the prefab).</summary>
+    protected static TabLUserInfoSetting SettingsTab()
+    {
+        MenuBarController.Instance.OpenTabUserInfo(0);
+        LUserInfo userInfo = Layer<LUserInfo>();
+        userInfo.tabSlide.buttons[4].onClick.Invoke();
+        userInfo.OnTabChange();
+        return userInfo.tabSetting;
+    }
+
+    /// <summary>Signs out from the settings tab and signs in with the Callania account gtv1003, run until the main menu shows.</summary>
+    protected static void SignInWithCallania()
+    {
+        SettingsTab().BtSignOutAccountClickListener();
+        Layer<LPopup>().BtOkClickListener();
+        Layer<LSignin>().BtSigninCALLANIAClickListener();
+        LSigninPopupCallania signin = Layer<LSigninPopupCallania>();
+        signin.inpSigninUsername.text = "gtv1003";
+        signin.inpSigninPassword.text = "matkhau3";
+        signin.BtSigninOkClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsCurrentLayer("LMainMenu"), 600));
+    }
+
     public virtual void Dispose()
     {
         PlayerLoop.Reset();

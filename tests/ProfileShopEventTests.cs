@@ -32,15 +32,6 @@ public class ProfileShopEventTests : GameTest
     }
 
     /// <summary>The profile opened from the menu bar, then its settings tab as the tab row's click selects it.</summary>
-    static TabLUserInfoSetting SettingsTab()
-    {
-        MenuBarController.Instance.OpenTabUserInfo(0);
-        LUserInfo userInfo = Layer<LUserInfo>();
-        userInfo.tabSlide.buttons[4].onClick.Invoke();
-        userInfo.OnTabChange();
-        return userInfo.tabSetting;
-    }
-
     static void CloseReward(long gold)
     {
         Layer<LReward>().BtCloseClickListener();
@@ -239,14 +230,7 @@ public class ProfileShopEventTests : GameTest
     public void VipWithTooLittleGaoIsRefusedThenBought()
     {
         StartSignedIn(server);
-        SettingsTab().BtSignOutAccountClickListener();
-        Layer<LPopup>().BtOkClickListener();
-        Layer<LSignin>().BtSigninCALLANIAClickListener();
-        LSigninPopupCallania signin = Layer<LSigninPopupCallania>();
-        signin.inpSigninUsername.text = "gtv1003";
-        signin.inpSigninPassword.text = "matkhau3";
-        signin.BtSigninOkClickListener();
-        Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsCurrentLayer("LMainMenu"), 600));
+        SignInWithCallania();
         Assert.Equal(SigninType.GAMETV, DatabaseManager._signinType);
         string gao = server.Read("api/getGaoCallania.json");
         server.Write("api/getGaoCallania.json", "{ \"status\": 0, \"message\": \"\", \"data\": 0 }");
