@@ -113,6 +113,7 @@ public class CommunityTests : GameTest
         scanner.BtReadQRCodeClickListener();
         Assert.True(PlayerLoop.RunUntil(() => !scanner, 300));
         Assert.Equal("1001", Layer<LUserDetail>().txtUserId.text);
+        Assert.True(PlayerLoop.RunUntil(() => Layer<LUserDetail>().uiPlayerInfo.txtName.text == "Khach1001", 3000));
 
         // The camera reads another player's code: the scanner hands its query on.
         Assert.Equal(AutoActionType.PLAYERINFO, ThisGameManager.OpenActionFromDynamicLink("action=7&param=1002"));

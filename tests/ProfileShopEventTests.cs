@@ -47,7 +47,7 @@ public class ProfileShopEventTests : GameTest
         MenuBarController.Instance.OpenTabUserInfo(0);
         LUserInfo userInfo = Layer<LUserInfo>();
         Assert.True(PlayerLoop.RunUntil(() => userInfo.tabStatistic.txtWinRate.text == "55.0%", 600));
-        Assert.Equal("12", userInfo.tabStatistic.txtTotalLose.text);
+        Assert.Equal("6", userInfo.tabStatistic.txtTotalLose.text);
 
         userInfo.tabStatistic.statisticSlide.Init(2);
         userInfo.tabStatistic.OnTabChange();

@@ -105,6 +105,7 @@ public class PuzzleTests : GameTest
         Assert.True(PlayerLoop.RunUntil(() => MenuBarController.Instance.txtPuzzleEnergie.text == "4", 600));
         LGamePuzzle game = OpenPuzzle(lobby.tabMenu.BtPuzzleClickListener);
         Assert.Equal("?id=205&daily=0", Requests("cotheDetail").Single().query);
+        Assert.Equal("Cờ thế 205", game.txtTitle.text);
         game.ButtonHintClickListener();
         ChessLessonArrow arrow = game.chessArrowPool.GetComponentInChildren<ChessLessonArrow>(true);
         Assert.True(arrow.gameObject.activeSelf);
