@@ -98,6 +98,7 @@ public class CommunityTests : GameTest
         UIQRCodeScanner scanner = friends.uiQRCodeScanner;
         PlayerLoop.RunFrames(3);
         Assert.True(scanner.goBlackPlane.activeSelf);
+        Assert.False(scanner.goPopup.activeSelf);
         scanner.BtMyQRCodeClickListener();
         LQRCode myCode = Layer<LQRCode>();
         Assert.Equal("@Khach1001", myCode.txtName.text);

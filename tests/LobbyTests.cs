@@ -120,6 +120,11 @@ public class LobbyTests : GameTest
         MenuBarController.Instance.OpenTabMainMenu();
         menu.BtCoTheClickListener();
         Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsCurrentLayer("LPuzzleLobby"), 300));
+
+        // The tournament's news opens the tournaments.
+        MenuBarController.Instance.OpenTabMainMenu();
+        menu._infiniteScrollNew.GetComponentsInChildren<UILMainMenuNewsItem>()[0].BtItemClickListener();
+        Assert.True(VKLayerController.Instance.IsCurrentLayer("LTournament"));
     }
 
     [Fact]

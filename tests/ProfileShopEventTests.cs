@@ -53,7 +53,8 @@ public class ProfileShopEventTests : GameTest
         userInfo.tabStatistic.OnTabChange();
         Assert.True(userInfo.tabStatistic.goRank.activeSelf);
         UITabStatisticRankItem[] ranks = userInfo.tabStatistic.rankScroll.GetComponentsInChildren<UITabStatisticRankItem>();
-        Assert.Equal(new[] { "0 - 1099", "1100 - 1299", "1300 - 1599", "1600 - 99999" }, ranks.Select(r => r.txtPoint.text));
+        Assert.Equal(new[] { "0 - 1099", "1100 - 1299", "1300 - 1599", "1600+" }, ranks.Select(r => r.txtPoint.text));
+        Assert.Equal(new[] { 1, 2, 3, 4 }, ranks.Select(r => r.goStars.Count(s => s.activeSelf)));
         Assert.Equal("6_Ranks/RANK_3_4", ranks[3].txtName.text);
     }
 

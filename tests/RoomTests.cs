@@ -128,6 +128,8 @@ public class RoomTests : GameTest
         Room room = GameRoom("2001");
         StartSignedIn(server);
         JoinRoom(room);
+        // The ping to the game server on this machine earns the best of the signal bars.
+        Assert.Equal(new[] { true, false, false, false }, Game.vkWifi.goLevels.Select(g => g.activeSelf));
 
         Game.ButtonViewerClickListener();
         PlayerLoop.RunFrames(2);

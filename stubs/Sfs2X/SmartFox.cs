@@ -69,11 +69,13 @@ namespace Sfs2X
             lags.Clear();
         }
 
-        /// <summary>Sends a request to the server, which records it and answers with events.</summary>
+        /// <summary>Sends a request to the server, which records it and answers with events; as a zone does, it answers a
+        /// session that has not logged in only its login.</summary>
         public void Send(BaseRequest request)
         {
             if (!IsConnected) return;
             SmartFoxServer.Requests.Add(request);
+            if (MySelf == null && !(request is LoginRequest)) return;
             request.Execute(this);
         }
 

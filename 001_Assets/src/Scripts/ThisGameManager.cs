@@ -94,14 +94,16 @@ public class ThisGameManager : MonoBehaviour
 
     private IEnumerator IEWaitLobby()
     {
+        // The zone answers a session only once it has logged in (the client then has its MySelf).
         float timeOut = Time.time + 30f;
-        yield return new WaitUntil(() => SfsChessManager.Instance.IsConnected() || Time.time > timeOut);
+        Func<bool> loggedIn = () => SfsChessManager.Instance._sfs != null && SfsChessManager.Instance._sfs.MySelf != null;
+        yield return new WaitUntil(() => loggedIn() || Time.time > timeOut);
         ieWaitLobby = null;
-        if (SfsChessManager.Instance.IsConnected() && VKLayerController.Instance.IsLayerExisted("LMainMenu"))
+        if (loggedIn() && VKLayerController.Instance.IsLayerExisted("LMainMenu"))
             VKLayerController.Instance.GetLayer<LMainMenu>().ReloadListRoom();
         if (!openLobbyWhenReady) yield break;
         VKLayerController.Instance.HideLoading();
-        if (SfsChessManager.Instance.IsConnected())
+        if (loggedIn())
             VKLayerController.Instance.ShowLayer("LLobby");
     }
 
