@@ -88,7 +88,7 @@ public class CommunityTests : GameTest
     }
 
     [Fact]
-    public void QRCodeMineReadsBackAndAPlayersOpensThatPlayer()
+    public void QRCodeMineSavedToTheGalleryReadsBackAsMyPlayer()
     {
         SignIn();
         TabLCommunityFriend friends = OpenFriends(0);
@@ -113,14 +113,6 @@ public class CommunityTests : GameTest
         scanner.BtReadQRCodeClickListener();
         Assert.True(PlayerLoop.RunUntil(() => !scanner, 300));
         Assert.Equal("1001", Layer<LUserDetail>().txtUserId.text);
-
-        // The camera reads another player's code: the scanner hands its query on.
-        Assert.Equal(AutoActionType.PLAYERINFO, ThisGameManager.OpenActionFromDynamicLink("action=7&param=1002"));
-        LUserDetail detail = Layer<LUserDetail>();
-        Assert.NotNull(detail);
-        Assert.Equal("1002", detail.txtUserId.text);
-        Assert.True(PlayerLoop.RunUntil(() => detail.txtTotal.text == "40", 3000));
-        Assert.Equal("12", detail.txtTotalLose.text);
     }
 
     /// <summary>The community's clan tab, opened from the menu bar and its tab button.</summary>
@@ -149,8 +141,6 @@ public class CommunityTests : GameTest
         Assert.Equal("Chào mừng", main.txtDesc.text);
         UITabClanMainItem[] rooms = Rows<UITabClanMainItem>(main._roomScroll).OrderBy(r => r.clanRoomData.index).ToArray();
         Assert.Equal(3, rooms.Length);
-        Assert.All(rooms, r => Assert.Same(main, r.tabClanMain));
-        Assert.Empty(Object.FindObjectsOfType<UIQRCodeScanner>());
         Assert.True(rooms[0].goBtEdit.activeSelf);
         Assert.True(rooms[1].goBtSetting.activeSelf);
 

@@ -3,6 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Sfs2X;
+using Sfs2X.Entities;
+using Sfs2X.Entities.Data;
+using Sfs2X.Entities.Variables;
+using Sfs2X.Requests;
 using UnityEngine;
 using VKSdk.UI;
 using Xunit;
@@ -38,6 +43,16 @@ public abstract class GameTest : IDisposable
             && SfsChessManager.Instance != null && SfsChessManager.Instance.IsConnected()
             && Sfs2X.SmartFoxServer.GetUser(DatabaseManager._user.userid.ToString()) != null, 3000));
         PlayerLoop.RunFrames(5);
+    }
+
+    /// <summary>A room as the game server keeps it: its details in its roomDetails variable, and those users joined
+    /// to it as players.</summary>
+    protected static Room ServerRoom(RoomSettings settings, SFSObject details, params User[] players)
+    {
+        settings.Variables.Add(new SFSRoomVariable("roomDetails", details));
+        Room room = SmartFoxServer.CreateRoom(settings);
+        foreach (User player in players) SmartFoxServer.JoinRoom(player, room, false, settings.Password);
+        return room;
     }
 
     /// <summary>The open layer of that type, or null.</summary>

@@ -3,7 +3,6 @@ using System.Linq;
 using Sfs2X;
 using Sfs2X.Entities;
 using Sfs2X.Entities.Data;
-using Sfs2X.Entities.Variables;
 using Sfs2X.Requests;
 using UnityEngine;
 using VKSdk.Notify;
@@ -38,10 +37,7 @@ public class LobbyTests : GameTest
             details.PutSFSObject("player" + (i + 1), player);
         }
         RoomSettings settings = new RoomSettings(name) { GroupId = "games", Password = password, IsGame = true, MaxUsers = 2 };
-        settings.Variables.Add(new SFSRoomVariable("roomDetails", details));
-        Room room = SmartFoxServer.CreateRoom(settings);
-        foreach (string player in players) SmartFoxServer.JoinRoom(SmartFoxServer.Login(player), room, false, password);
-        return room;
+        return ServerRoom(settings, details, players.Select(SmartFoxServer.Login).ToArray());
     }
 
     private LLobby OpenLobby()

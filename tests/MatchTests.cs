@@ -5,7 +5,6 @@ using System.Threading;
 using Sfs2X;
 using Sfs2X.Entities;
 using Sfs2X.Entities.Data;
-using Sfs2X.Entities.Variables;
 using Sfs2X.Requests;
 using Sfs2X.Util;
 using UnityEngine;
@@ -44,10 +43,7 @@ public class MatchTests : GameTest
         onMainMenu?.Invoke();
         SFSObject details = new SfsRoomConfig { roomName = "ban1", roomBet = 1000, gameTime = 600, turnTime = 60, isCoUp = isCoUp }.GetSfsObject();
         details.PutSFSObject("player1", Player("1002"));
-        RoomSettings settings = new RoomSettings("ban1") { GroupId = "games", IsGame = true, MaxUsers = 2 };
-        settings.Variables.Add(new SFSRoomVariable("roomDetails", details));
-        room = SmartFoxServer.CreateRoom(settings);
-        SmartFoxServer.JoinRoom(SmartFoxServer.Login("1002"), room);
+        room = ServerRoom(new RoomSettings("ban1") { GroupId = "games", IsGame = true, MaxUsers = 2 }, details, SmartFoxServer.Login("1002"));
 
         LMainMenu menu = VKLayerController.Instance.GetLayer<LMainMenu>();
         if (isCoUp) menu.BtCoUpClickListener(); else menu.BtCoTuongClickListener();

@@ -31,7 +31,7 @@ public class ProfileShopEventTests : GameTest
         events.GetComponentsInChildren<UILEventItem>().First(i => i.dItem.type == type).ButtonItemClickListener();
     }
 
-    /// <summary>The profile opened from the menu bar, then its settings tab as the tab row's click selects it.</summary>
+    /// <summary>The reward popup closed once it has opened, then the game run until the user's gold is that sum.</summary>
     static void CloseReward(long gold)
     {
         Layer<LReward>().BtCloseClickListener();

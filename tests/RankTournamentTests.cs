@@ -2,7 +2,6 @@ using System.Linq;
 using Sfs2X;
 using Sfs2X.Entities;
 using Sfs2X.Entities.Data;
-using Sfs2X.Entities.Variables;
 using Sfs2X.Requests;
 using UnityEngine;
 using VKSdk.UI;
@@ -115,9 +114,7 @@ public class RankTournamentTests : GameTest
             details.PutSFSObject("player" + (i + 1), player);
         }
         RoomSettings settings = new RoomSettings("tournament701_901") { GroupId = "tournaments", IsGame = true, MaxUsers = 2, MaxSpectators = 100 };
-        settings.Variables.Add(new SFSRoomVariable("roomDetails", details));
-        Room room = SmartFoxServer.CreateRoom(settings);
-        foreach (string player in players) SmartFoxServer.JoinRoom(SmartFoxServer.Login(player), room);
+        Room room = ServerRoom(settings, details, players.Select(SmartFoxServer.Login).ToArray());
 
         CommunityTests.SignIn(server);
         MenuBarController.Instance.OpenTabTournament();

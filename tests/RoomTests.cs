@@ -54,10 +54,7 @@ public class RoomTests : GameTest
     {
         SFSObject details = new SfsRoomConfig { roomName = "ban" + players.Length, roomBet = 1000, gameTime = 900, turnTime = 120 }.GetSfsObject();
         var settings = new RoomSettings("ban" + players.Length) { GroupId = "games", IsGame = true, MaxUsers = 2, MaxSpectators = 10, Password = password };
-        settings.Variables.Add(new SFSRoomVariable("roomDetails", details));
-        Room room = SmartFoxServer.CreateRoom(settings);
-        foreach (string p in players) SmartFoxServer.JoinRoom(Other(p, 1200), room, false, password);
-        return room;
+        return ServerRoom(settings, details, players.Select(p => Other(p, 1200)).ToArray());
     }
 
     static void Answer(string command, SFSObject answer, Room room = null)

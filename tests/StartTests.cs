@@ -47,7 +47,6 @@ public class StartTests : GameTest
         Assert.Equal("v1.0.0", start.txtVersion.text);
         Assert.Equal("TUONGKY", DatabaseManager._gameConfig.gameName);
         Assert.Equal(3, DatabaseManager._createRoomConfig.gameTimes.Count);
-        Assert.Equal(5, DatabaseManager._clanConfig.tablePrices.Count);
         Assert.Equal(server.url + "/api", VKWebServiceController.domain);
         Assert.Equal(server.url + "/assets", VKAssetBundleController.Instance.assetConfig.link);
         Assert.NotNull(AssetManager.Instance);

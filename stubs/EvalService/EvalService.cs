@@ -97,48 +97,92 @@ public static class EvalService
     {
         string best = "";
         double bestTaken = -1;
-        for (int r = 0; r < 10; r++)
-            for (int c = 0; c < 9; c++)
-                if (board[r, c] != '\0' && char.IsUpper(board[r, c]) == red)
-                    foreach (int[] to in Targets(board, r, c))
-                    {
-                        char taken = board[to[0], to[1]];
-                        double value = taken == '\0' ? 0 : values[char.ToLower(taken)];
-                        if (value > bestTaken) { bestTaken = value; best = "" + (char)('a' + c) + r + (char)('a' + to[1]) + to[0]; }
-                    }
+        for (int fromRow = 0; fromRow < 10; fromRow++)
+        {
+            for (int fromCol = 0; fromCol < 9; fromCol++)
+            {
+                char piece = board[fromRow, fromCol];
+                if (piece == '\0' || char.IsUpper(piece) != red) continue;
+                foreach (int[] to in Targets(board, fromRow, fromCol))
+                {
+                    char taken = board[to[0], to[1]];
+                    double value = taken == '\0' ? 0 : values[char.ToLower(taken)];
+                    if (value <= bestTaken) continue;
+                    bestTaken = value;
+                    best = "" + (char)('a' + fromCol) + fromRow + (char)('a' + to[1]) + to[0];
+                }
+            }
+        }
         return best;
     }
 
     /// <summary>The squares [row, col] the piece on that square may move to by its own rule.</summary>
-    static List<int[]> Targets(char[,] b, int r, int c)
+    static List<int[]> Targets(char[,] board, int fromRow, int fromCol)
     {
-        char p = char.ToLower(b[r, c]);
-        bool red = char.IsUpper(b[r, c]);
-        var to = new List<int[]>();
-        if (p == 'r' || p == 'c')
-            foreach (int[] d in new[] { new[] { 1, 0 }, new[] { -1, 0 }, new[] { 0, 1 }, new[] { 0, -1 } })
+        char piece = char.ToLower(board[fromRow, fromCol]);
+        bool red = char.IsUpper(board[fromRow, fromCol]);
+        var targets = new List<int[]>();
+        if (piece == 'r' || piece == 'c')
+        {
+            foreach (int[] step in new[] { new[] { 1, 0 }, new[] { -1, 0 }, new[] { 0, 1 }, new[] { 0, -1 } })
             {
                 bool screen = false;
-                for (int y = r + d[0], x = c + d[1]; y >= 0 && y < 10 && x >= 0 && x < 9; y += d[0], x += d[1])
+                int toRow = fromRow + step[0];
+                int toCol = fromCol + step[1];
+                while (toRow >= 0 && toRow < 10 && toCol >= 0 && toCol < 9)
                 {
-                    if (b[y, x] == '\0') { if (!screen) to.Add(new[] { y, x }); }
-                    else if (p == 'r' || screen) { to.Add(new[] { y, x }); break; }
+                    if (board[toRow, toCol] == '\0')
+                    {
+                        if (!screen) targets.Add(new[] { toRow, toCol });
+                    }
+                    else if (piece == 'r' || screen)
+                    {
+                        targets.Add(new[] { toRow, toCol });
+                        break;
+                    }
                     else screen = true;
+                    toRow += step[0];
+                    toCol += step[1];
                 }
             }
-        for (int dy = -2; dy <= 2; dy++)
-            for (int dx = -2; dx <= 2; dx++)
+        }
+        for (int toRow = fromRow - 2; toRow <= fromRow + 2; toRow++)
+        {
+            for (int toCol = fromCol - 2; toCol <= fromCol + 2; toCol++)
             {
-                int y = r + dy, x = c + dx, ay = Math.Abs(dy), ax = Math.Abs(dx);
-                if (y < 0 || y > 9 || x < 0 || x > 8) continue;
-                bool palace = x >= 3 && x <= 5 && (red ? y <= 2 : y >= 7);
-                if (p == 'n' ? ay + ax == 3 && b[r + dy / 2, c + dx / 2] == '\0'
-                    : p == 'b' ? ay == 2 && ax == 2 && b[r + dy / 2, c + dx / 2] == '\0' && (y <= 4) == red
-                    : p == 'a' ? ay == 1 && ax == 1 && palace
-                    : p == 'k' ? ay + ax == 1 && palace
-                    : p == 'p' && (dx == 0 && dy == (red ? 1 : -1) || dy == 0 && ax == 1 && (r >= 5) == red))
-                    to.Add(new[] { y, x });
+                if (toRow < 0 || toRow > 9 || toCol < 0 || toCol > 8) continue;
+                if (Steps(board, fromRow, fromCol, toRow, toCol)) targets.Add(new[] { toRow, toCol });
             }
-        return to.FindAll(t => b[t[0], t[1]] == '\0' || char.IsUpper(b[t[0], t[1]]) != red);
+        }
+        return targets.FindAll(to => board[to[0], to[1]] == '\0' || char.IsUpper(board[to[0], to[1]]) != red);
+    }
+
+    /// <summary>Whether the knight, elephant, advisor, king or pawn on the first square may step to the second (at most
+    /// two rows and two columns away) by its own rule.</summary>
+    static bool Steps(char[,] board, int fromRow, int fromCol, int toRow, int toCol)
+    {
+        char piece = char.ToLower(board[fromRow, fromCol]);
+        bool red = char.IsUpper(board[fromRow, fromCol]);
+        int rows = Math.Abs(toRow - fromRow);
+        int cols = Math.Abs(toCol - fromCol);
+        bool inPalace = toCol >= 3 && toCol <= 5 && (red ? toRow <= 2 : toRow >= 7);
+        bool legFree = board[fromRow + (toRow - fromRow) / 2, fromCol + (toCol - fromCol) / 2] == '\0';
+        int forward = red ? 1 : -1;
+        bool acrossRiver = (fromRow >= 5) == red;
+        switch (piece)
+        {
+            case 'n':
+                return rows + cols == 3 && legFree;
+            case 'b':
+                return rows == 2 && cols == 2 && legFree && (toRow <= 4) == red;
+            case 'a':
+                return rows == 1 && cols == 1 && inPalace;
+            case 'k':
+                return rows + cols == 1 && inPalace;
+            case 'p':
+                return toCol == fromCol && toRow - fromRow == forward || toRow == fromRow && cols == 1 && acrossRiver;
+            default:
+                return false;
+        }
     }
 }

@@ -1,11 +1,11 @@
-// Stand-in for the game's web API server: plain HTTP on 127.0.0.1 answering each path with the file of that
-// path in the folder it is given (the path as is, or with ".json" added); no such file is a 404. A request
-// whose query carries `name=value` is answered first by `<path>.<name>=<value>.json` where one ships (the answer
-// for what it asks for: `friendList.status=0.json`, the invitations). In the text it
-// sends, "${server}" becomes its own address, so that the links a file gives point back at it. Each request
-// is logged (Debug.Log) and kept in `requests`. The path of a service behind the web API (`computed`) is answered
-// by that service's stand-in, computed from the request's body. A sign-in answer it sends (data with a userid and a
-// token) puts that account in the SmartFox stand-in's zone, as the game's two servers read one database.
+// Stand-in for the game's web API server: plain HTTP on 127.0.0.1 answering each path with the file of that path
+// in the folder it is given (the path as is, or with ".json" added); no such file is a 404. A request whose query
+// carries `name=value` is answered first by `<path>.<name>=<value>.json` where one ships (the answer for what it
+// asks for: `friendList.status=0.json`, the invitations). In the text it sends, "${server}" becomes its own
+// address, so that the links a file gives point back at it. Each request is logged (Debug.Log) and kept in
+// `requests`. The path of a service behind the web API (`computed`) is answered by that service's stand-in,
+// computed from the request's body. A sign-in answer it sends (data with a userid and a token) puts that account
+// in the SmartFox stand-in's zone, as the game's two servers read one database.
 using System;
 using System.Collections.Generic;
 using System.IO;

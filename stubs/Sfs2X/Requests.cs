@@ -22,7 +22,7 @@ namespace Sfs2X.Requests
     }
 
     /// <summary>The lag monitor's ping, timed from its making: the server answers it at once.</summary>
-    public class PingPongRequest : BaseRequest
+    internal class PingPongRequest : BaseRequest
     {
         internal readonly System.Diagnostics.Stopwatch sent = System.Diagnostics.Stopwatch.StartNew();
 

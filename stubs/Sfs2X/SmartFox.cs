@@ -17,7 +17,6 @@ namespace Sfs2X
         internal readonly List<Room> joinedRooms = new List<Room>();
         private readonly Queue<int> lags = new Queue<int>();
         private Stopwatch lagClock;
-        private int lagInterval, lagQueueSize;
 
         public bool IsConnected { get; private set; }
         public User MySelf { get; internal set; }
@@ -58,14 +57,12 @@ namespace Sfs2X
             Dispatch(new SFSEvent(SFSEvent.CONNECTION_LOST, new Dictionary<string, object> { { "reason", "manual" } }));
         }
 
-        /// <summary>The lag monitor (after login): every interval seconds a ping of the client's own (not recorded), whose
-        /// answer is handed out as PING_PONG with lagValue, the average in ms of the last queueSize round trips, each
+        /// <summary>The lag monitor (after login): every 4 seconds a ping of the client's own (not recorded), whose
+        /// answer is handed out as PING_PONG with lagValue, the average in ms of the last 10 round trips, each
         /// measured from the ping sent to its answer handed out.</summary>
-        public void EnableLagMonitor(bool enabled, int interval = 4, int queueSize = 10)
+        public void EnableLagMonitor(bool enabled)
         {
             lagClock = enabled ? Stopwatch.StartNew() : null;
-            lagInterval = interval;
-            lagQueueSize = queueSize;
             lags.Clear();
         }
 
@@ -89,7 +86,7 @@ namespace Sfs2X
                 if (evt.Type == SFSEvent.PING_PONG)
                 {
                     lags.Enqueue((int)((PingPongRequest)evt.Params["request"]).sent.ElapsedMilliseconds);
-                    if (lags.Count > lagQueueSize) lags.Dequeue();
+                    if (lags.Count > 10) lags.Dequeue();
                     evt.Params["lagValue"] = (int)lags.Average();
                 }
                 if (listeners.TryGetValue(evt.Type, out List<EventListenerDelegate> list))
@@ -97,7 +94,7 @@ namespace Sfs2X
                     new List<EventListenerDelegate>(list).ForEach(l => l(evt));
                 }
             }
-            if (lagClock != null && IsConnected && lagClock.Elapsed.TotalSeconds >= lagInterval)
+            if (lagClock != null && IsConnected && lagClock.Elapsed.TotalSeconds >= 4)
             {
                 lagClock.Restart();
                 new PingPongRequest().Execute(this);

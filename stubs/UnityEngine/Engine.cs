@@ -132,13 +132,12 @@ namespace UnityEngine
     }
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
-    /// <summary>A texture: it keeps its size and pixels (for the QR code), and the bytes it was loaded from. A PNG or
-    /// JPG picture is read into its pixels (StbImageSharp) and its pixels are written as one (StbImageWriteSharp), a
-    /// picture's rows top first as a texture's are bottom first; bytes it can't read leave it blank.</summary>
+    /// <summary>A texture: it keeps its size and pixels. A PNG or JPG picture is read into its pixels (StbImageSharp)
+    /// and its pixels are written as one in the format asked (StbImageWriteSharp), a picture's rows top first as a
+    /// texture's are bottom first; bytes it can't read leave it as it was and LoadImage returns false, as Unity's does.</summary>
     public class Texture2D : Texture
     {
         Color32[] pixels;
-        internal byte[] encoded;
         public TextureFormat format;
         public Texture2D() : this(2, 2) { }
         public Texture2D(int width, int height) { Resize(width, height); }
@@ -159,14 +158,16 @@ namespace UnityEngine
                     int at = Row(i) * 4;
                     pixels[i] = new Color32(image.Data[at], image.Data[at + 1], image.Data[at + 2], image.Data[at + 3]);
                 }
+                return true;
             }
-            catch (Exception) { }
-            encoded = data;
-            return data != null && data.Length > 0;
+            catch (Exception)
+            {
+                return false;
+            }
         }
-        public byte[] EncodeToPNG() { return encoded ?? Encode(false, 0); }
+        public byte[] EncodeToPNG() { return Encode(false, 0); }
         public byte[] EncodeToJPG() { return EncodeToJPG(75); }
-        public byte[] EncodeToJPG(int quality) { return encoded ?? Encode(true, quality); }
+        public byte[] EncodeToJPG(int quality) { return Encode(true, quality); }
 
         /// <summary>The place in a picture (top row first) of the pixel at that index of the texture.</summary>
         int Row(int i) { return (height - 1 - i / width) * width + i % width; }

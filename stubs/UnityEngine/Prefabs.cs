@@ -264,7 +264,7 @@ namespace UnityEngine
                             if (f.GetValue(nc) is Component held && made.Contains(held) && Ancestor(copy, f.FieldType) is Component above)
                             {
                                 f.SetValue(nc, above);
-                                // the copy of the screen that the prefab held in its place goes
+                                // The copy of the screen that the prefab held in that field is taken out of the row.
                                 Transform t = held.transform;
                                 if (t.gameObjectValue != copy && t.parentValue != null) { t.parentValue.children.Remove(t); t.parentValue = null; }
                             }

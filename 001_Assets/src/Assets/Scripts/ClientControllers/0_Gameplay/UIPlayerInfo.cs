@@ -51,7 +51,7 @@ public class UIPlayerInfo : MonoBehaviour
         imgRank.sprite = isCoUp ? AssetManager.Instance.GetEloCoUpById(index) : AssetManager.Instance.GetEloCoNguaById(index);
         if (txtRankName != null)
         {
-            SGameConfigElo band = DatabaseManager._gameConfig.elos[index];
+            SGameConfigElo band = DatabaseManager._gameConfig.GetEloInfo(value);
             txtRankName.text = VKLanguage.GetI2LanguageTranslation("6_Ranks/RANK_" + band.icon + "_" + band.star);
         }
     }
