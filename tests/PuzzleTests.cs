@@ -63,7 +63,7 @@ public class PuzzleTests : GameTest
     static void Solve(LGamePuzzle game)
     {
         Play("a0a9");
-        Play("a9a8");
+        Play("c9d7");
         Assert.True(game.goWin.activeSelf);
     }
 
@@ -81,14 +81,14 @@ public class PuzzleTests : GameTest
 
         game.ButtonRetryClickListener();
         Play("a0a9");
-        Assert.True(Item(3, 8).HasChess());
-        Play("a9a8");
+        Assert.True(Item(5, 9).HasChess());
+        Play("c9d7");
         Assert.True(game.goWin.activeSelf);
         Assert.True(PlayerLoop.RunUntil(() => LPuzzleLobby._puzzleDaily.current_done == "1", 600));
         string sent = System.Uri.UnescapeDataString(Requests("userGiaiThe").Single().body).Replace('+', ' ');
         Assert.Contains("id=101", sent);
         Assert.Contains("numberMoves=2", sent);
-        Assert.Contains("fen=3k5/9/9/9/9/9/9/9/9/R3K4 w moves a0a9 d9d8 a9a8", sent);
+        Assert.Contains("fen=2N1k4/9/9/9/9/9/9/9/9/R2K5 w moves a0a9 e9f9 c9d7", sent);
         Assert.Contains("daily=1", sent);
 
         Assert.True(game.goNext.activeSelf);
@@ -148,7 +148,7 @@ public class PuzzleTests : GameTest
         lobby.tabMenu.BtRankClickListener();
         Assert.True(PlayerLoop.RunUntil(() => lobby.tabRank.rankDaily != null, 600));
         UIPuzzleRankItem[] rows = lobby.tabRank._infiniteScroll.GetComponentsInChildren<UIPuzzleRankItem>();
-        Assert.Equal(new[] { "KyThu1003", "KyThu1002" }, rows.Select(a => a.uiPlayer.txtName.text));
+        Assert.Equal(new[] { "Xe Ngựa", "Cao Thủ Pháo" }, rows.Select(a => a.uiPlayer.txtName.text));
         Assert.Equal("02:20", rows[0].txtTime.text);
         Assert.True(lobby.tabRank.uiRankMe.gameObject.activeSelf);
 
@@ -158,7 +158,7 @@ public class PuzzleTests : GameTest
         Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsLayerExisted("LPuzzleRank"), 600));
         LPuzzleRank rank = VKLayerController.Instance.GetLayer<LPuzzleRank>();
         Assert.Equal("?id=101", Requests("cotheRankThe").Single().query);
-        Assert.Equal(new[] { "KyThu1002", "KyThu1003", "" }, rank.txtPlayers.Take(3).Select(a => a.text));
+        Assert.Equal(new[] { "Cao Thủ Pháo", "Xe Ngựa", "" }, rank.txtPlayers.Take(3).Select(a => a.text));
         Assert.Equal("2", rank.txtPlayerNums[0].text);
         Assert.False(rank.goIndexs[2].activeSelf);
     }

@@ -65,7 +65,7 @@ public class ThisGameManager : MonoBehaviour
         openLobbyWhenReady = openLobby;
         if (openLobby && VKLayerController.Instance.IsLayerExisted("LLobby")) VKLayerController.Instance.GetLayer("LLobby").Close();
 
-        if (SfsChessManager.Instance.IsConnected())
+        if (LoggedIn())
         {
             if (openLobby) VKLayerController.Instance.ShowLayer("LLobby");
             return;
@@ -92,18 +92,22 @@ public class ThisGameManager : MonoBehaviour
         StartCoroutine(ieWaitLobby);
     }
 
+    // The zone answers a session only once it has logged in (the client then has its MySelf).
+    private static bool LoggedIn()
+    {
+        return SfsChessManager.Instance._sfs != null && SfsChessManager.Instance._sfs.MySelf != null;
+    }
+
     private IEnumerator IEWaitLobby()
     {
-        // The zone answers a session only once it has logged in (the client then has its MySelf).
         float timeOut = Time.time + 30f;
-        Func<bool> loggedIn = () => SfsChessManager.Instance._sfs != null && SfsChessManager.Instance._sfs.MySelf != null;
-        yield return new WaitUntil(() => loggedIn() || Time.time > timeOut);
+        yield return new WaitUntil(() => LoggedIn() || Time.time > timeOut);
         ieWaitLobby = null;
-        if (loggedIn() && VKLayerController.Instance.IsLayerExisted("LMainMenu"))
+        if (LoggedIn() && VKLayerController.Instance.IsLayerExisted("LMainMenu"))
             VKLayerController.Instance.GetLayer<LMainMenu>().ReloadListRoom();
         if (!openLobbyWhenReady) yield break;
         VKLayerController.Instance.HideLoading();
-        if (loggedIn())
+        if (LoggedIn())
             VKLayerController.Instance.ShowLayer("LLobby");
     }
 
