@@ -1,6 +1,6 @@
 // Stand-in for LeanTween, the tweening library: the members the game calls. Tweens and delayed calls run on the
 // engine stand-in's player loop (PlayerLoop.onFrame): a tween moves its value from start to end over its time
-// (linear), a delayed call runs once its time has passed, cancel stops those of an object.
+// (linear), a delayed call runs once its time has passed, cancel stops those of an object, or one by its id.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -13,6 +13,7 @@ public class LTDescr
     internal int startFrame;
     internal Action<float> apply;
     internal Action onComplete;
+    public int uniqueId { get; internal set; }
 
     public LTDescr setOnComplete(Action onComplete) { this.onComplete = onComplete; return this; }
     public LTDescr setLoopPingPong() { pingPong = true; return this; }
@@ -38,6 +39,7 @@ public static class LeanTween
 {
     static readonly List<LTDescr> tweens = new List<LTDescr>();
     static float lastTime;
+    static int lastId;
 
     public static LTDescr delayedCall(float delayTime, Action callback) { return Add(null, delayTime, null).setOnComplete(callback); }
     public static LTDescr delayedCall(GameObject gameObject, float delayTime, Action callback) { return Add(gameObject, delayTime, null).setOnComplete(callback); }
@@ -74,13 +76,21 @@ public static class LeanTween
         }
     }
 
+    public static void cancel(int uniqueId)
+    {
+        LTDescr d = tweens.Find(t => t.uniqueId == uniqueId);
+        if (d == null) return;
+        d.done = true;
+        tweens.Remove(d);
+    }
+
     static LTDescr Add(GameObject target, float time, Action<float> apply)
     {
         ForgetAfterReset();
         // PlayerLoop.Reset clears onFrame: hook again, exactly once.
         PlayerLoop.onFrame -= Update;
         PlayerLoop.onFrame += Update;
-        var d = new LTDescr { target = target, hasTarget = target != null, time = time, apply = apply, startFrame = Time.frameCount };
+        var d = new LTDescr { target = target, hasTarget = target != null, time = time, apply = apply, startFrame = Time.frameCount, uniqueId = ++lastId };
         tweens.Add(d);
         return d;
     }

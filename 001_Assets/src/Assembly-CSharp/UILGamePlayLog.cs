@@ -45,6 +45,8 @@ public class UILGamePlayLog : MonoBehaviour
 
     public bool isUpdateGameLoged;
 
+    private int gameOverTweenId = -1;
+
     public void ButtonCloseClickListener()
     {
         VKAudioController.Instance.PlaySound("buttonclick_1");
@@ -316,6 +318,11 @@ public class UILGamePlayLog : MonoBehaviour
 
     private void GoFirstLog()
     {
+        if (gameOverTweenId >= 0)
+        {
+            LeanTween.cancel(gameOverTweenId);
+            gameOverTweenId = -1;
+        }
         currentLog = 0;
         DGameLogPlayer dGameLogPlayer = gameLogs[0].actionStart.startPlayer.FirstOrDefault((DGameLogPlayer a) => a.userid.Equals(viewerId));
         ChessPlayer chessPlayer = (dGameLogPlayer.isRedSide ? ChessPlayer.RED : ChessPlayer.BLACK);
@@ -396,6 +403,11 @@ public class UILGamePlayLog : MonoBehaviour
         DGameLogItem dGameLogItem = gameLogs[currentLog];
         if (dGameLogItem.actionEnd != null)
         {
+            if (gameOverTweenId >= 0)
+            {
+                LeanTween.cancel(gameOverTweenId);
+                gameOverTweenId = -1;
+            }
             currentLog--;
             ReloadPlayerUI();
             GamePlayManager.Instance.stateAnimator.OnAnimationDone();
@@ -448,7 +460,7 @@ public class UILGamePlayLog : MonoBehaviour
                 break;
         }
         GamePlayManager.isGameRuning = false;
-        LeanTween.delayedCall(delay, (System.Action)delegate
+        gameOverTweenId = LeanTween.delayedCall(gameObject, delay, (System.Action)delegate
         {
             if (GamePlayManager.Instance != null)
             {
@@ -459,7 +471,7 @@ public class UILGamePlayLog : MonoBehaviour
                     GamePlayManager.Instance.OpenHiddenChess(sfsGameOverDetail, false);
                 }
             }
-        });
+        }).uniqueId;
     }
 
     private void StartAutoPlay()
