@@ -57,6 +57,7 @@ public class TabLCommunityFriend : MonoBehaviour
 
     private bool isAcceptAll;
     private bool isCancelAll;
+    private bool isAcceptRequest;
 
     public void Start()
     {
@@ -403,6 +404,7 @@ public class TabLCommunityFriend : MonoBehaviour
     {
         this.indexCache = index;
         VKLayerController.Instance.ShowLoading();
+        this.isAcceptRequest = true;
         GameWebService.SendFriendAcceptRequest("1", friendId);
     }
 
@@ -410,6 +412,7 @@ public class TabLCommunityFriend : MonoBehaviour
     {
         this.indexCache = index;
         VKLayerController.Instance.ShowLoading();
+        this.isAcceptRequest = false;
         GameWebService.SendFriendAcceptRequest("0", friendId);
     }
 
@@ -444,7 +447,10 @@ public class TabLCommunityFriend : MonoBehaviour
 
     public void AcceptFriendSuccess()
     {
-        SfsChessManager.Instance.AddBuddy(this.friendItems[indexCache].friend_id);
+        if (this.isAcceptRequest)
+        {
+            SfsChessManager.Instance.AddBuddy(this.friendItems[indexCache].friend_id);
+        }
         this.vkInfiniteScroll.Recycle(indexCache);
         this.friendItems.RemoveAt(indexCache);
         if (this.uiItemSelected != null)
