@@ -24,7 +24,7 @@ public class UILKnowledgeLesson : MonoBehaviour
 
     public void ReloadLessonDone()
     {
-        if (gameObject.activeSelf && uiContent.allowShowDelete || uiContent.allowShowEdit)
+        if (gameObject.activeSelf && !(uiContent.allowShowDelete || uiContent.allowShowEdit))
         {
             goCheck.SetActive(DatabaseManager._userCache.lessonDone.Contains(dLesson.id));
         }
