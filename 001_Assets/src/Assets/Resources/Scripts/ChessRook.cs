@@ -33,8 +33,10 @@ public class ChessRook : ChessBase
         }
         if (chessDangerous.Count == 1)
         {
-            if (chessDangerous[0].itemNow.x == itemNow.x ||
-                chessDangerous[0].itemNow.y == itemNow.y)
+            if ((chessDangerous[0].itemNow.x == itemNow.x ||
+                chessDangerous[0].itemNow.y == itemNow.y) &&
+                IsPathClear(chessDangerous[0].itemNow) &&
+                !itemCanMoves.Contains(chessDangerous[0].itemNow))
             {
                 itemCanMoves.Add(chessDangerous[0].itemNow);
                 itemAttacks.Add(chessDangerous[0].itemNow);
@@ -88,5 +90,24 @@ public class ChessRook : ChessBase
     public void ClearFromAnim()
     {
         Clear();
+    }
+
+    private bool IsPathClear(TableItem target)
+    {
+        int dx = System.Math.Sign(target.x - itemNow.x);
+        int dy = System.Math.Sign(target.y - itemNow.y);
+        int cx = itemNow.x + dx;
+        int cy = itemNow.y + dy;
+        while (cx != target.x || cy != target.y)
+        {
+            TableItem item = GamePlayManager.Instance.GetTableItem(cx, cy);
+            if (item == null || item.HasChess())
+            {
+                return false;
+            }
+            cx += dx;
+            cy += dy;
+        }
+        return true;
     }
 }
