@@ -171,7 +171,7 @@ public class LEventLuckySpin : VKLayer
         }
         else
         {
-            cacheFree = 0;
+            cacheFree = dLuckySpin.spin_free;
             cachePrice = dLuckySpin.price_spin * 10;
             VKLayerController.Instance.ShowLoading();
             GameWebService.SendSpinDoRequest(2, 10);
@@ -220,7 +220,7 @@ public class LEventLuckySpin : VKLayer
                 VKLayerController.Instance.HideLoading();
                 if (status == VKWebServiceStatus.OK)
                 {
-                    int spin_free = dLuckySpin.spin_free;
+                    int spin_free = cachePrice > 0 ? 0 : dLuckySpin.spin_free;
                     DatabaseManager.Instance.UpdateUserGold(DatabaseManager._user.gold_money - cachePrice);
                     dLuckySpin.spin_free = cacheFree;
                     List<DEventLuckySpinResult> results = JsonMapper.ToObject<List<DEventLuckySpinResult>>(data);
