@@ -170,7 +170,10 @@ public class UILGamePlayPlayer : MonoBehaviour
             LeanTween.value(imgTurnCountDown.gameObject, value =>
             {
                 imgTurnCountDown.fillAmount = value;
-                imgTurnCountDown2.fillAmount = value;
+                if (imgTurnCountDown2 != null)
+                {
+                    imgTurnCountDown2.fillAmount = value;
+                }
             }, valueStart, 0, player.turnTime);
 
             turnCountDown.SetSeconds(player.turnTime);
@@ -217,7 +220,10 @@ public class UILGamePlayPlayer : MonoBehaviour
             LeanTween.value(imgTurnCountDown.gameObject, value =>
             {
                 imgTurnCountDown.fillAmount = value;
-                imgTurnCountDown2.fillAmount = value;
+                if (imgTurnCountDown2 != null)
+                {
+                    imgTurnCountDown2.fillAmount = value;
+                }
             }, valueStart, 0, times[0]);
 
             turnCountDown.SetSeconds(times[0]);
