@@ -365,6 +365,11 @@ public class UILGamePlayScore : MonoBehaviour
     /// </summary>
     public void SelectDot(Vector3 pos)
     {
+        if (dots == null || dots.Count <= 0)
+        {
+            return;
+        }
+
         int indexSelect = Mathf.FloorToInt((pos.x - xStart + xRange / 2) / xRange);
         if(indexSelect >= dots.Count)
         {
@@ -538,6 +543,11 @@ public class UILGamePlayScore : MonoBehaviour
             {
 
             }, false);
+            return;
+        }
+
+        if (addMoves.Count <= 0 || addFens.Count <= 0)
+        {
             return;
         }
 
