@@ -66,32 +66,32 @@ public class LEvent : VKLayer
         if (!uiItems.Contains(itemUI))
         {
             uiItems.Add(itemUI);
-            switch (itemUI.dItem.type)
-            {
-                case "2": //---event daily
-                    SUserCacheEvent dailyItem = DatabaseManager._userCache.GetEventByType("2");
-                    itemUI.SetShowNotify(!dailyItem.IsReceived(DatabaseManager._items.timeServer));
-                    break;
-                case "1": //---event first buy
-                    SUserCacheEvent firstBuyItem = DatabaseManager._userCache.GetEventByType("1");
-                    itemUI.SetShowNotify(!firstBuyItem.IsReceived(DatabaseManager._items.timeServer, false));
-                    break;
-                case "99"://---lucky spin
-                    SUserCacheEvent spinItem = DatabaseManager._userCache.GetEventByType("99");
-                    itemUI.SetShowNotify(!spinItem.IsReceived(DatabaseManager._items.timeServer));
-                    break;
-                case "6"://--- check ve lon
-                    itemUI.SetShowNotify(DatabaseManager._evPigGold != null ? DatabaseManager._evPigGold.IsNotice() : false);
-                    break;
-                case "8"://---daily ads
-                    itemUI.SetShowNotify(DatabaseManager._evDailyAds != null ? DatabaseManager._evDailyAds.IsNotice() : false);
-                    break;
-
-                default:
-                    itemUI.SetShowNotify(itemUI.dItem.IsInTime(DatabaseManager._items.timeServer));
-                    break;
-            }            
         }
+        switch (itemUI.dItem.type)
+        {
+            case "2": //---event daily
+                SUserCacheEvent dailyItem = DatabaseManager._userCache.GetEventByType("2");
+                itemUI.SetShowNotify(!dailyItem.IsReceived(DatabaseManager._items.timeServer));
+                break;
+            case "1": //---event first buy
+                SUserCacheEvent firstBuyItem = DatabaseManager._userCache.GetEventByType("1");
+                itemUI.SetShowNotify(!firstBuyItem.IsReceived(DatabaseManager._items.timeServer, false));
+                break;
+            case "99"://---lucky spin
+                SUserCacheEvent spinItem = DatabaseManager._userCache.GetEventByType("99");
+                itemUI.SetShowNotify(!spinItem.IsReceived(DatabaseManager._items.timeServer));
+                break;
+            case "6"://--- check ve lon
+                itemUI.SetShowNotify(DatabaseManager._evPigGold != null ? DatabaseManager._evPigGold.IsNotice() : false);
+                break;
+            case "8"://---daily ads
+                itemUI.SetShowNotify(DatabaseManager._evDailyAds != null ? DatabaseManager._evDailyAds.IsNotice() : false);
+                break;
+
+            default:
+                itemUI.SetShowNotify(itemUI.dItem.IsInTime(DatabaseManager._items.timeServer));
+                break;
+        }            
     }
     int OnHeightItem(int index)
     {
@@ -179,7 +179,7 @@ public class LEvent : VKLayer
     }
     void LoadData()
     {
-        eventItems = DatabaseManager._events.events;
+        eventItems = new List<DEventItem>(DatabaseManager._events.events);
         uiItems = new List<UILEventItem>();
         HideNativeAds();
         if (VKAdsManager.Instance.IsHaveNativeAds())
