@@ -407,7 +407,7 @@ public class LMainMenu : VKLayer
     {
         if (VKAdsManager.Instance.IsHaveNativeAds())
         {
-            if (dBanner.data.Count > 1 && !string.IsNullOrEmpty(dBanner.data[1].id) && dBanner.data[1].id.Equals("nativeAd"))
+            if (dBanner.data.Count == 0 || (dBanner.data.Count > 1 && !string.IsNullOrEmpty(dBanner.data[1].id) && dBanner.data[1].id.Equals("nativeAd")))
             {
                 return;
             }
@@ -439,7 +439,7 @@ public class LMainMenu : VKLayer
     {
         if (VKAdsManager.Instance.IsHaveNativeAds())
         {
-            if (dNews.data.Count > 1 && !string.IsNullOrEmpty(dNews.data[1].id) && dNews.data[1].id.Equals("nativeAd"))
+            if (dNews.data.Count == 0 || (dNews.data.Count > 1 && !string.IsNullOrEmpty(dNews.data[1].id) && dNews.data[1].id.Equals("nativeAd")))
             {
                 return;
             }
