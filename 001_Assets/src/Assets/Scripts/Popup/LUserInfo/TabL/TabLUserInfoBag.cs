@@ -59,7 +59,7 @@ public class TabLUserInfoBag : MonoBehaviour
         {
             return;
         }
-        lastType = currentType;
+        lastType = isEmoHasChange ? currentType : CurrentProductType();
         RequestChangeEmo();
         VKAudioController.Instance.PlaySound("tabclick_1", false);
         lastIndex = tabItemType.currentIndex;
@@ -292,6 +292,7 @@ public class TabLUserInfoBag : MonoBehaviour
         {
             if (lastType == ProductType.STICKER)
             {
+                lastType = currentType;
                 return;
             }
             dItems.ForEach((a) =>
