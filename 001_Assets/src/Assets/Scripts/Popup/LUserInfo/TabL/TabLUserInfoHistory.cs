@@ -60,6 +60,7 @@ public class TabLUserInfoHistory : MonoBehaviour
 
     public void OnTabChange()
     {
+        isInitialized = false;
         ClearUI();
         playtype = -1;
         if (tabHistoryType.currentIndex == 1)
