@@ -25,7 +25,7 @@ public class TabPuzzleMenu : MonoBehaviour
 	public void BtDailyClickListener()
 	{
 		VKAudioController.Instance.PlaySound("buttonclick_1", false);
-		string current_id = LPuzzleLobby._puzzleDaily.GetCurrentId();
+		string current_id = LPuzzleLobby._puzzleDaily?.GetCurrentId();
 		if (string.IsNullOrEmpty(current_id)) {
 			LPopup.OpenPopup("NOTIFICATION", "2_Puzzle/PZ_DAILY_DONE", true);
 		} 
@@ -46,6 +46,7 @@ public class TabPuzzleMenu : MonoBehaviour
 			}
 		}
 		else {
+			if (LPuzzleLobby._puzzleDaily == null) return;
 			goPuzzleAds.SetActive(false);
 			LGamePuzzle._puzzleId = LPuzzleLobby._puzzleDaily.idrandom;
 			LGamePuzzle._isDaily = false;
