@@ -174,9 +174,11 @@ public class SceneStart : MonoBehaviour {
             if (VKLanguage.IsLanguageChinese())
             {
                 uiProgressBar.SetProgress(0);
+                bool fontDone = false;
                 VKAssetBundleController.Instance.LoadAsset<AssetFont>("assetfont", "AssetFont", uiProgressBar,
                     delegate (string key, AssetFont assfont)
                     {
+                        fontDone = true;
                         if (assfont != null)
                         {
                             AssetManager.Instance.SetAssetFont(assfont);
@@ -187,6 +189,7 @@ public class SceneStart : MonoBehaviour {
                             OpenReloadAsset();
                         }
                     });
+                yield return new WaitUntil(() => fontDone);
             }
         }
         if (isSuccess)
