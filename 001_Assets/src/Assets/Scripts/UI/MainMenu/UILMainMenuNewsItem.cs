@@ -91,13 +91,16 @@ public class UILMainMenuNewsItem : MonoBehaviour, IInfiniteScrollItem {
 
                 if (texThumb == null) {
                     gameObject.SetActive (true);
+                    string thumbName = filename;
                     StartCoroutine(VKSdk.VKCommon.DownloadImageFromURL(dCache.thumb, delegate(Texture2D texture2DNew) {
                         if (texture2DNew != null) {
-                            VKSdk.FileHelper.SaveTextureToFile(texture2DNew, filename);
+                            VKSdk.FileHelper.SaveTextureToFile(texture2DNew, thumbName);
                             texThumb = texture2DNew;
-                            sprThumb = AssetManager.Instance.CacheSpriteDownload(filename, VKSdk.VKCommon.ConvertTexture2DSprite(texThumb));
-                            imgIcon.sprite = sprThumb;
-                            goIcon.SetActive(true);
+                            sprThumb = AssetManager.Instance.CacheSpriteDownload(thumbName, VKSdk.VKCommon.ConvertTexture2DSprite(texThumb));
+                            if (dataCache == dCache) {
+                                imgIcon.sprite = sprThumb;
+                                goIcon.SetActive(true);
+                            }
                         }
                     }));
                 } else {
