@@ -67,7 +67,7 @@ public class SGameConfig
         linkPurchase = "https://www.google.com.vn/search?q=tuong+ky+callania";
         linkPolicyCallania = "https://www.google.com.vn/search?q=callania+id+policy";
         dynamicLink = "https://links.chessonline.example/";
-        dynamicLink = "https://s3.ap-southeast-1.amazonaws.com/config.chessonline.example/";
+        storageLink = "https://s3.ap-southeast-1.amazonaws.com/config.chessonline.example/";
         linkStoreAndroid = "https://play.google.com/store/apps/details?id=com.example.chessonline";
         linkStoreIos = "https://apps.apple.com/us/app/chess-online/id0000000000";
         allowBoardDefault = false;
