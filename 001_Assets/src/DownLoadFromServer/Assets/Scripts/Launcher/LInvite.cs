@@ -71,11 +71,12 @@ public class LInvite : VKLayer
         VKAudioController.Instance.PlaySound("buttonclick_1");
         List<User> invites = new List<User>();
         int dem = 0;
-        for (int i = 0; i < gamePlayers.Count; i++)
+        List<GamePlayer> sources = vkTabSlide.currentIndex == 0 ? gamePlayers : gameFriends;
+        for (int i = 0; i < sources.Count; i++)
         {
-            if (!idInviteds.Contains(gamePlayers[i].uid))
+            if (sources[i].user != null && !idInviteds.Contains(sources[i].uid))
             {
-                invites.Add(gamePlayers[i].user);
+                invites.Add(sources[i].user);
                 dem++;
             }
             if (dem >= 15) break;
