@@ -116,7 +116,10 @@ public class LBoardDefault : VKLayer
 			UILBoardDefaultItem item = null;
 
 			if (i < uiItems.Count)
+			{
 				item = uiItems.ElementAt(i);
+				item.gameObject.SetActive(true);
+			}
 			else
 			{
 				item = VKCommon.CreateGameObject<UILBoardDefaultItem>(goItemPrefab, goItemContent, true);
