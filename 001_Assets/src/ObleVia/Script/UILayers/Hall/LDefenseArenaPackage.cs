@@ -135,6 +135,10 @@ public class LDefenseArenaPackage : VKLayer
 
                 if(onReloadCallback != null) onReloadCallback();
             }
+            else
+            {
+                VKLayerController.Instance.HideLoading();
+            }
         }
         else if(code.Equals("getGaoCallania"))
         {
