@@ -171,6 +171,10 @@ public class LEvalScorePackage : VKLayer
 
                 if(onReloadCallback != null) onReloadCallback();
             }
+            else
+            {
+                VKLayerController.Instance.HideLoading();
+            }
         }
         else if(code.Equals("getGaoCallania"))
         {
