@@ -166,6 +166,10 @@ public class LPuzzlePackage : VKLayer
                     ThisGameManager.Instance.ReloadPackageDone();
                     VKAdsManager.Instance.SetIgnoreIntersAds(true);
                 }
+                else
+                {
+                    VKLayerController.Instance.HideLoading();
+                }
                 break;
         }
     }
