@@ -260,6 +260,8 @@ public class LLessonPopup : VKLayer
         goSelectBoard.SetActive(false);
         goSaveLesson.SetActive(false);
         goAddGroupLesson.SetActive(false);
+        goSelectLesson.SetActive(false);
+        goViewHistory.SetActive(false);
         goViewInputFEN.SetActive(false);
     }
 
