@@ -499,7 +499,7 @@ public class LGamePlay : VKLayer
         if (uiPlayer.player == null || uiPlayer.player.info == null) {
             return;
         }
-        bool isSpeak = (uiMe.player.isMaster && !GamePlayManager.isGameRuning) || SfsChessManager.Instance.IsAdmin();
+        bool isSpeak = (uiMe.player != null && uiMe.player.isMaster && !GamePlayManager.isGameRuning) || SfsChessManager.Instance.IsAdmin();
 
         if (SfsChessManager.Instance.IsViewer()) 
         {
