@@ -127,7 +127,7 @@ public class UITabStandingsPlayoffItem : MonoBehaviour
     public void ButtonItemClickListener()
     {
         VKAudioController.Instance.PlaySound(AUDIO.buttonclick_1);
-        if (!goDotLive.activeSelf)
+        if (goDotLive.activeSelf)
         {
             SfsRoom sfsRoom = SfsChessManager.Instance.GetTournamentRoomByIdAndPlayer(dMatch.tournament_id, dMatch.player1.userid, dMatch.player2.userid);
             if (sfsRoom != null)
