@@ -280,6 +280,7 @@ public class LTournament : VKLayer
             else
             {
                 _lobbyDatas.Add(ld);
+                hasGroup = false;
             }
 
             
@@ -317,14 +318,14 @@ public class LTournament : VKLayer
             {
                 if(data.sfsRoom.room == null)
                 {
-                    RemoveMatchItem(data.index);
+                    RemoveMatchItem(i);
                     continue;
                 }
                 var room = SfsChessManager.Instance.GetRoomById(data.sfsRoom.room.Id);
 
                 if (room == null)
                 {
-                    RemoveMatchItem(data.index);
+                    RemoveMatchItem(i);
                 }
                 else
                 {
