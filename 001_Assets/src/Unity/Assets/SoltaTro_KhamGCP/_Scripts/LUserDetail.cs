@@ -120,10 +120,12 @@ public class LUserDetail : VKLayer
     public void BtDeleteFriendClickListener()
     {
         VKAudioController.Instance.PlaySound("buttonclick_1");
-        LPopup.OpenPopup("REMOVE_FRIEND", string.Format(VKLanguage.GetI2LanguageTranslation("50_PopupContents/FR_REMOVE_CONFIRM"), ("["+dFriend.f_displayname+"]").FillColorString(VKCommon.HEX_GREEN)), "REMOVE", "NO",delegate (bool isOk){
+        string friendName = dFriend != null ? dFriend.f_displayname : dUser.display_name;
+        string friendId = userId;
+        LPopup.OpenPopup("REMOVE_FRIEND", string.Format(VKLanguage.GetI2LanguageTranslation("50_PopupContents/FR_REMOVE_CONFIRM"), ("["+friendName+"]").FillColorString(VKCommon.HEX_GREEN)), "REMOVE", "NO",delegate (bool isOk){
             if (isOk) {
                 VKLayerController.Instance.ShowLoading();
-                GameWebService.SendFriendDeleteRequest(dFriend.friend_id);
+                GameWebService.SendFriendDeleteRequest(friendId);
             }
         });
     }
@@ -468,7 +470,7 @@ public class LUserDetail : VKLayer
             {
                 dUser = sttData.uinfo;
             }
-            btAdd.gameObject.SetActive(!sttData.uinfo.display_name.Equals(DatabaseManager._user.display_name));
+            btAdd.gameObject.SetActive(!isFriend && !sttData.uinfo.display_name.Equals(DatabaseManager._user.display_name));
             btStory.gameObject.SetActive(sttData.uinfo.IsVip());
             uiPlayerInfo.LoadUserInfo(sttData.uinfo.display_name, sttData.uinfo.gold_money, -1, -1, sttData.uinfo.avatar, sttData.uinfo.border, sttData.uinfo.IsVip());
             uiPlayerInfo.LoadElo(statisticSlide.currentIndex == 0 ? sttData.uinfo.elo : -1, statisticSlide.currentIndex == 1 ? sttData.uinfo.elo_up : -1, txtEloName);
