@@ -123,6 +123,7 @@ public class LReward : VKLayer
                 uiItemNew = VKCommon.CreateGameObject<UILRewardItem>(this.goItemPrefab, this.goItemContent);
                 this.uiItems.Add(uiItemNew);
             }
+            uiItemNew.gameObject.SetActive(true);
             uiItemNew.LoadItem(rewards[i]);
         }
     }
