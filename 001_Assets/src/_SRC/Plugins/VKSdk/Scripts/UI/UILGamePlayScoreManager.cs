@@ -137,9 +137,10 @@ public class UILGamePlayScoreManager : MonoBehaviour {
         return;
       }
 
-      _score.SetDot(currentLog - 1);
+      int dotIndex = Mathf.Min(currentLog - 1, evalScoreDots.Count - 1);
+      _score.SetDot(dotIndex);
 
-      DAIEvalScoreDot moveEval = EvalScoreGetCurrentDot(currentLog - 1);
+      DAIEvalScoreDot moveEval = EvalScoreGetCurrentDot(dotIndex);
       GamePlayManager.Instance.EvalScoreLoadBoard(moveEval.fen, moveEval.booty, moveEval.lastMove, moveEval.isCheck);
       EvalScoreShowBestArrow(moveEval.lastMove);
     }
