@@ -253,6 +253,10 @@ public class DEventItem
             {
                 nReturn = 1;
             }
+            else if(value < value1)
+            {
+                nReturn = -1;
+            }
         }
 
 
