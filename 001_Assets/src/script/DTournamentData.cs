@@ -118,6 +118,8 @@ public class DTournamentData
 
     public DTournamentUser GetUserById(string uid)
     {
+        if (users == null)
+            return null;
         return users.FirstOrDefault(a => a.userid.Equals(uid));
     }
 }
