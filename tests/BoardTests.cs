@@ -100,6 +100,12 @@ public class BoardTests : GameTest
             Piece(3, 8, false, "ROOK"), Piece(0, 4, true, "ROOK") });
         board.StartBattle();
         Assert.Equal("3,4", Cells(MovesOf(0, 4)));
+        // A rook pinned by a cannon behind a second screen moves on the file up to that screen, and does not jump it.
+        board.InitBattle(GamePlayType.CO_NGUA, ChessPlayer.RED);
+        board.ConfigBoardLoad(new List<SfsPiece> { Piece(4, 0, true, "KING"), Piece(3, 9, false, "KING"),
+            Piece(4, 2, true, "ROOK"), Piece(4, 4, true, "PAWN"), Piece(4, 7, false, "CANNON") });
+        board.StartBattle();
+        Assert.Equal("4,1 4,3", Cells(MovesOf(4, 2)));
     }
 
     [Fact]

@@ -88,6 +88,17 @@ public class CommunityTests : GameTest
     }
 
     [Fact]
+    public void FriendsRejectAnInvitationWithoutMakingABuddy()
+    {
+        SignIn();
+        TabLCommunityFriend friends = OpenFriends(2);
+        Rows<UITabFriendItem>(friends.vkInfiniteScroll).Single().BtCancelItemClick();
+        Assert.True(PlayerLoop.RunUntil(() => Rows<UITabFriendItem>(friends.vkInfiniteScroll).Length == 0, 3000));
+        Assert.Contains("status=0", server.server.requests.Single(r => r.path == "/api/friendAccept").body);
+        Assert.Null(SfsChessManager.Instance.GetBuddyByName("1004"));
+    }
+
+    [Fact]
     public void QRCodeMineSavedToTheGalleryReadsBackAsMyPlayer()
     {
         SignIn();

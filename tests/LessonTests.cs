@@ -85,6 +85,7 @@ public class LessonTests : GameTest
         Assert.True(PlayerLoop.RunUntil(() => VKLayerController.Instance.IsCurrentLayer("LKnowledge"), 100));
         Assert.Equal(new[] { "1" }, DatabaseManager._userCache.lessonDone);
         Assert.Equal("(1/2)", content.uiGroups[0].txtCount.text);
+        Assert.Equal(new[] { true, false }, lessons.Select(a => a.goCheck.activeSelf));
     }
 
     [Fact]

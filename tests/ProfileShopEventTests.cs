@@ -65,6 +65,11 @@ public class ProfileShopEventTests : GameTest
         MenuBarController.Instance.OpenTabUserInfo(1);
         TabLUserInfoBag bag = Layer<LUserInfo>().tabBag;
         Assert.True(PlayerLoop.RunUntil(() => bag.uiItems.Count(i => i.gameObject.activeSelf) == 3, 600));
+        // to the sticker tab and back, then a board used
+        bag.tabItemType.buttons[3].onClick.Invoke();
+        bag.OnTabChange();
+        bag.tabItemType.buttons[0].onClick.Invoke();
+        bag.OnTabChange();
         bag.uiItems.First(i => i.dItem.img_id == "board_default_1").BtItemClickListener();
         Assert.True(PlayerLoop.RunUntil(() => DatabaseManager.Instance.GetBoardUsing() == "board_default_1", 600));
         Assert.True(bag.uiItems.First(i => i.dItem.img_id == "board_default_1").goTick.activeSelf);

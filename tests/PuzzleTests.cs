@@ -68,6 +68,19 @@ public class PuzzleTests : GameTest
     }
 
     [Fact]
+    public void DailyPuzzleThatFailedToLoadOpensNoPuzzle()
+    {
+        server.Write("api/cotheDaily.json", "{ \"status\": 1, \"message\": \"Lỗi máy chủ\" }");
+        StartSignedIn(server);
+        VKLayerController.Instance.GetLayer<LMainMenu>().BtCoTheClickListener();
+        LPuzzleLobby lobby = VKLayerController.Instance.GetLayer<LPuzzleLobby>();
+        Assert.True(PlayerLoop.RunUntil(() => Requests("cotheDaily").Count == 1 && !VKLayerController.Instance.goLoading.activeSelf, 600));
+        lobby.tabMenu.BtDailyClickListener();
+        lobby.tabMenu.BtPuzzleClickListener();
+        Assert.Null(VKLayerController.Instance.GetLayer<LGamePuzzle>());
+    }
+
+    [Fact]
     public void DailyPuzzleSolvedIsSentAndCountedAWrongMoveLoses()
     {
         LGamePuzzle game = OpenDaily(OpenLobby());

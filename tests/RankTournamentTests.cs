@@ -36,6 +36,17 @@ public class RankTournamentTests : GameTest
         Assert.True(rank.uiRankMe.gameObject.activeSelf);
         Assert.Equal("Khach1001", rank.uiRankMe.uIPlayerInfo.txtName.text);
 
+        // A friend's row: his card offers no friend request, and removes him.
+        RankRows(rank)[0].BtItemClickListener();
+        LUserDetail detail = Layer<LUserDetail>();
+        Assert.True(PlayerLoop.RunUntil(() => detail.txtWinRate.text == "55.0%", 3000));
+        Assert.False(detail.btAdd.gameObject.activeSelf);
+        detail.BtDeleteFriendClickListener();
+        Layer<LPopup>().BtOkClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => detail.btAdd.gameObject.activeSelf, 3000));
+        Assert.Contains("friend_id=1002", server.server.requests.Single(r => r.path == "/api/friendDelete").body);
+        detail.Close();
+
         rank.vkTabSlide.Init(1);
         rank.OnTabChange();
         Assert.True(PlayerLoop.RunUntil(() => RankRows(rank).Length == 3 && RankRows(rank)[0].uIPlayerInfo.txtElo.text == "1280", 3000));
