@@ -293,8 +293,8 @@ public class ChessBase : UnityEngine.MonoBehaviour
 	public void Move(TableItem item, System.Action callback)
 	{
 		HideAllSugget();
-		float num = UnityEngine.Vector3.Distance(item.transform.localPosition, itemNow.transform.localPosition);
-		float num2 = 0.18f + 0.00015463917f * num;
+		float distance = UnityEngine.Vector3.Distance(item.transform.localPosition, itemNow.transform.localPosition);
+		float moveTime = 0.18f + 0.00015463917f * distance;
 		itemNow.Clear();
 		itemNow.ShowLastMove();
 		itemLast = itemNow;
@@ -302,15 +302,15 @@ public class ChessBase : UnityEngine.MonoBehaviour
 		GamePlayManager.Instance.SetParentMove(base.transform);
 		PlayMove();
 		isMoving = true;
-		LeanTween.delayedCall(base.gameObject, num2 - 0.04f, (System.Action)delegate
+		LeanTween.delayedCall(base.gameObject, moveTime - 0.04f, (System.Action)delegate
 		{
 			PlayEndMove();
 		});
-		LeanTween.delayedCall(base.gameObject, num2 + 0.15f, (System.Action)delegate
+		LeanTween.delayedCall(base.gameObject, moveTime + 0.15f, (System.Action)delegate
 		{
 			base.transform.SetParent(item.transform);
 		});
-		LeanTween.moveLocal(base.gameObject, item.transform.localPosition, num2).setOnComplete((System.Action)delegate
+		LeanTween.moveLocal(base.gameObject, item.transform.localPosition, moveTime).setOnComplete((System.Action)delegate
 		{
 			isMoving = false;
 			base.transform.SetParent(item.transform);

@@ -35,7 +35,7 @@ public class ChessBishop : ChessBase
 		{
 			tableItem2 = null;
 		}
-		if (!(tableItem2 != null) || tableItem.HasChess())
+		if (tableItem2 == null || tableItem.HasChess())
 		{
 			return;
 		}

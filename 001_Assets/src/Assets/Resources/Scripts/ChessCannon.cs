@@ -8,30 +8,30 @@ public class ChessCannon : ChessBase
 	public override void LoadTableItem()
 	{
 		base.LoadTableItem();
-		bool flag = !lockVertical;
-		bool flag2 = !lockVertical;
-		bool flag3 = !lockHorizontal;
-		bool flag4 = !lockHorizontal;
-		int num = 1;
-		while (flag | flag2 | flag3 | flag4)
+		bool hasItemTop = !lockVertical;
+		bool hasItemBottom = !lockVertical;
+		bool hasItemLeft = !lockHorizontal;
+		bool hasItemRight = !lockHorizontal;
+		int step = 1;
+		while (hasItemTop || hasItemBottom || hasItemLeft || hasItemRight)
 		{
-			if (flag)
+			if (hasItemTop)
 			{
-				flag = !LoadTableItem(0, num);
+				hasItemTop = !LoadTableItem(0, step);
 			}
-			if (flag2)
+			if (hasItemBottom)
 			{
-				flag2 = !LoadTableItem(0, -num);
+				hasItemBottom = !LoadTableItem(0, -step);
 			}
-			if (flag3)
+			if (hasItemLeft)
 			{
-				flag3 = !LoadTableItem(-num, 0);
+				hasItemLeft = !LoadTableItem(-step, 0);
 			}
-			if (flag4)
+			if (hasItemRight)
 			{
-				flag4 = !LoadTableItem(num, 0);
+				hasItemRight = !LoadTableItem(step, 0);
 			}
-			num++;
+			step++;
 		}
 		if (king.itemTeamateNotMoves.Count > 0)
 		{
@@ -53,12 +53,12 @@ public class ChessCannon : ChessBase
 		}
 		else if (chessDangerous.Count == 2 && chessDangerous[0].type == ChessType.CANNON && chessDangerous[1].type == ChessType.CANNON)
 		{
-			UnityEngine.Vector2Int vector2Int = new UnityEngine.Vector2Int(itemNow.x, itemNow.y);
-			UnityEngine.Vector2Int vector2Int2 = new UnityEngine.Vector2Int(chessDangerous[0].itemNow.x, chessDangerous[0].itemNow.y);
-			UnityEngine.Vector2Int vector2Int3 = new UnityEngine.Vector2Int(chessDangerous[1].itemNow.x, chessDangerous[1].itemNow.y);
-			ChessBase chessBase = ((UnityEngine.Vector2Int.Distance(vector2Int, vector2Int2) < UnityEngine.Vector2Int.Distance(vector2Int, vector2Int3)) ? chessDangerous[0] : chessDangerous[1]);
-			int x2 = chessBase.itemNow.x - itemNow.x;
-			int y2 = chessBase.itemNow.y - itemNow.y;
+			UnityEngine.Vector2Int position = new UnityEngine.Vector2Int(itemNow.x, itemNow.y);
+			UnityEngine.Vector2Int firstDangerous = new UnityEngine.Vector2Int(chessDangerous[0].itemNow.x, chessDangerous[0].itemNow.y);
+			UnityEngine.Vector2Int secondDangerous = new UnityEngine.Vector2Int(chessDangerous[1].itemNow.x, chessDangerous[1].itemNow.y);
+			ChessBase nearest = ((UnityEngine.Vector2Int.Distance(position, firstDangerous) < UnityEngine.Vector2Int.Distance(position, secondDangerous)) ? chessDangerous[0] : chessDangerous[1]);
+			int x2 = nearest.itemNow.x - itemNow.x;
+			int y2 = nearest.itemNow.y - itemNow.y;
 			LoadTableItem(x2, y2);
 		}
 		Unlock();
@@ -69,38 +69,38 @@ public class ChessCannon : ChessBase
 		TableItem tableItem = GamePlayManager.Instance.GetTableItem(itemNow.x + x, itemNow.y + y);
 		if (tableItem != null)
 		{
-			bool num = tableItem.HasChess();
-			if (num)
+			bool hasChess = tableItem.HasChess();
+			if (hasChess)
 			{
-				int num2 = tableItem.x;
-				int num3 = tableItem.y;
-				int num4 = 1;
+				int nextX = tableItem.x;
+				int nextY = tableItem.y;
+				int distance = 1;
 				while (true)
 				{
-					num2 = ((x == 0) ? tableItem.x : (tableItem.x + x / UnityEngine.Mathf.Abs(x) * num4));
-					num3 = ((y == 0) ? tableItem.y : (tableItem.y + y / UnityEngine.Mathf.Abs(y) * num4));
-					TableItem tableItem2 = GamePlayManager.Instance.GetTableItem(num2, num3);
-					if (!(tableItem2 != null))
+					nextX = ((x == 0) ? tableItem.x : (tableItem.x + x / UnityEngine.Mathf.Abs(x) * distance));
+					nextY = ((y == 0) ? tableItem.y : (tableItem.y + y / UnityEngine.Mathf.Abs(y) * distance));
+					TableItem nextItem = GamePlayManager.Instance.GetTableItem(nextX, nextY);
+					if (nextItem == null)
 					{
 						break;
 					}
-					if (tableItem2.HasChess())
+					if (nextItem.HasChess())
 					{
-						if (tableItem2.HasEnemy(player))
+						if (nextItem.HasEnemy(player))
 						{
-							itemCanMoves.Add(tableItem2);
-							itemAttacks.Add(tableItem2);
+							itemCanMoves.Add(nextItem);
+							itemAttacks.Add(nextItem);
 						}
 						break;
 					}
-					num4++;
+					distance++;
 				}
 			}
 			else
 			{
 				itemCanMoves.Add(tableItem);
 			}
-			return num;
+			return hasChess;
 		}
 		return true;
 	}
