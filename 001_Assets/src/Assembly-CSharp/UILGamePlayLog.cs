@@ -287,13 +287,12 @@ public class UILGamePlayLog : MonoBehaviour
     public void ReloadPlayerUI()
     {
         DGameLogStart actionStart = gameLogs[0].actionStart;
-        DGameLogPlayer player = actionStart.startPlayer.FirstOrDefault((DGameLogPlayer a) => a.userid.Equals(viewerId));
-        DGameLogPlayer player2 = actionStart.startPlayer.FirstOrDefault((DGameLogPlayer a) => !a.userid.Equals(viewerId));
-        _ = player.isRedSide;
-        GamePlayer player3 = new GamePlayer(player);
-        GamePlayer player4 = new GamePlayer(player2);
-        lGamePlay.uiMe.InitPlayer(player3);
-        lGamePlay.uiEnemy.InitPlayer(player4);
+        DGameLogPlayer myData = actionStart.startPlayer.FirstOrDefault((DGameLogPlayer a) => a.userid.Equals(viewerId));
+        DGameLogPlayer enemyData = actionStart.startPlayer.FirstOrDefault((DGameLogPlayer a) => !a.userid.Equals(viewerId));
+        GamePlayer me = new GamePlayer(myData);
+        GamePlayer enemy = new GamePlayer(enemyData);
+        lGamePlay.uiMe.InitPlayer(me);
+        lGamePlay.uiEnemy.InitPlayer(enemy);
         lGamePlay.uiMe.ClearGameOver();
         lGamePlay.uiEnemy.ClearGameOver();
         lGamePlay.goGameOver.SetActive(value: false);
@@ -366,22 +365,22 @@ public class UILGamePlayLog : MonoBehaviour
             {
                 pieceEachMove = new SfsPiece(dGameLogItem.actionObj.moveP);
             }
-            Vector2Int vector2Int = GamePlayManager.Instance.MappingPositionWithClient(dGameLogItem.actionObj.moveP.col, dGameLogItem.actionObj.moveP.row);
-            Vector2Int vector2Int2 = GamePlayManager.Instance.MappingPositionWithClient(dGameLogItem.actionObj.toC, dGameLogItem.actionObj.toR);
-            TableItem tableItem = GamePlayManager.Instance.GetTableItem(vector2Int.x, vector2Int.y);
-            TableItem tableItem2 = GamePlayManager.Instance.GetTableItem(vector2Int2.x, vector2Int2.y);
+            Vector2Int from = GamePlayManager.Instance.MappingPositionWithClient(dGameLogItem.actionObj.moveP.col, dGameLogItem.actionObj.moveP.row);
+            Vector2Int to = GamePlayManager.Instance.MappingPositionWithClient(dGameLogItem.actionObj.toC, dGameLogItem.actionObj.toR);
+            TableItem itemFrom = GamePlayManager.Instance.GetTableItem(from.x, from.y);
+            TableItem itemTo = GamePlayManager.Instance.GetTableItem(to.x, to.y);
             if (dGameLogItem.actionObj.targetP != null)
             {
                 SfsPiece sfsBooty = new SfsPiece(dGameLogItem.actionObj.targetP);
                 GamePlayManager.Instance.SetSfsBooty(sfsBooty);
             }
-            else if (tableItem2.HasChess())
+            else if (itemTo.HasChess())
             {
-                SfsPiece sfsPiece = new SfsPiece(tableItem2.chess, GamePlayManager.Instance.MappingPositionWithServer(tableItem2));
+                SfsPiece sfsPiece = new SfsPiece(itemTo.chess, GamePlayManager.Instance.MappingPositionWithServer(itemTo));
                 GamePlayManager.Instance.SetSfsBooty(sfsPiece);
                 dGameLogItem.actionObj.targetP = new DGameLogChess(sfsPiece);
             }
-            if (tableItem.HasChess() && tableItem.chess.isUp)
+            if (itemFrom.HasChess() && itemFrom.chess.isUp)
             {
                 dGameLogItem.actionObj.moveP.isUp = true;
             }
@@ -423,8 +422,8 @@ public class UILGamePlayLog : MonoBehaviour
             return;
         }
         currentLog--;
-        DGameLogItem dGameLogItem2 = gameLogs[currentLog];
-        GamePlayManager.Instance.ReplayBack(dGameLogItem, dGameLogItem2, dGameLogItem2.guserid.Equals(viewerId));
+        DGameLogItem previousLog = gameLogs[currentLog];
+        GamePlayManager.Instance.ReplayBack(dGameLogItem, previousLog, previousLog.guserid.Equals(viewerId));
         ShowNextBack(currentLog, gameLogs.Count);
     }
 
@@ -515,20 +514,20 @@ public class UILGamePlayLog : MonoBehaviour
         GamePlayManager.Instance.FinishLastMove();
         yield return new WaitForEndOfFrame();
         DGameLogStart actionStart = gameLogs[0].actionStart;
-        DGameLogPlayer dGameLogPlayer = actionStart.startPlayer.FirstOrDefault((DGameLogPlayer a) => !a.userid.Equals(viewerId));
-        DGameLogPlayer dGameLogPlayer2 = actionStart.startPlayer.FirstOrDefault((DGameLogPlayer a) => a.userid.Equals(viewerId));
-        ChessPlayer chessPlayer = (dGameLogPlayer.isRedSide ? ChessPlayer.RED : ChessPlayer.BLACK);
-        viewerId = dGameLogPlayer.userid;
-        GamePlayer player = new GamePlayer(dGameLogPlayer);
-        GamePlayer player2 = new GamePlayer(dGameLogPlayer2);
-        lGamePlay.uiMe.InitPlayer(player);
-        lGamePlay.uiEnemy.InitPlayer(player2);
+        DGameLogPlayer newViewer = actionStart.startPlayer.FirstOrDefault((DGameLogPlayer a) => !a.userid.Equals(viewerId));
+        DGameLogPlayer oldViewer = actionStart.startPlayer.FirstOrDefault((DGameLogPlayer a) => a.userid.Equals(viewerId));
+        ChessPlayer chessPlayer = (newViewer.isRedSide ? ChessPlayer.RED : ChessPlayer.BLACK);
+        viewerId = newViewer.userid;
+        GamePlayer me = new GamePlayer(newViewer);
+        GamePlayer enemy = new GamePlayer(oldViewer);
+        lGamePlay.uiMe.InitPlayer(me);
+        lGamePlay.uiEnemy.InitPlayer(enemy);
         lGamePlay.uiMe.ShowHideTimeTotal(isShow: false);
         lGamePlay.uiEnemy.ShowHideTimeTotal(isShow: false);
-        SfsGameDetail sfsGameDetail = GamePlayManager.Instance.GetSfsGameDetail(player.uid);
+        SfsGameDetail sfsGameDetail = GamePlayManager.Instance.GetSfsGameDetail(me.uid);
         GamePlayManager.Instance.ClearBattle();
         GamePlayManager.Instance.InitBattle(gameType, chessPlayer);
-        GamePlayManager.Instance.ConfigBoardLoad(sfsGameDetail, player.uid);
+        GamePlayManager.Instance.ConfigBoardLoad(sfsGameDetail, me.uid);
         DGameLogItem dGameLogItem = gameLogs[currentLog];
         if (dGameLogItem.actionEnd != null)
         {
