@@ -91,7 +91,7 @@ public class LEventLuckyNumber : VKLayer
   public void BtCreateClickListener()
   {
     VKAudioController.Instance.PlaySound("buttonclick_1", false);
-    VKLayerController.Instance.ShowLoading((Action) null);
+    VKLayerController.Instance.ShowLoading();
     GameWebService.SendGetEventLuckyNumberCreate();
   }
 
@@ -104,16 +104,15 @@ public class LEventLuckyNumber : VKLayer
     }
     else
     {
-      string iD2LanguageTranslation = VKLanguage.GetI2LanguageTranslation("0_Event/LN_CONFIRM");
-      string text = string.Format(iD2LanguageTranslation, (object) this.number);
-      LPopup.OpenPopup("NOTIFICATION", text, (Action<bool>) (isOk =>
+      string text = string.Format(VKLanguage.GetI2LanguageTranslation("0_Event/LN_CONFIRM"), this.number);
+      LPopup.OpenPopup("NOTIFICATION", text, isOk =>
       {
         if (!isOk)
           return;
 
-        VKLayerController.Instance.ShowLoading((Action) null);
+        VKLayerController.Instance.ShowLoading();
         GameWebService.SendEventLuckyNumberPay(this.number);
-      }), true);
+      }, true);
     }
   }
 
@@ -142,23 +141,23 @@ public class LEventLuckyNumber : VKLayer
 
   public void OnWebServiceResponse(string code, int wstatus, string data, string baseData)
   {
-    VKWebServiceStatus wstatus1 = (VKWebServiceStatus) wstatus;
-    if (!(code == "historyNumber"))
+    VKWebServiceStatus status = (VKWebServiceStatus) wstatus;
+    if (code != "historyNumber")
     {
       if (code == "createNumber")
       {
         VKLayerController.Instance.HideLoading();
-        if (wstatus1 != VKWebServiceStatus.OK)
+        if (status != VKWebServiceStatus.OK)
           return;
         this.number = data;
         this.ShowSoChon(data);
       }
       else
       {
-        if (!(code == "payNumber"))
+        if (code != "payNumber")
           return;
         VKLayerController.Instance.HideLoading();
-        if (wstatus1 != VKWebServiceStatus.OK)
+        if (status != VKWebServiceStatus.OK)
           return;
         DPaymentDone dpaymentDone = JsonMapper.ToObject<DPaymentDone>(data);
         long result;
@@ -174,7 +173,7 @@ public class LEventLuckyNumber : VKLayer
     else
     {
       VKLayerController.Instance.HideLoading();
-      if (wstatus1 != VKWebServiceStatus.OK)
+      if (status != VKWebServiceStatus.OK)
         return;
       this._data = JsonMapper.ToObject<List<DEventLuckyNumberItem>>(data);
       this.LoadFirst();
@@ -189,20 +188,20 @@ public class LEventLuckyNumber : VKLayer
     this.config = DatabaseManager._gameConfig.luckyNumberConfig;
     this.strTurn1 = (this.config.turn1 < 10 ? "0" : "") + this.config.turn1.ToString() + ":00";
     this.strTurn2 = (this.config.turn2 < 10 ? "0" : "") + this.config.turn2.ToString() + ":00";
-    VKLayerController.Instance.ShowLoading((Action) null);
+    VKLayerController.Instance.ShowLoading();
     GameWebService.SendGetEventLuckyNumberHistory();
   }
 
   private void LoadFirst()
   {
-    this.txtGold.text = VKCommon.ConvertStringMoney((double) this.config.price, ",");
+    this.txtGold.text = VKCommon.ConvertStringMoney(this.config.price, ",");
     this.txtTurns[0].text = this.strTurn1;
     this.txtTurns[1].text = this.strTurn2;
     int index = 0;
     for (int itemIndex = this._data.Count - 1; itemIndex >= 0; --itemIndex)
     {
-      DateTime exact = DateTime.ParseExact(this._data[itemIndex].day, "yyyy-MM-dd", (IFormatProvider) System.Globalization.CultureInfo.InvariantCulture);
-      this.txtDays[index].text = exact.ToString("dd/MM", (IFormatProvider) System.Globalization.CultureInfo.InvariantCulture);
+      DateTime exact = DateTime.ParseExact(this._data[itemIndex].day, "yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
+      this.txtDays[index].text = exact.ToString("dd/MM", System.Globalization.CultureInfo.InvariantCulture);
       ++index;
     }
   }
@@ -212,9 +211,8 @@ public class LEventLuckyNumber : VKLayer
     this.goNumberContent.SetActive(true);
     this.goHistoryContent.SetActive(false);
     this.currentTurn = this.GetCurrentTurn();
-    DateTime exact = DateTime.ParseExact(this.currentDay.day, "yyyy-MM-dd", (IFormatProvider) System.Globalization.CultureInfo.InvariantCulture);
-    string iD2LanguageTranslation = VKLanguage.GetI2LanguageTranslation("0_Event/LN_SESSION_NEXT");
-    string str = string.Format(iD2LanguageTranslation, (object) this.currentTurn.time, (object) exact.ToString("dd/MM", (IFormatProvider) System.Globalization.CultureInfo.InvariantCulture));
+    DateTime exact = DateTime.ParseExact(this.currentDay.day, "yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
+    string str = string.Format(VKLanguage.GetI2LanguageTranslation("0_Event/LN_SESSION_NEXT"), this.currentTurn.time, exact.ToString("dd/MM", System.Globalization.CultureInfo.InvariantCulture));
     this.txtPhien.text = str;
     if (string.IsNullOrEmpty(this.currentTurn.sochon.my_number))
     {
@@ -267,30 +265,30 @@ public class LEventLuckyNumber : VKLayer
     this.txtRewards[4].text = VKCommon.ConvertStringMoney(eventLuckyNumberItem.turn2.giaithuong.sodau);
     this.txtRewards[5].text = VKCommon.ConvertStringMoney(eventLuckyNumberItem.turn2.giaithuong.socuoi);
 
-    string str1 = this.hexSub1 + "----";
+    string mask = this.hexSub1 + "----";
 
-    string i2LanguageTranslation1 = VKLanguage.GetI2LanguageTranslation("0_Event/LN_WAIT_RESULT");
+    string waitResult = VKLanguage.GetI2LanguageTranslation("0_Event/LN_WAIT_RESULT");
 
-    string i2LanguageTranslation2 = VKLanguage.GetI2LanguageTranslation("0_Event/LN_BUY_NOW");
-    string i2LanguageTranslation3 = VKLanguage.GetI2LanguageTranslation("0_Event/LN_NEXT_START");
-    bool flag1 = eventLuckyNumberItem == this.currentDay;
+    string buyNow = VKLanguage.GetI2LanguageTranslation("0_Event/LN_BUY_NOW");
+    string nextStart = VKLanguage.GetI2LanguageTranslation("0_Event/LN_NEXT_START");
+    bool isToday = eventLuckyNumberItem == this.currentDay;
 
-    bool flag2 = eventLuckyNumberItem.turn1 == this.currentTurn;
+    bool isTurn1Now = eventLuckyNumberItem.turn1 == this.currentTurn;
 
     if (string.IsNullOrEmpty(eventLuckyNumberItem.turn1.ketqua.number))
     {
-      this.txtWinNumbers[0].text = flag2 ? i2LanguageTranslation1 : "------";
-      this.txtWinNumbers[1].text = flag2 ? i2LanguageTranslation1 : "------";
-      this.txtWinNumbers[2].text = flag2 ? i2LanguageTranslation1 : "------";
-      this.txtWinNumbers[0].color = this.cNumbers[flag2 ? 2 : 0];
-      this.txtWinNumbers[1].color = this.cNumbers[flag2 ? 2 : 0];
-      this.txtWinNumbers[2].color = this.cNumbers[flag2 ? 2 : 0];
+      this.txtWinNumbers[0].text = isTurn1Now ? waitResult : "------";
+      this.txtWinNumbers[1].text = isTurn1Now ? waitResult : "------";
+      this.txtWinNumbers[2].text = isTurn1Now ? waitResult : "------";
+      this.txtWinNumbers[0].color = this.cNumbers[isTurn1Now ? 2 : 0];
+      this.txtWinNumbers[1].color = this.cNumbers[isTurn1Now ? 2 : 0];
+      this.txtWinNumbers[2].color = this.cNumbers[isTurn1Now ? 2 : 0];
     }
     else
     {
       this.txtWinNumbers[0].text = eventLuckyNumberItem.turn1.ketqua.number;
-      this.txtWinNumbers[1].text = this.hexSub2 + eventLuckyNumberItem.turn1.ketqua.sodau + str1;
-      this.txtWinNumbers[2].text = str1 + this.hexSub2 + eventLuckyNumberItem.turn1.ketqua.socuoi;
+      this.txtWinNumbers[1].text = this.hexSub2 + eventLuckyNumberItem.turn1.ketqua.sodau + mask;
+      this.txtWinNumbers[2].text = mask + this.hexSub2 + eventLuckyNumberItem.turn1.ketqua.socuoi;
       this.txtWinNumbers[0].color = this.cNumbers[1];
       this.txtWinNumbers[1].color = this.cNumbers[1];
       this.txtWinNumbers[2].color = this.cNumbers[1];
@@ -298,12 +296,12 @@ public class LEventLuckyNumber : VKLayer
 
     if (string.IsNullOrEmpty(eventLuckyNumberItem.turn1.sochon.my_number))
     {
-      this.txtMyNumbers[0].text = flag2 ? i2LanguageTranslation2 : "------";
-      this.txtMyNumbers[1].text = flag2 ? i2LanguageTranslation2 : "--";
-      this.txtMyNumbers[2].text = flag2 ? i2LanguageTranslation2 : "--";
-      this.txtMyNumbers[0].color = this.cNumbers[flag2 | flag1 ? 2 : 0];
-      this.txtMyNumbers[1].color = this.cNumbers[flag2 | flag1 ? 2 : 0];
-      this.txtMyNumbers[2].color = this.cNumbers[flag2 | flag1 ? 2 : 0];
+      this.txtMyNumbers[0].text = isTurn1Now ? buyNow : "------";
+      this.txtMyNumbers[1].text = isTurn1Now ? buyNow : "--";
+      this.txtMyNumbers[2].text = isTurn1Now ? buyNow : "--";
+      this.txtMyNumbers[0].color = this.cNumbers[isTurn1Now || isToday ? 2 : 0];
+      this.txtMyNumbers[1].color = this.cNumbers[isTurn1Now || isToday ? 2 : 0];
+      this.txtMyNumbers[2].color = this.cNumbers[isTurn1Now || isToday ? 2 : 0];
     }
     else
     {
@@ -314,22 +312,22 @@ public class LEventLuckyNumber : VKLayer
       this.txtMyNumbers[1].color = this.cNumbers[eventLuckyNumberItem.turn1.sochon.my_first.Equals(eventLuckyNumberItem.turn1.ketqua.sodau) ? 3 : 0];
       this.txtMyNumbers[2].color = this.cNumbers[eventLuckyNumberItem.turn1.sochon.my_last.Equals(eventLuckyNumberItem.turn1.ketqua.socuoi) ? 3 : 0];
     }
-    bool flag3 = eventLuckyNumberItem.turn2 == this.currentTurn;
+    bool isTurn2Now = eventLuckyNumberItem.turn2 == this.currentTurn;
     
     if (string.IsNullOrEmpty(eventLuckyNumberItem.turn2.ketqua.number))
     {
-      this.txtWinNumbers[3].text = flag3 ? i2LanguageTranslation1 : "------";
-      this.txtWinNumbers[4].text = flag3 ? i2LanguageTranslation1 : "------";
-      this.txtWinNumbers[5].text = flag3 ? i2LanguageTranslation1 : "------";
-      this.txtWinNumbers[3].color = this.cNumbers[flag3 ? 2 : 0];
-      this.txtWinNumbers[4].color = this.cNumbers[flag3 ? 2 : 0];
-      this.txtWinNumbers[5].color = this.cNumbers[flag3 ? 2 : 0];
+      this.txtWinNumbers[3].text = isTurn2Now ? waitResult : "------";
+      this.txtWinNumbers[4].text = isTurn2Now ? waitResult : "------";
+      this.txtWinNumbers[5].text = isTurn2Now ? waitResult : "------";
+      this.txtWinNumbers[3].color = this.cNumbers[isTurn2Now ? 2 : 0];
+      this.txtWinNumbers[4].color = this.cNumbers[isTurn2Now ? 2 : 0];
+      this.txtWinNumbers[5].color = this.cNumbers[isTurn2Now ? 2 : 0];
     }
     else
     {
       this.txtWinNumbers[3].text = eventLuckyNumberItem.turn2.ketqua.number;
-      this.txtWinNumbers[4].text = this.hexSub2 + eventLuckyNumberItem.turn2.ketqua.sodau + str1;
-      this.txtWinNumbers[5].text = str1 + this.hexSub2 + eventLuckyNumberItem.turn2.ketqua.socuoi;
+      this.txtWinNumbers[4].text = this.hexSub2 + eventLuckyNumberItem.turn2.ketqua.sodau + mask;
+      this.txtWinNumbers[5].text = mask + this.hexSub2 + eventLuckyNumberItem.turn2.ketqua.socuoi;
       this.txtWinNumbers[3].color = this.cNumbers[1];
       this.txtWinNumbers[4].color = this.cNumbers[1];
       this.txtWinNumbers[5].color = this.cNumbers[1];
@@ -337,12 +335,12 @@ public class LEventLuckyNumber : VKLayer
 
     if (string.IsNullOrEmpty(eventLuckyNumberItem.turn2.sochon.my_number))
     {
-      this.txtMyNumbers[3].text = flag3 ? i2LanguageTranslation2 : flag1 ? i2LanguageTranslation3 : "------";
-      this.txtMyNumbers[4].text = flag3 ? i2LanguageTranslation2 : flag1 ? i2LanguageTranslation3 : "--";
-      this.txtMyNumbers[5].text = flag3 ? i2LanguageTranslation2 : flag1 ? i2LanguageTranslation3 : "--";
-      this.txtMyNumbers[3].color = this.cNumbers[flag3 | flag1 ? 2 : 0];
-      this.txtMyNumbers[4].color = this.cNumbers[flag3 | flag1 ? 2 : 0];
-      this.txtMyNumbers[5].color = this.cNumbers[flag3 | flag1 ? 2 : 0];
+      this.txtMyNumbers[3].text = isTurn2Now ? buyNow : isToday ? nextStart : "------";
+      this.txtMyNumbers[4].text = isTurn2Now ? buyNow : isToday ? nextStart : "--";
+      this.txtMyNumbers[5].text = isTurn2Now ? buyNow : isToday ? nextStart : "--";
+      this.txtMyNumbers[3].color = this.cNumbers[isTurn2Now || isToday ? 2 : 0];
+      this.txtMyNumbers[4].color = this.cNumbers[isTurn2Now || isToday ? 2 : 0];
+      this.txtMyNumbers[5].color = this.cNumbers[isTurn2Now || isToday ? 2 : 0];
     }
     else
     {
@@ -361,19 +359,15 @@ public class LEventLuckyNumber : VKLayer
     this.currentDay = eventLuckyNumberItem;
     this.currentDay.turn1.time = this.strTurn1;
     this.currentDay.turn2.time = this.strTurn2;
-    if (DatabaseManager._items != null)
-    {
-      DateTime timeServer = DatabaseManager._items.timeServer;
-    }
-    else
+    if (DatabaseManager._items == null)
     {
       if (string.IsNullOrEmpty(eventLuckyNumberItem.turn1.ketqua.number))
         return eventLuckyNumberItem.turn1;
       return eventLuckyNumberItem.turn2;
     }
     DatabaseManager._items.UpdateServerTime();
-    DateTime timeServer1 = DatabaseManager._items.timeServer;
-    if (timeServer1.Hour < this.config.turn1 || timeServer1.Hour >= this.config.turn2)
+    DateTime timeServer = DatabaseManager._items.timeServer;
+    if (timeServer.Hour < this.config.turn1 || timeServer.Hour >= this.config.turn2)
       return eventLuckyNumberItem.turn1;
     return eventLuckyNumberItem.turn2;
   }
