@@ -390,16 +390,16 @@ public class TabLLobbyRoom : MonoBehaviour
     {
         _lobbyDatas.Clear();
         
-        int tiourn = 0;
+        int tournamentId = 0;
         int index = 0;
 
         for(int i = 0; i < sfsRooms.Count; i++)
         {
             SfsRoom uiRoom = sfsRooms[i];
 
-            if(tiourn != uiRoom.sfsRoomDetail.tournamentId)
+            if(tournamentId != uiRoom.sfsRoomDetail.tournamentId)
             {
-                tiourn = uiRoom.sfsRoomDetail.tournamentId;
+                tournamentId = uiRoom.sfsRoomDetail.tournamentId;
                 string strTitle = string.IsNullOrEmpty(uiRoom.sfsRoomDetail.tournamentName) ? VKLanguage.GetI2LanguageTranslation("NORMAL_ROOM") : uiRoom.sfsRoomDetail.tournamentName;
                 _lobbyDatas.Add(new LobbyData
                 {

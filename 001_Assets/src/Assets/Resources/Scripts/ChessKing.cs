@@ -127,14 +127,14 @@ public class ChessKing : ChessBase
                         if (chessEnemy.itemNow.x == itemNow.x)
                         {
                             List<TableItem> res;
-                            List<TableItem> item = GamePlayManager.Instance.GetAllItemVertical(itemNow.x, itemNow.y, chessEnemy.itemNow.y, out res);
-                            if (item.Count == 0)
+                            List<TableItem> items = GamePlayManager.Instance.GetAllItemVertical(itemNow.x, itemNow.y, chessEnemy.itemNow.y, out res);
+                            if (items.Count == 0)
                             {
                                 chessAttacking.Add(chessEnemy);
                             }
                             else
                             {
-                                CheckTeammateLockHorizontal(item, chessEnemy);
+                                CheckTeammateLockHorizontal(items, chessEnemy);
                             }
                         }
                     }
@@ -174,8 +174,8 @@ public class ChessKing : ChessBase
                         if (chessEnemy.itemNow.x == itemNow.x)
                         {
                             List<TableItem> res;
-                            List<TableItem> item = GamePlayManager.Instance.GetAllItemVertical(itemNow.x, itemNow.y, chessEnemy.itemNow.y, out res);
-                            if (item.Count == 0)
+                            List<TableItem> items = GamePlayManager.Instance.GetAllItemVertical(itemNow.x, itemNow.y, chessEnemy.itemNow.y, out res);
+                            if (items.Count == 0)
                             {
                                 chessAttacking.Add(chessEnemy);
                                 itemBlocks.AddRange(res);
@@ -183,14 +183,14 @@ public class ChessKing : ChessBase
                             }
                             else
                             {
-                                CheckTeammateLockHorizontal(item, chessEnemy);
+                                CheckTeammateLockHorizontal(items, chessEnemy);
                             }
                         }
                         if (chessEnemy.itemNow.y == itemNow.y)
                         {
                             List<TableItem> res;
-                            List<TableItem> item = GamePlayManager.Instance.GetAllItemHorizontal(itemNow.y, itemNow.x, chessEnemy.itemNow.x, out res);
-                            if (item.Count == 0)
+                            List<TableItem> items = GamePlayManager.Instance.GetAllItemHorizontal(itemNow.y, itemNow.x, chessEnemy.itemNow.x, out res);
+                            if (items.Count == 0)
                             {
                                 chessAttacking.Add(chessEnemy);
                                 itemBlocks.AddRange(res);
@@ -198,7 +198,7 @@ public class ChessKing : ChessBase
                             }
                             else
                             {
-                                CheckTeammateLockVertical(item, chessEnemy);
+                                CheckTeammateLockVertical(items, chessEnemy);
                             }
                         }
                     }

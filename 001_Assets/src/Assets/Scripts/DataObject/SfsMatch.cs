@@ -185,89 +185,81 @@ public class SfsRoom
 
 	public int CompareTo(SfsRoom sfsRoom)
 	{
-		int num = 0;
-		num = CompareByIsDefense(sfsRoom);
-		if (num == 0)
+		int result = CompareByIsDefense(sfsRoom);
+		if (result == 0)
 		{
-			num = CompareByIsShowMatch(sfsRoom);
+			result = CompareByIsShowMatch(sfsRoom);
 		}
-		if (num == 0)
+		if (result == 0)
 		{
-			num = CompareByIsTournament(sfsRoom);
+			result = CompareByIsTournament(sfsRoom);
 		}
-		if (num == 0)
+		if (result == 0)
 		{
-			num = CompareByTournamentId(sfsRoom);
+			result = CompareByTournamentId(sfsRoom);
 		}
-		if (num == 0)
+		if (result == 0)
 		{
-			num = CompareByUserCount(sfsRoom);
+			result = CompareByUserCount(sfsRoom);
 		}
-		if (num == 0)
+		if (result == 0)
 		{
-			num = CompareByRoomBet(sfsRoom);
+			result = CompareByRoomBet(sfsRoom);
 		}
-		if (num == 0)
+		if (result == 0)
 		{
-			num = CompareByRoomId(sfsRoom);
+			result = CompareByRoomId(sfsRoom);
 		}
-		return num;
+		return result;
 	}
 
 	public int CompareToTournament(SfsRoom sfsRoom)
 	{
-		int num = 0;
-		num = CompareByIsDefense(sfsRoom);
-		if (num == 0)
+		int result = CompareByIsDefense(sfsRoom);
+		if (result == 0)
 		{
-			num = CompareByIsShowMatch(sfsRoom);
+			result = CompareByIsShowMatch(sfsRoom);
 		}
-		if (num == 0)
+		if (result == 0)
 		{
-			num = CompareByIsTournament(sfsRoom);
+			result = CompareByIsTournament(sfsRoom);
 		}
-		if (num == 0)
+		if (result == 0)
 		{
-			num = CompareByTournamentId(sfsRoom);
+			result = CompareByTournamentId(sfsRoom);
 		}
-		if (num == 0)
+		if (result == 0)
 		{
-			num = CompareByRoomId(sfsRoom);
+			result = CompareByRoomId(sfsRoom);
 		}
-		return num;
+		return result;
 	}
 
 	public int CompareToElo(SfsRoom sfsRoom)
 	{
-		int num = 0;
-		num = CompareByIsDefense(sfsRoom);
-		if (num == 0)
+		int result = CompareByIsDefense(sfsRoom);
+		if (result == 0)
 		{
-			num = CompareByIsShowMatch(sfsRoom);
+			result = CompareByIsShowMatch(sfsRoom);
 		}
-		if (num == 0)
+		if (result == 0)
 		{
-			num = CompareByIsTournament(sfsRoom);
+			result = CompareByIsTournament(sfsRoom);
 		}
-		if (num == 0)
+		if (result == 0)
 		{
-			num = CompareByTournamentId(sfsRoom);
+			result = CompareByTournamentId(sfsRoom);
 		}
-		if (num == 0)
+		if (result == 0)
 		{
-			num = CompareByElo(sfsRoom);
+			result = CompareByElo(sfsRoom);
 		}
-		return num;
+		return result;
 	}
 
 	public int CompareToOnlyElo(SfsRoom sfsRoom)
 	{
-		int num = 0;
-		if (num == 0)
-		{
-			num = CompareByElo(sfsRoom);
-		}
-		return num;
+		return CompareByElo(sfsRoom);
 	}
 
 	public int CompareByUserCount(SfsRoom sfsRoom)

@@ -39,17 +39,17 @@ public class UIPuzzlePackageItem : MonoBehaviour
         string strId = dItem.img_id.Replace("callania.tuongky.", "");
         imgIcon.sprite = AssetManager.Instance.GetPackageById(strId);
 
-        int sorbons = 0;
+        int rewardCount = 0;
         if (allowLoadNumber)
         {
             try
             {
-                int.TryParse(dItem.note.Split(',')[0].Split('-')[1], out sorbons);
+                int.TryParse(dItem.note.Split(',')[0].Split('-')[1], out rewardCount);
             }
             catch { }
         }
 
-        txtReward.text = (sorbons > 0) ? "x" + sorbons : "";
+        txtReward.text = (rewardCount > 0) ? "x" + rewardCount : "";
 
         goBtIAP.SetActive(false);
         goBtBuy.SetActive(true);
