@@ -65,7 +65,7 @@ public class TabLShopBoard : MonoBehaviour
             a.gameObject.SetActive(false);
         });
 
-        List<DShopItem> dItems = DatabaseManager.Instance.GetShopItemsByType(2);
+        List<DShopItem> dItems = DatabaseManager.Instance.GetShopItemsByType((int)ProductType.BOARD);
         for (int i = 0; i < dItems.Count; i++)
         {
             UITabShopBoardItem uiItem = null;

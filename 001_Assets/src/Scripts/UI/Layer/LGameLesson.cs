@@ -408,7 +408,7 @@ public class LGameLesson : VKLayer
 
     public void OnWebServiceResponse(string code, int wstatus, string data, string baseData)
     {
-        VKWebServiceStatus status = (VKWebServiceStatus)((int)wstatus);
+        VKWebServiceStatus status = (VKWebServiceStatus)wstatus;
         switch (code)
         {
             case "saveBanCo":

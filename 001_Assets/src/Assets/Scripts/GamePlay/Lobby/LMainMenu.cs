@@ -73,7 +73,7 @@ public class LMainMenu : VKLayer
         GameWebService.SendGetBannerRequest();
         GameWebService.SendGetNewsRequest();
 
-        var layerSigninPopup = VKLayerController.Instance.GetLayer<LSigninPopup>() as LSigninPopup;
+        var layerSigninPopup = VKLayerController.Instance.GetLayer<LSigninPopup>();
         if (layerSigninPopup != null)
         {
             LeanTween.delayedCall(0.1f, () =>

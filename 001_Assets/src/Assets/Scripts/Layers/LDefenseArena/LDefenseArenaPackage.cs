@@ -192,7 +192,7 @@ public class LDefenseArenaPackage : VKLayer
 
     public void LoadGold()
     {
-        txtGold.text = VKCommon.ConvertStringMoney((double)DatabaseManager._user.gold_money);
+        txtGold.text = VKCommon.ConvertStringMoney(DatabaseManager._user.gold_money);
     }
 
     public void PackItemSelect(UIEvalScorePackageItem uiItem)

@@ -264,7 +264,7 @@ public class LEvalScorePackage : VKLayer
 
     public void LoadGold()
     {
-        txtGold.text = VKCommon.ConvertStringMoney((double)DatabaseManager._user.gold_money);
+        txtGold.text = VKCommon.ConvertStringMoney(DatabaseManager._user.gold_money);
     }
 
     public void PackItemSelect(UIEvalScorePackageItem uiItem)

@@ -55,7 +55,7 @@ public class UIEvalScorePackageItem : MonoBehaviour
         try
         {
             this.price = list[0]; 
-            txtPrice.text = VKCommon.ConvertStringMoney((double)price, ".") + (isBuyByGold ? "" : "G");
+            txtPrice.text = VKCommon.ConvertStringMoney(price, ".") + (isBuyByGold ? "" : "G");
         }
         catch{}
     }

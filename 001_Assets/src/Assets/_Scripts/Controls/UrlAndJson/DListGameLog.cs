@@ -24,7 +24,7 @@ public class DGameInfo
         {
             strBets = new List<string>();
             for (int i = 0; i < bets_level.Count; i++)
-                strBets.Add(VKCommon.ConvertStringMoney((double)int.Parse(bets_level[i]), ","));
+                strBets.Add(VKCommon.ConvertStringMoney(int.Parse(bets_level[i]), ","));
         }
 
         return strBets;

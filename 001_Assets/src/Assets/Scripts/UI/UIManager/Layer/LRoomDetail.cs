@@ -245,16 +245,16 @@ public class LRoomDetail : VKLayer
         {
             if (roomData.player1 != null)
             {
-                p1_win = (int)roomData.player1.win;
-                p1_lose = (int)roomData.player1.lose;
-                p1_draw = (int)roomData.player1.draw;
+                p1_win = roomData.player1.win;
+                p1_lose = roomData.player1.lose;
+                p1_draw = roomData.player1.draw;
             }
 
             if (roomData.player2 != null)
             {
-                p2_win = (int)roomData.player2.win;
-                p2_lose = (int)roomData.player2.lose;
-                p2_draw = (int)roomData.player2.draw;
+                p2_win = roomData.player2.win;
+                p2_lose = roomData.player2.lose;
+                p2_draw = roomData.player2.draw;
             }
 
         }

@@ -29,7 +29,7 @@ public class TabClanMenu : MonoBehaviour
 
 	public void BtCreateClanClickListener()
 	{
-		_ = (LCreateClan)VKSdk.UI.VKLayerController.Instance.ShowLayer("LCreateClan");
+		VKSdk.UI.VKLayerController.Instance.ShowLayer("LCreateClan");
 	}
 
 	public void BtClanSearchClickListener()
