@@ -241,7 +241,6 @@ public class GameLessonManager : MonoBehaviour
 
     private void LoadBoard(string fen, string booty, string lastMove)
     {
-        string[] parts = fen.Split(' ');
         GamePlayManager.Instance.ClearBattle();
         GamePlayManager.Instance.InitBattle(GamePlayType.CO_NGUA, ChessPlayer.RED);
         GamePlayManager.Instance.StartBattle();
