@@ -132,12 +132,12 @@ public class LChat : VKLayer
 		goBubble.SetActive(value: false);
 		goBubbleTick.SetActive(DatabaseManager._setting.bubbleOn);
 		uiItemEmos = new List<UILChatItem>();
-		List<string> list = JsonMapper.ToObject<List<string>>(textDefaultAsset.text);
-		int num = list.Count / 2;
-		for (int i = 0; i < list.Count; i++)
+		List<string> texts = JsonMapper.ToObject<List<string>>(textDefaultAsset.text);
+		int half = texts.Count / 2;
+		for (int i = 0; i < texts.Count; i++)
 		{
-			UILChatItem component = VKCommon.CreateGameObject(goItemTextPrefab, (i >= num) ? goTextContent2 : goTextContent1).GetComponent<UILChatItem>();
-			component.LoadItem(SendChat, list[i]);
+			UILChatItem item = VKCommon.CreateGameObject(goItemTextPrefab, (i >= half) ? goTextContent2 : goTextContent1).GetComponent<UILChatItem>();
+			item.LoadItem(SendChat, texts[i]);
 		}
 		LoadEmoChat();
 	}

@@ -65,11 +65,11 @@ public class TabClanMember : MonoBehaviour
 		}
 		else
 		{
-			int num = dClanMembers.Count - 1;
-			if (num >= 0 && dClanMembers[num].IsNone())
+			int last = dClanMembers.Count - 1;
+			if (last >= 0 && dClanMembers[last].IsNone())
 			{
-				dClanMembers.RemoveAt(num);
-				_infiniteScroll.RemoveAtItemData(num);
+				dClanMembers.RemoveAt(last);
+				_infiniteScroll.RemoveAtItemData(last);
 			}
 			_infiniteScroll.AddRangeItemData(dList.data);
 		}
@@ -101,11 +101,11 @@ public class TabClanMember : MonoBehaviour
 
 	public void DelMemberSuccess()
 	{
-		int num = dClanMembers.IndexOf(dDelMember);
-		if (num >= 0)
+		int index = dClanMembers.IndexOf(dDelMember);
+		if (index >= 0)
 		{
-			dClanMembers.RemoveAt(num);
-			_infiniteScroll.RemoveAtItemData(num);
+			dClanMembers.RemoveAt(index);
+			_infiniteScroll.RemoveAtItemData(index);
 		}
 	}
 

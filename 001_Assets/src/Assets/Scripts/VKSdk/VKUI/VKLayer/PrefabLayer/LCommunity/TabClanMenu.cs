@@ -34,29 +34,29 @@ public class TabClanMenu : MonoBehaviour
 
 	public void BtClanSearchClickListener()
 	{
-		string text = inpSearch.text.Trim();
+		string search = inpSearch.text.Trim();
 		VKSdk.UI.VKLayerController.Instance.ShowLoading();
-		if (string.IsNullOrEmpty(text))
+		if (string.IsNullOrEmpty(search))
 		{
 			GameWebService.SendClanListRequest(isMyClan: false);
 		}
 		else
 		{
-			GameWebService.SendClanListRequest(text);
+			GameWebService.SendClanListRequest(search);
 		}
 	}
 
 	public void OnClickSearch()
 	{
 		VKSdk.VKAudioController.Instance.PlaySound("buttonclick_1");
-		string text = inpSearch.text.Trim();
-		if (string.IsNullOrEmpty(text))
+		string search = inpSearch.text.Trim();
+		if (string.IsNullOrEmpty(search))
 		{
 			VKSdk.Notify.VKNotifyController.Instance.AddNotify("1_CLAN/FR_FIND_MINCHAR");
 			return;
 		}
 		VKSdk.UI.VKLayerController.Instance.ShowLoading();
-		GameWebService.SendSearchGroupRequest(text);
+		GameWebService.SendSearchGroupRequest(search);
 	}
 
 	public void OpenTab()
