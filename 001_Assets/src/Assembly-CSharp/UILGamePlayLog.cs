@@ -315,13 +315,18 @@ public class UILGamePlayLog : MonoBehaviour
         ShowNextBack(currentLog, gameLogs.Count);
     }
 
-    private void GoFirstLog()
+    private void CancelGameOver()
     {
         if (gameOverTweenId >= 0)
         {
             LeanTween.cancel(gameOverTweenId);
             gameOverTweenId = -1;
         }
+    }
+
+    private void GoFirstLog()
+    {
+        CancelGameOver();
         currentLog = 0;
         DGameLogPlayer dGameLogPlayer = gameLogs[0].actionStart.startPlayer.FirstOrDefault((DGameLogPlayer a) => a.userid.Equals(viewerId));
         ChessPlayer chessPlayer = (dGameLogPlayer.isRedSide ? ChessPlayer.RED : ChessPlayer.BLACK);
@@ -402,11 +407,7 @@ public class UILGamePlayLog : MonoBehaviour
         DGameLogItem dGameLogItem = gameLogs[currentLog];
         if (dGameLogItem.actionEnd != null)
         {
-            if (gameOverTweenId >= 0)
-            {
-                LeanTween.cancel(gameOverTweenId);
-                gameOverTweenId = -1;
-            }
+            CancelGameOver();
             currentLog--;
             ReloadPlayerUI();
             GamePlayManager.Instance.stateAnimator.OnAnimationDone();
