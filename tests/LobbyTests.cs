@@ -112,6 +112,9 @@ public class LobbyTests : GameTest
         TabLLobbyRoom tabRoom = VKLayerController.Instance.GetLayer<LLobby>().tabRoom;
         Assert.True(VKLayerController.Instance.IsCurrentLayer("LLobby") && tabRoom.gameObject.activeSelf && tabRoom._fillter.isCoUp);
         Assert.Equal(new[] { coUp }, Rows(tabRoom).Select(r => r.sfsRoom.room));
+        // Back from the co-up rooms, the choice tab shows the co-up elo icons.
+        tabRoom.BtBackClickListener();
+        Assert.Same(AssetManager.Instance.GetEloCoUpById(DatabaseManager._gameConfig.room1.icon), VKLayerController.Instance.GetLayer<LLobby>().tabChoice.imgIconElos[0].sprite);
 
         MenuBarController.Instance.OpenTabMainMenu();
         menu.BtCoTheClickListener();

@@ -207,8 +207,8 @@ public class TabLLobbyChoice : MonoBehaviour
     public void Init()
     {
         MenuBarController.Instance.ShowNotify();
-        HardReloadLobby();
         currentGameType = SfsChessManager._lobbyGameType;
+        HardReloadLobby();
         countReload = 0;
 
         if (uiHotItems == null || uiHotItems.Count <= 0)
