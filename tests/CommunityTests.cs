@@ -198,6 +198,14 @@ public class CommunityTests : GameTest
         Assert.Equal("1", create.txtNumber.text);
         create.inpDisplayname.text = "Kỳ Hội Mới";
         int lists = Requests("clanList");
+        // A name the server refuses leaves the form open and the clans as they were.
+        string registered = server.Read("api/clanRegister.json");
+        server.Write("api/clanRegister.json", "{ \"status\": 1, \"message\": \"Tên đã có\" }");
+        create.BtCreateClickListener();
+        Assert.True(PlayerLoop.RunUntil(() => Requests("clanRegister") == 1, 3000));
+        PlayerLoop.RunFrames(10);
+        Assert.True(Layer<LCreateClan>() == create && Requests("clanList") == lists);
+        server.Write("api/clanRegister.json", registered);
         create.BtCreateClickListener();
         Assert.True(PlayerLoop.RunUntil(() => Layer<LCreateClan>() == null && Requests("clanList") > lists, 3000));
         Assert.Contains(server.server.requests, r => r.path == "/api/clanRegister" && r.body.Contains("clan_name="));

@@ -110,8 +110,11 @@ public class LCreateClan : VKLayer
             case "clanRegister":
                 {
                     VKLayerController.Instance.HideLoading();
-                    ((LCommunity)VKLayerController.Instance.GetLayer("LCommunity")).MakeNewClan();
-                    this.Close();
+                    if ((VKWebServiceStatus)wstatus == VKWebServiceStatus.OK)
+                    {
+                        ((LCommunity)VKLayerController.Instance.GetLayer("LCommunity")).MakeNewClan();
+                        this.Close();
+                    }
                 }
                 break;
         }
