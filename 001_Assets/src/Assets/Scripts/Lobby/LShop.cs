@@ -368,13 +368,13 @@ public class LShop : VKLayer
             if (callback != null)
             {
                 callback(isOk);
-                if (isOk)
-                {
-                    ThisGameManager.Instance.ShopBuyItem(data, day);
+            }
+            if (isOk)
+            {
+                ThisGameManager.Instance.ShopBuyItem(data, day);
 
-                    VKLayerController.Instance.ShowLoading();
-                    GameWebService.SendShopBuyRequest(data.shopid, money);
-                }
+                VKLayerController.Instance.ShowLoading();
+                GameWebService.SendShopBuyRequest(data.shopid, money);
             }
         });
     }
